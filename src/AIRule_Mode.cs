@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum AIRule_Mode
+{
+	OFFENSIVE,
+	DEFENSIVE,
+	TACTIQUE
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum DayNightEnum
+{
+	CLASSIC,
+	HIGH_DAY,
+	NIGHT
+}

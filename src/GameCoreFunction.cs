@@ -1,0 +1,54 @@
+using UnityEngine;
+
+public class GameCoreFunction {
+
+    public GameCoreFunction() {
+    }
+
+    public static Explosion BuildExplosion(float explosionLevel, LayerMask passLayerMask, LayerMask collisionLayerMask) {
+        // With level 1 the three values are 2, 4 and 1; each scales linearly with the level, so
+        // the second is always twice the first.
+        return new Explosion(1.0f * explosionLevel * 2.0f, 1.0f * explosionLevel * 2.0f * 2.0f, 1.0f * explosionLevel, passLayerMask, collisionLayerMask);
+    }
+
+    public static void Damage(GameObject target, float damage, PlayerData author,GameObject used, bool canBurn, bool forceOnTeammate) {
+        if (author == null) {
+            return;
+        }
+        // An attacker's own totem takes no damage and never starts burning.
+        if (target.GetComponent<Totem>() != null && target.GetComponent<Totem>().idAuthor == author.playerId) {
+            return;
+        }
+        Gladiator gladiator = target.GetComponent<Gladiator>();
+        Destructible destructible = target.GetComponent<Destructible>();
+        if (gladiator != null || destructible != null) {
+            float tempDamage = 0f;
+            ModifierSystem ms = null;
+            if (gladiator != null) {
+                tempDamage = gladiator.OnHurt(author, used, damage, forceOnTeammate);
+                ms = gladiator.SkillSystem;
+            } else if (destructible != null) {
+                tempDamage = destructible.Hurt(author, used, damage);
+                ms = destructible.ModifierSystem;
+            }
+            if (canBurn) {
+                if (tempDamage > 0f && ms != null) {
+                    IModifier burningModifier = ms.GetModifierByName("Burn");
+                    float t = 4f;
+
+                    if (burningModifier == null) {
+                        // Destructibles burn for 1.75 times the damage dealt, gladiators for the
+                        // same amount.
+                        float tempDamageForBurn = destructible != null ? tempDamage * 1.75f : tempDamage;
+                        // The total is spread over t seconds at one tick per second; a 20 damage
+                        // hit on a destructible burns for 8.75 per tick over 4 seconds.
+                        ms.AddModifier(new Skill_DoT("Burn", author, (tempDamageForBurn) / t, 1f, t));
+                        PlayerData.LOCAL_PLAYERDATA.PlayerNetwork.CallRpcBurningEffect(target, false);
+                    } else {
+                        PlayerData.LOCAL_PLAYERDATA.PlayerNetwork.CallRpcBurningEffect(target, true);
+                    }
+                }
+            }
+        }
+    }
+}

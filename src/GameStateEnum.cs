@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum GameStateEnum
+{
+	CREATING,
+	WARMUP,
+	PLAYING,
+	FINISH
+}

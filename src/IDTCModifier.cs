@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IDTCModifier
+{
+	bool UseSuperValue { get; set; }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IIndexedObject
+{
+	int Index { get; set; }
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public interface ITBAction : ITreeBehaviorsElement {
+	void Update();
+}

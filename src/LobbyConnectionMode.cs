@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum LobbyConnectionMode
+{
+  NONE,
+  SERVER,
+  CLIENT
+}

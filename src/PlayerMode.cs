@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public enum PlayerMode
+{
+    STOP,
+    STARTING,
+    SPAWNING,
+    PLAYING,
+    DEAD,
+    CHOOSING_SKILLS,
+    WAITING_FOR_SPAWN_WITHSKILLS,
+    WAITING_FOR_SPAWN_WITHOUTSKILLS,
+    WAITING_AT_START
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum PowerUpTypeEnum
+{
+	WEAPON,
+	BONUS,
+	ULTIMATE
+}

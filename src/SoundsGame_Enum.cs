@@ -1,0 +1,24 @@
+using UnityEngine;
+
+/// <summary>
+/// The thousands digit groups the sounds by category; keep new values inside their category's
+/// range.
+/// </summary>
+public enum SoundsGame_Enum {
+
+  //PowerUp
+  POWERUP_GAIN = 1001, POWERUP_LOST = 1002, POWERUP_STEAL = 1003, POWERUP_ULTIMATE = 1004,
+
+  // Gladiator
+  GLADIATOR_ONDEAD = 2001, GLADIATOR_ONKILL = 2002, GLADIATOR_ONDASH = 2003,
+	GLADIATOR_FOOTSTEPLEFT = 2004, GLADIATOR_FOOTSTEPRIGHT = 2005,
+
+  // Player
+  PLAYER_ONENEMYHIT = 3001, PLAYER_ONHURT = 3002, PLAYER_ONNEARLYDEAD = 3003,
+	PLAYER_ONHEAL = 3004, PLAYER_ONRELOAD = 3005, PLAYER_ONDASHRELOAD = 3006,
+	PLAYER_ONNODASH = 3007, PLAYER_ONNOSHOOT = 3008, PLAYER_BUSHINOUT = 3009,
+	PLAYER_OVERLOAD = 3010,
+
+  // Weapons
+  WEAPONS_EXPLOSION = 4001
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum TileMapState
+{
+    MAP,
+    OBJECT,
+    NONE
+}
