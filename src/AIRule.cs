@@ -105,8 +105,8 @@ public class AIRule : IAIRule
 		currentLevelPenalty = UnityEngine.Random.Range(min, max);
 
 		aiMode = Tools.GetRandom<AIRule_Mode>();
-		// The dash timer runs 0.5 to 3.5 s, halved for BASE mode.
-		reactionDash = new GameTimer(UnityEngine.Random.Range(0.5f, 3.5f) * (aiMode != AIRule_Mode.BASE ? 1f : 0.5f), true);
+		// The dash timer runs 0.5 to 3.5 s, halved for OFFENSIVE mode.
+		reactionDash = new GameTimer(UnityEngine.Random.Range(0.5f, 3.5f) * (aiMode != AIRule_Mode.OFFENSIVE ? 1f : 0.5f), true);
 
 		ResetDistanceTarget(null);
 	}
@@ -335,7 +335,7 @@ public class AIRule : IAIRule
 					forceResetPathTimer.Reset();
 					probabilityCaisse = false;
 				}
-				else if(playerData.CurrentGladiator.GetComponent<MovementMotor2DOrtho>().movementType != MovementMotor_Type.LERP && pathfinding.State != PathfindingState.NONE)
+				else if(playerData.CurrentGladiator.GetComponent<MovementMotor2DOrtho>().movementType != MovementMotor_Type.LERP && pathfinding.State != PathfindingState.NO_PATH)
 				{
 					memoPosition = currentPositionCache;
 					forceResetPathTimer.Reset();
@@ -378,7 +378,7 @@ public class AIRule : IAIRule
 				// Suivre le path.
 				else if (targetMain != null)
 				{
-					if (pathfinding.State == PathfindingState.ON_END || pathfinding.State == PathfindingState.NONE)
+					if (pathfinding.State == PathfindingState.ON_END || pathfinding.State == PathfindingState.NO_PATH)
 					{
 						if (pathfindingTimer.IsDone())
 						{
@@ -751,10 +751,10 @@ public class AIRule : IAIRule
 			// Update probability
 			if (!probabilityFuite)
 			{
-				// For example, with danger 1 and probability 0.25: DEFENSIVE gives 0.5 and BASE
+				// For example, with danger 1 and probability 0.25: DEFENSIVE gives 0.5 and OFFENSIVE
 				// gives 0.125. The roll is kept until the reaction timer restarts, so it is not
 				// rerolled every tick.
-				float p = currentProbability * danger * (aiMode != AIRule_Mode.DEFENSIVE ? 1 : 2) * (aiMode != AIRule_Mode.BASE ? 1f : 0.5f);
+				float p = currentProbability * danger * (aiMode != AIRule_Mode.DEFENSIVE ? 1 : 2) * (aiMode != AIRule_Mode.OFFENSIVE ? 1f : 0.5f);
 				probabilityFuite = UnityEngine.Random.Range(0f, 1f) < p;
 			}
 
@@ -906,7 +906,7 @@ public class AIRule : IAIRule
 			// Update probability
 			if (!probabilityDash)
 			{
-				float p = currentProbability * (aiMode != AIRule_Mode.BASE ? 1 : 2) * (aiMode != AIRule_Mode.TACTIQUE ? 1f : 0.5f);
+				float p = currentProbability * (aiMode != AIRule_Mode.OFFENSIVE ? 1 : 2) * (aiMode != AIRule_Mode.TACTIQUE ? 1f : 0.5f);
 				probabilityDash = UnityEngine.Random.Range(0f, 1f) < p;
 			}
 

@@ -495,7 +495,7 @@ public class Bullet : IBulletComponent
 							PlayerData playerData = go.GetComponent<Gladiator>().PlayerData;
 							if (playerData.IsPlayer)
 							{
-								playerData.PlayerNetwork.CallRpcScreenShake(shake, 0f);
+								playerData.PlayerNetwork.RpcScreenShake(shake, 0f);
 							}
 						}
 					}

@@ -8,14 +8,14 @@ using UnityEngine;
 public class DTCModifierEvent : BasicModifierEvent, IDTCModifier
 {
     public DTCModifierEvent(ModifierEventType type,
-        System.Action<GameObject, ModifierEvent, ModifierHandlerArgs> action, bool temporary) : this(type, action)
+        System.Action<GameObject, DTCModifierEvent, ModifierHandlerArgs> action, bool temporary) : this(type, action)
     {
         if (temporary)
             Group = "Temporary";
     }
 
     public DTCModifierEvent(ModifierEventType type,
-        System.Action<GameObject, ModifierEvent, ModifierHandlerArgs> action) : base(string.Empty, string.Empty, 1, type, action)
+        System.Action<GameObject, DTCModifierEvent, ModifierHandlerArgs> action) : base(string.Empty, string.Empty, 1, type, (author, modifier, args) => action(author, (DTCModifierEvent)modifier, args))
     {
     }
 

@@ -82,7 +82,7 @@ public class ExplodeInTime : NetworkBehaviour
 							PlayerData playerData = go.GetComponent<Gladiator>().PlayerData;
 							if (playerData.IsPlayer)
 							{
-								playerData.PlayerNetwork.CallRpcScreenShake(shake, 0f);
+								playerData.PlayerNetwork.RpcScreenShake(shake, 0f);
 							}
 						}
 					}

@@ -22,7 +22,7 @@ public static class Extension{
         return new Vector2(original.x, original.y);
     }
 
-    public static Vector3 ToVector3(this Vector2 original, float z)
+    public static Vector3 ToVector3(this Vector2 original, float z = 0f)
     {
         return new Vector3(original.x, original.y, z);
     }
@@ -31,7 +31,7 @@ public static class Extension{
     /// Angle in degrees measured from up, from 0 to 360 going clockwise; a simplistic angle always
     /// mirrors it, giving 360 minus the unsigned angle.
     /// </summary>
-    public static float ToAngle(this Vector2 target, bool simplisticAngle)
+    public static float ToAngle(this Vector2 target, bool simplisticAngle = false)
     {
         float angle = Vector2.Angle(Vector2.up, target.normalized);
         float result;

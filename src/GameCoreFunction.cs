@@ -43,9 +43,9 @@ public class GameCoreFunction {
                         // The total is spread over t seconds at one tick per second; a 20 damage
                         // hit on a destructible burns for 8.75 per tick over 4 seconds.
                         ms.AddModifier(new Skill_DoT("Burn", author, (tempDamageForBurn) / t, 1f, t));
-                        PlayerData.LOCAL_PLAYERDATA.PlayerNetwork.CallRpcBurningEffect(target, false);
+                        PlayerData.LOCAL_PLAYERDATA.PlayerNetwork.RpcBurningEffect(target, false);
                     } else {
-                        PlayerData.LOCAL_PLAYERDATA.PlayerNetwork.CallRpcBurningEffect(target, true);
+                        PlayerData.LOCAL_PLAYERDATA.PlayerNetwork.RpcBurningEffect(target, true);
                     }
                 }
             }

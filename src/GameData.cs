@@ -295,7 +295,7 @@ public class GameData : MonoBehaviour {
                     )),
             new DTCModifierContainer("Explosion", "First shot explodes", Resources.Load<Sprite>(folder + "att_explosion"),
                 new ModifierList(string.Empty, string.Empty, new ModifierEvent[]{
-                    new DTCModifierEvent(ModifierEventType.ON_HIT, (author, modifier, args) =>
+                    new DTCModifierEvent(ModifierEventType.ON_BULLET, (author, modifier, args) =>
                     {
                         WeaponHolder weapon = args.OptionalParameters["weapon"] as WeaponHolder;
                         // Only a shot fired with practically no weapon heat (under 0.1%) explodes;
@@ -309,7 +309,7 @@ public class GameData : MonoBehaviour {
                 })),
             new DTCModifierContainer("Ricochet", "Bouncing shot", Resources.Load<Sprite>(folder + "att_ricochet"),
                 new ModifierList(string.Empty, string.Empty, new ModifierEvent[]{
-                    new DTCModifierEvent(ModifierEventType.ON_HIT, (author, modifier, args) =>
+                    new DTCModifierEvent(ModifierEventType.ON_BULLET, (author, modifier, args) =>
                     {
                         GameObject go = args.TargetGameObject;
                         if(go != null)
@@ -333,7 +333,7 @@ public class GameData : MonoBehaviour {
                 })),
             new DTCModifierContainer("Response", "Counter-attack on hurt", Resources.Load<Sprite>(folder + "att_riposte"),
                 new ModifierList(string.Empty, string.Empty, new ModifierEvent[]{
-                    new DTCModifierEvent(ModifierEventType.ON_HURT, (author, modifier, args) =>
+                    new DTCModifierEvent(ModifierEventType.ON_VICTIM_HURT, (author, modifier, args) =>
                     {
                         // Vérification
                         if(author == null || author.GetComponent<Gladiator>() == null)
@@ -373,7 +373,7 @@ public class GameData : MonoBehaviour {
                         
                         if(firstSpawn)
                             NetworkServer.Spawn(bullet.gameObject);
-                        bullet.GetComponent<BulletNetwork>().CallRpcReset(localPosition);
+                        bullet.GetComponent<BulletNetwork>().RpcReset(localPosition);
                         
                     })
                 })),
@@ -398,7 +398,7 @@ public class GameData : MonoBehaviour {
                 new Skill_WarmBlood(string.Empty, string.Empty)),
             new DTCModifierContainer("Action!", "On shield, shoot faster", Resources.Load<Sprite>(folder + "att_action"),
                 new ModifierList(string.Empty, string.Empty, new ModifierEvent[]{
-                    new DTCModifierEvent(ModifierEventType.ON_SHIELD_UPDATE, (author, modifier, args) =>
+                    new DTCModifierEvent(ModifierEventType.ON_UPDATE, (author, modifier, args) =>
                     {
                         Gladiator thisGladiator = author.GetComponent<Gladiator>();
                         if(thisGladiator == null)
@@ -444,7 +444,7 @@ public class GameData : MonoBehaviour {
                 })),
             new DTCModifierContainer("Vampirism", "Heal on hit", Resources.Load<Sprite>(folder + "def_vampirisme"), 
                 new ModifierList(string.Empty, string.Empty, new ModifierEvent[]{
-                    new DTCModifierEvent(ModifierEventType.ON_DAMAGE_DONE, (author, modifier, args) =>
+                    new DTCModifierEvent(ModifierEventType.ON_ATTACKER_HIT, (author, modifier, args) =>
                     {
                         float damage = (float) args.OptionalParameters["damage_done"];
                         Health health = author.GetComponent<Health>();
@@ -458,7 +458,7 @@ public class GameData : MonoBehaviour {
                 })),
             new DTCModifierContainer("Last Word", "Survive one second before dying", Resources.Load<Sprite>(folder + "def_derniermot"), 
                 new ModifierList(string.Empty, string.Empty, new ModifierEvent[]{
-                    new DTCModifierEvent(ModifierEventType.GLADIATOR_RESURRECT, (author, modifier, args) =>
+                    new DTCModifierEvent(ModifierEventType.BEFORE_DYING, (author, modifier, args) =>
                     {
                         bool isSuper = modifier.UseSuperValue;
                         float bonusTime = (isSuper ? 2 : 1);
@@ -523,7 +523,7 @@ public class GameData : MonoBehaviour {
                 new ModifierList(string.Empty, string.Empty, null,
                     new DTCModifierStat(ModifierStatType.ASSURANCE, BasicModifierStat_UpdateType.MULT, -0.25f, -0.5f))),
             new DTCModifierContainer("Iron Back", "More back resistance", Resources.Load<Sprite>(folder + "def_ironback"),
-                new DTCModifierStatOnCondition(ModifierStatType.RESISTANCE, BasicModifierStat_UpdateType.POURC, 1, 2, (author, args) => {
+                new DTCModifierStatOnCondition(ModifierStatType.ENDURANCE, BasicModifierStat_UpdateType.POURC, 1, 2, (author, args) => {
                     Gladiator glad = author.GetComponent<Gladiator>();
                     if(glad == null)
                         return false;

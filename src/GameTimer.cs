@@ -15,7 +15,7 @@ public class GameTimer
     private float delay, startTime, savedTime;
     private bool playing, playOneTime;
 
-    public GameTimer(float delay, bool start)
+    public GameTimer(float delay, bool start = false)
     {
         this.delay = delay;
         if (start)

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using PowerUpEnum;
 using UnityEngine.Networking;
-using WeaponEnum;
-using GladiatorAvatarEnum;
 using UnityEngine.UI;
 using System;
 
@@ -388,7 +385,7 @@ public class Gladiator : NetworkBehaviour
 
                     if (PlayerData.IsPlayer)
                     {
-                        PlayerData.PlayerNetwork.RpcPlayGlobalGameSound((int)SoundsGame_Enum.GLADIATOR_ONREGEN, 1f);
+                        PlayerData.PlayerNetwork.RpcPlayGlobalGameSound((int)SoundsGame_Enum.POWERUP_LOST, 1f);
                     }
                 }
             }
@@ -495,7 +492,7 @@ public class Gladiator : NetworkBehaviour
             }
             else
             {
-                WeaponEnum.WeaponEnum we = (WeaponEnum.WeaponEnum)secondaryWeaponId;
+                WeaponEnum we = (WeaponEnum)secondaryWeaponId;
                 if (WeaponSecondary.CurrentWeaponData == null || WeaponSecondary.CurrentWeaponData.WeaponType != we)
                 {
                     we.GiveWeaponTo(this, true);
@@ -565,7 +562,7 @@ public class Gladiator : NetworkBehaviour
             {
                 float volume = (PlayerData.LOCAL_PLAYERDATA.CurrentGladiator == this.gameObject ? 0.125f : 0.25f);
                 volume = (isGhost ? volume * 0.5f : volume);
-                SoundsData.INSTANCE.PlayGameSound((!footstepLeft ? SoundsGame_Enum.GLADIATOR_ONFOOTSTEP_LEF : SoundsGame_Enum.GLADIATOR_ONFOOTSTEP_RIG), transform.position.ToVector2(), volume);
+                SoundsData.INSTANCE.PlayGameSound((!footstepLeft ? SoundsGame_Enum.GLADIATOR_FOOTSTEPLEFT : SoundsGame_Enum.GLADIATOR_FOOTSTEPRIGHT), transform.position.ToVector2(), volume);
                 footstepLeft = !footstepLeft;
                 lastFootstep = Time.timeSinceLevelLoad;
             }
@@ -734,7 +731,7 @@ public class Gladiator : NetworkBehaviour
         }
         else if (holder == WeaponPrimary && weaponIsBurning && lastTryShoot + 0.25f < Time.timeSinceLevelLoad)
         {
-            PlayerData.PlayerNetwork.RpcPlayGlobalGameSound((int)SoundsGame_Enum.WEAPONS_ONNOAMMO, 0.75f);
+            PlayerData.PlayerNetwork.RpcPlayGlobalGameSound((int)SoundsGame_Enum.PLAYER_ONNOSHOOT, 0.75f);
             lastTryShoot = Time.timeSinceLevelLoad;
         }
 
@@ -1041,6 +1038,58 @@ public class Gladiator : NetworkBehaviour
         args.OptionalParameters.Add("objectused", objectUsed);
         // Damage is divided by ENDURANCE; e.g. 2 halves it.
         return (baseDamage / SkillSystem.UpdateValue(ModifierStatType.ENDURANCE, 1, args));
+    }
+
+    [Server]
+    public float OnHurt(PlayerData attacker, GameObject used, float damage, bool forceOnTeammate)
+    {
+        // Teammates, oneself included, are spared unless the damage is forced (explosions).
+        if (attacker == null || PlayerData == null || (!forceOnTeammate && attacker.playerTeam == PlayerData.playerTeam))
+            return 0;
+
+        Health health = GetComponent<Health>();
+        bool wasAlive = health.current > 0;
+        GameObject attackerGladiator = attacker.CurrentGladiator;
+
+        ModifierHandlerArgs args = new ModifierHandlerArgs();
+        args.TargetGameObject = attackerGladiator;
+        args.OptionalParameters.Add("objectused", used);
+        SkillSystem.Call(ModifierEventType.ON_VICTIM_HIT, args);
+
+        float finalDamage = GetFinalDamage(attacker, used, damage);
+        // The player object is the hit author, so the kill score goes to the player.
+        float damageDone = health.Hit(attacker.gameObject, finalDamage);
+        args.OptionalParameters.Add("damage_done", damageDone);
+
+        if (damageDone > 0)
+        {
+            // The corpse is pushed away from what hit, by the hit's share of the maximum health.
+            lastReceivedDamageValue = finalDamage / health.maximum;
+            GameObject source = (used != null ? used : attackerGladiator);
+            lastReceivedDamageForce = (source != null ? (transform.position.ToVector2() - source.transform.position.ToVector2()).normalized : Vector2.zero);
+            RegenTimer.Reset();
+
+            SkillSystem.Call(ModifierEventType.ON_VICTIM_HURT, args);
+            if (wasAlive && health.current <= 0)
+                SkillSystem.Call(ModifierEventType.BEFORE_DYING, args);
+
+            PlayerData.PlayerNetwork.RpcGladiatorHurt(attacker.playerId, lastReceivedDamageValue);
+        }
+
+        // The attacker's skills hear of the hit while it has a gladiator.
+        if (attackerGladiator != null && attacker != PlayerData)
+        {
+            ModifierHandlerArgs attackerArgs = new ModifierHandlerArgs();
+            attackerArgs.TargetGameObject = gameObject;
+            attackerArgs.OptionalParameters.Add("objectused", used);
+            attackerArgs.OptionalParameters.Add("damage_done", damageDone);
+            attackerGladiator.GetComponent<Gladiator>().SkillSystem.Call(ModifierEventType.ON_ATTACKER_HIT, attackerArgs);
+        }
+
+        if (!PlayerData.IsPlayer)
+            PlayerData.GetComponent<AIRule>().OnHurt(attacker);
+
+        return damageDone;
     }
 
     #region INVISIBILITY & GHOST

@@ -2,6 +2,7 @@ using UnityEngine;
 
 public enum GladiatorAvatarColorEnum
 {
+	Random = 0,
 	/// <summary>
 	/// Numbering starts at 1, so a default of 0 is not a valid colour.
 	/// </summary>

@@ -34,7 +34,7 @@ public static class GladiatorAvatarColorEnum_Extension
 	/// <summary>
 	/// Team colours differ from avatar colours apart from the first id; unknown ids give white.
 	/// </summary>
-	public static Color GetTeamColor(this GladiatorAvatarColorEnum gladiatorAvatarColorEnum, float alpha)
+	public static Color GetTeamColor(this GladiatorAvatarColorEnum gladiatorAvatarColorEnum, float alpha = 1f)
 	{
 		switch(gladiatorAvatarColorEnum)
 		{

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public static class GladiatorAvatarEnum_Extension
 {
-	public static void UpdateSpriteTileset(this GladiatorAvatarEnum gladiatorAvatarEnum, GladiatorSpriteManager spriteManager, bool shadowMask)
+	public static void UpdateSpriteTileset(this GladiatorAvatarEnum gladiatorAvatarEnum, GladiatorSpriteManager spriteManager, bool shadowMask = false)
 	{
 		IGladiatorAvatar avatar = null;
 

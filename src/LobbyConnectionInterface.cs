@@ -154,12 +154,12 @@ public class LobbyConnectionInterface : MonoBehaviour {
 			PlayerLobby.LOCAL_PLAYERLOBBY.lockedAction = false;
 			PlayerLobby.LOCAL_PLAYERLOBBY.readyForTransition = false;
 			PlayerLobby.LOCAL_PLAYERLOBBY.UpdateLobbyOption ();
-			PlayerLobby.LOCAL_PLAYERLOBBY.CallRpcUnlock ();
+			PlayerLobby.LOCAL_PLAYERLOBBY.RpcUnlock ();
 			if (NetworkServer.active) {
 				PlayerLobby[] players = FindObjectsOfType<PlayerLobby>();
 				foreach (PlayerLobby player in players) {
 					player.GetComponent<NetworkLobbyPlayer> ().readyToBegin = false;
-					player.CallRpcUnlock ();
+					player.RpcUnlock ();
 				}
 			}
 
@@ -190,7 +190,7 @@ public class LobbyConnectionInterface : MonoBehaviour {
 			if (time != memoLaunchTimer) {
 				memoLaunchTimer = time;
 				foreach (GameObject go in gos) {
-					go.GetComponent<PlayerLobby> ().CallRpcStartTimer (time, networkManager.everyoneIsReady);
+					go.GetComponent<PlayerLobby> ().RpcStartTimer (time, networkManager.everyoneIsReady);
 				}
 			}
 
@@ -203,7 +203,7 @@ public class LobbyConnectionInterface : MonoBehaviour {
 				}
 				if (count >= gos.Count()) {
 					foreach (GameObject go in gos) {
-						go.GetComponent<PlayerLobby> ().CallRpcStartTransition ();
+						go.GetComponent<PlayerLobby> ().RpcStartTransition ();
 					}
 					transitionTimer.Start ();
 					transitioning = true;
@@ -247,7 +247,7 @@ public class LobbyConnectionInterface : MonoBehaviour {
 				//Envoi des données à la connexion
 				if(GameData.SINGLETON.CurrentSave.avatarId >= 0) {
 					GameSave gs = GameData.SINGLETON.CurrentSave;
-					PlayerLobby.LOCAL_PLAYERLOBBY.CallCmdPreSelectAvatar (gs.avatarId, gs.weaponId, gs.specializationId);
+					PlayerLobby.LOCAL_PLAYERLOBBY.CmdPreSelectAvatar (gs.avatarId, gs.weaponId, gs.specializationId);
 				}
 
 				GameState.INSTANCE.PrintDifferences ();

@@ -278,7 +278,7 @@ public class LobbyInterface : MonoBehaviour
         // The saved name is sent every frame until the networked name matches it.
         if (PlayerLobby.LOCAL_PLAYERLOBBY != null && (!PlayerLobby.LOCAL_PLAYERLOBBY.playerName.Equals(GameData.SINGLETON.CurrentSave.playerName)))
         {
-            PlayerLobby.LOCAL_PLAYERLOBBY.CallCmdSetPlayerName(GameData.SINGLETON.CurrentSave.playerName);
+            PlayerLobby.LOCAL_PLAYERLOBBY.CmdSetPlayerName(GameData.SINGLETON.CurrentSave.playerName);
         }
 
         // Clients see their ping. The host sees its external IP instead, with port 7777 written as
@@ -367,13 +367,13 @@ public class LobbyInterface : MonoBehaviour
     public void IncreaseData(int dataType)
     {
         SoundsData.INSTANCE.PlayMenuSound(SoundsMenu_Enum.SWITCH);
-        PlayerLobby.LOCAL_PLAYERLOBBY.CallCmdSelectData(dataType, true);
+        PlayerLobby.LOCAL_PLAYERLOBBY.CmdSelectData(dataType, true);
     }
 
     public void DecreaseData(int dataType)
     {
         SoundsData.INSTANCE.PlayMenuSound(SoundsMenu_Enum.SWITCH);
-        PlayerLobby.LOCAL_PLAYERLOBBY.CallCmdSelectData(dataType, false);
+        PlayerLobby.LOCAL_PLAYERLOBBY.CmdSelectData(dataType, false);
     }
 
 

@@ -201,7 +201,7 @@ public class MapRule : IMapRule {
 			// Marks the cell as blocked for IsAccessible; position must lie inside the map grid.
 			obstaclePosition[Mathf.RoundToInt(position.x), Mathf.RoundToInt(position.y)] = true;
 			
-			return tileLayer.Name.ToLower().Equals("grillecollision") ? TileMapState.COLLISION_TILE : TileMapState.TILEOBJECT;
+			return tileLayer.Name.ToLower().Equals("grillecollision") ? TileMapState.NONE : TileMapState.OBJECT;
 		} else if (tileLayer.Name.ToLower().Equals("collision")) {
 			BoxCollider2D colision = Instantiate(particleCollision, position, Quaternion.identity) as BoxCollider2D;
 			colision.transform.parent = particleCollisionLayer.transform;

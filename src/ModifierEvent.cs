@@ -111,14 +111,14 @@ public class SkillTemp_Dash : ModifierStartEnd
     }
 
     public override void OnStart(UnityEngine.GameObject author) {
-        author.GetComponent<Gladiator>().CallRpcIgnoreGladiatorCollision(true);
+        author.GetComponent<Gladiator>().RpcIgnoreGladiatorCollision(true);
         // The flag lets RemoveProtection be called early and then again from OnEnd without
         // lowering invincibility twice.
         isProtected = true;
         author.GetComponent<Gladiator>().InvincibilityLevel += 1;
     }
     public override void OnEnd(UnityEngine.GameObject author) {
-        author.GetComponent<Gladiator>().CallRpcIgnoreGladiatorCollision(false);
+        author.GetComponent<Gladiator>().RpcIgnoreGladiatorCollision(false);
 
         RemoveProtection(author);
     }

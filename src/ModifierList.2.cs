@@ -9,7 +9,7 @@ public class ModifierList : IModifier
     private List<ModifierEvent> _eventsList;
     private List<ModifierStat> _statsList;
 
-    public ModifierList(string name, string description, ModifierEvent[] events, ModifierStat[] stats) : this(name, description, 1, events, stats)
+    public ModifierList(string name, string description, ModifierEvent[] events, params ModifierStat[] stats) : this(name, description, 1, events, stats)
     { }
 
     public ModifierList(string name, string description, int level, ModifierEvent[] events, ModifierStat[] stats)

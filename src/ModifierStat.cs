@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// A modifier that changes one stat of type Type each time it is queried.
+/// </summary>
 [Serializable]
 public abstract class ModifierStat : IModifier
 {
@@ -46,6 +49,10 @@ public abstract class ModifierStat : IModifier
             statsHandler[Type] -= UpdateValue;
     }
 
+    /// <summary>
+    /// Implementations change value in place and are chained with the other modifiers of the same
+    /// stat.
+    /// </summary>
     public abstract void UpdateValue(ref float obj, object author, ModifierHandlerArgs args);
     public abstract void OnStart(GameObject author);
     public abstract void OnEnd(GameObject author);

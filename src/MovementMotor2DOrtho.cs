@@ -51,7 +51,7 @@ public class MovementMotor2DOrtho : MonoBehaviour
             if (movementType != MovementMotor_Type.WITHOUT_FORCE &&
                 movementType != MovementMotor_Type.FORCE &&
                 movementType != MovementMotor_Type.POSITION &&
-                movementType != MovementMotor_Type.TRANSFORM)
+                movementType != MovementMotor_Type.TRANSFORM_CLASSIC)
             {
                 Debug.LogError("Le déplacement par Input ne fonctionnera pas avec le type de mouvement paramétré.");
             }
@@ -70,7 +70,7 @@ public class MovementMotor2DOrtho : MonoBehaviour
             if (movementType != MovementMotor_Type.WITHOUT_FORCE &&
                 movementType != MovementMotor_Type.FORCE &&
                 movementType != MovementMotor_Type.POSITION &&
-                movementType != MovementMotor_Type.TRANSFORM)
+                movementType != MovementMotor_Type.TRANSFORM_CLASSIC)
             {
                 Debug.LogError("Le déplacement par Input ne fonctionnera pas avec le type de mouvement paramétré.");
             }
@@ -161,7 +161,7 @@ public class MovementMotor2DOrtho : MonoBehaviour
         if (movementType == MovementMotor_Type.FORCE ||
             movementType == MovementMotor_Type.WITHOUT_FORCE ||
             movementType == MovementMotor_Type.POSITION ||
-            movementType == MovementMotor_Type.TRANSFORM)
+            movementType == MovementMotor_Type.TRANSFORM_CLASSIC)
         {
             //X
             if (Mathf.Abs(InputHorizontal) > ERROR_MARGIN)
@@ -288,7 +288,7 @@ public class MovementMotor2DOrtho : MonoBehaviour
             }
         }
 
-        if (movementType == MovementMotor_Type.TRANSFORM)
+        if (movementType == MovementMotor_Type.TRANSFORM_CLASSIC)
         {
             if (Mathf.Abs(CurrentSpeed.x) > ERROR_MARGIN || Mathf.Abs(CurrentSpeed.y) > ERROR_MARGIN)
             {
@@ -340,7 +340,7 @@ public class MovementMotor2DOrtho : MonoBehaviour
             if (movementType == MovementMotor_Type.WITHOUT_FORCE ||
                 movementType == MovementMotor_Type.FORCE ||
                 movementType == MovementMotor_Type.POSITION ||
-                movementType == MovementMotor_Type.TRANSFORM)
+                movementType == MovementMotor_Type.TRANSFORM_CLASSIC)
             {
                 dir.x = Mathf.Abs(InputHorizontal) < ERROR_MARGIN ? 0 : InputHorizontal;
                 dir.y = Mathf.Abs(InputVertical) < ERROR_MARGIN ? 0 : InputVertical;
@@ -409,7 +409,7 @@ public class MovementMotor2DOrtho : MonoBehaviour
         return ((movementType == MovementMotor_Type.WITHOUT_FORCE ||
                  movementType == MovementMotor_Type.POSITION ||
                  movementType == MovementMotor_Type.FORCE ||
-                 movementType == MovementMotor_Type.TRANSFORM) &&
+                 movementType == MovementMotor_Type.TRANSFORM_CLASSIC) &&
                  (Mathf.Abs(InputHorizontal) > ERROR_MARGIN ||
                   Mathf.Abs(InputVertical) > ERROR_MARGIN)
                 )
@@ -428,7 +428,7 @@ public class MovementMotor2DOrtho : MonoBehaviour
         if (movementType == MovementMotor_Type.WITHOUT_FORCE ||
             movementType == MovementMotor_Type.POSITION ||
             movementType == MovementMotor_Type.LERP ||
-            movementType == MovementMotor_Type.TRANSFORM)
+            movementType == MovementMotor_Type.TRANSFORM_CLASSIC)
         {
             // 0.5 is a coarser threshold than ERROR_MARGIN, so a slowing entity stops counting as
             // moving before its speed reaches zero.

@@ -3,13 +3,13 @@ using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
 
-public class OptimizationTool
+public static class OptimizationTool
 {
 
     #region OTHER
 
 
-    public static void SetText(Text text, string str)
+    public static void SetText(this Text text, string str)
     {
         // Avoids reassigning an identical string, which would rebuild the UI text mesh.
         if (!text.text.Equals(str))

@@ -493,7 +493,7 @@ public class Pathfinding2D : MonoBehaviour
         // step-sized searcher.
         if (onlyOneSize || Math.Max(characterSize.x, characterSize.y) < PathfindingEngine.PATHFINDING_STEP)
         {
-            characterSize = new Vector2(PathfindingEngine.PATHFINDING_STEP, PathfindingEngine.PATHFINDING_STEP);
+            characterSize = new Vector2((float)PathfindingEngine.PATHFINDING_STEP, (float)PathfindingEngine.PATHFINDING_STEP);
         }
         // Test if actual Searcher size is correct
         foreach (KeyValuePair<Vector2, AStar2DEngine> kv in this.pfSearchers)
@@ -533,7 +533,7 @@ public class Pathfinding2D : MonoBehaviour
             aRoute.transform.position = new Vector3(route.x, route.y, 0);
             BoxCollider2D collider = aRoute.AddComponent<BoxCollider2D>();
             collider.isTrigger = true;
-            collider.size = new Vector2(PathfindingEngine.PATHFINDING_STEP, PathfindingEngine.PATHFINDING_STEP);
+            collider.size = new Vector2((float)PathfindingEngine.PATHFINDING_STEP, (float)PathfindingEngine.PATHFINDING_STEP);
         }
     }
     #endregion

@@ -126,7 +126,7 @@ public class PowerUp {
 
 					// Broadcast to the holder only: each other visible gladiator is marked on the
 					// holder's radar.
-					modifiersUsing.Add (new SkillEvent_Temporary ("PowerUpVisionMain", ModifierEventType.BROADCAST_ACTIVE, MAX_DELAY_MODIFIER * timeLeftRatio, (GameObject auth, ModifierEvent modifier, ModifierHandlerArgs args) => {
+					modifiersUsing.Add (new SkillEvent_Temporary ("PowerUpVisionMain", ModifierEventType.ON_UPDATE, MAX_DELAY_MODIFIER * timeLeftRatio, (GameObject auth, ModifierEvent modifier, ModifierHandlerArgs args) => {
 						GameObject[] players = GameObject.FindGameObjectsWithTag("Gladiator");
 						for (int i = 0; i < players.Length; i++) {
 							Gladiator otherPlayer = players[i].GetComponent<Gladiator>();

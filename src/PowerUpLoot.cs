@@ -88,9 +88,9 @@ public class PowerUpLoot : NetworkBehaviour {
 		if (player.PlayerData.IsPlayer) {
 			// Special sound
 			if (powerTypeUp == PowerUpTypeEnum.ULTIMATE) {
-				player.PlayerData.PlayerNetwork.RpcPlayGlobalGameSound (LocalGameSoundEnum.POWERUP_ULTIMATE);
+				player.PlayerData.PlayerNetwork.RpcPlayGlobalGameSound ((int)SoundsGame_Enum.POWERUP_ULTIMATE, 1f);
 			} else {
-				player.PlayerData.PlayerNetwork.RpcPlayGlobalGameSound (LocalGameSoundEnum.POWERUP_GET);
+				player.PlayerData.PlayerNetwork.RpcPlayGlobalGameSound ((int)SoundsGame_Enum.POWERUP_GAIN, 1f);
 			}
 			player.PlayerData.PlayerNetwork.RpcPowerupFloatingText ((int) this.Power, this.transform.position);
 		}
@@ -104,7 +104,7 @@ public class PowerUpLoot : NetworkBehaviour {
 			}
 			// Local player
 			if(otherPlayer.PlayerData.IsPlayer && otherPlayer.PlayerData.PlayerNetwork != null) {
-				otherPlayer.PlayerData.PlayerNetwork.RpcPlayGameSound(GameSoundEnum.POWERUP_GET, gameObject.transform.position.Duplicate(0), 1F);
+				otherPlayer.PlayerData.PlayerNetwork.RpcPlayGameSound(SoundsGame_Enum.POWERUP_GAIN, gameObject.transform.position.Duplicate(0), 1F);
 			}
 		}
 

@@ -65,7 +65,7 @@ public class S_GameManager : MonoBehaviour
                         var missings = string.Join(", ", notReady);
                         // The list of players who are not ready is sent through the first player's
                         // RPC, so it is repeated every second until everyone is ready.
-                        allPlayer[0].PlayerNetwork.CallRpcWaitingPlayers(missings);
+                        allPlayer[0].PlayerNetwork.RpcWaitingPlayers(missings);
                     }
                     if (waitingConnectionTimer.IsDone())
                     {
@@ -279,7 +279,7 @@ public class S_GameManager : MonoBehaviour
             data.NetworknextRespawnPosition = Vector3.zero;
             
             var gladiatorObject = (GameObject)Instantiate(gladiatorPrefab, spawnPosition, Quaternion.identity);
-            gladiatorObject.GetComponent<Gladiator>().NetworkIdPlayer = data.playerId;
+            gladiatorObject.GetComponent<Gladiator>().IdPlayer = data.playerId;
             data.CurrentGladiator = gladiatorObject;
 
             NetworkServer.Spawn(gladiatorObject);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using UI;
 
 /// <summary>
 /// Heat-based firing penalty: while the primary weapon is burning, shots fire slower and spread

@@ -120,7 +120,7 @@ public class SoundsData : MonoBehaviour {
     /// <summary>
     /// Play sound with default pitch;
     /// </summary>
-    public void PlayGameSound(SoundsGame_Enum soundType, Vector3? position, float volume)
+    public void PlayGameSound(SoundsGame_Enum soundType, Vector3? position = null, float volume = 1f)
     {
         PlayGameSound(soundType, position, volume, 1);
     }

@@ -101,7 +101,7 @@ public class Totem : NetworkBehaviour {
         return Vector3.Distance(this.Author.transform.position, this.transform.position) <= this.distance;
     }
 
-    public void OnDead(GameObject killer) {
+    public void OnDead(GameObject killer = null) {
         if (NetworkServer.active == false) {
             return;
         }

@@ -125,7 +125,7 @@ public class TutorialSystem {
 				null)
 		);
 
-		tutorials.Add(TutorialType.BONUS,
+		tutorials.Add(TutorialType.OBJECTIVE_POWERUP,
 			new TutorialWork(
 				"You gain a temporary buff!" +
 				"\nUse it to your advantage against your enemies.",
@@ -138,7 +138,7 @@ public class TutorialSystem {
 				}, null)
 		);
 
-		tutorials.Add(TutorialType.ATTACK,
+		tutorials.Add(TutorialType.OBJECTIVE_SECONDARYSHOOT,
 			new TutorialWork(
 				"Your gain a secondary weapon!" +
 				"\nPress RIGHT MOUSE BUTTON to use it.",

@@ -178,7 +178,7 @@ public class WeaponHolder : MonoBehaviour
 			NetworkServer.Spawn(bulletInstance.gameObject);
 		}
 		
-		bulletInstance.GetComponent<BulletNetwork>().CallRpcReset(spawnPosition);
+		bulletInstance.GetComponent<BulletNetwork>().RpcReset(spawnPosition);
 
 		return bulletInstance.gameObject;
 	}
