@@ -78,7 +78,7 @@ public class Commands
 		foreach (GameObject go in Engine.LiveObjects().Where(o => o.activeInHierarchy))
 		{
 			foreach (Text text in go.GetComponents<Text>())
-				if (text.enabled && !string.IsNullOrEmpty(text.text)) output.WriteLine("text " + go.name + ": " + text.text.Replace("\n", " | "));
+				if (text.enabled && text.color.a > 0.01f && !string.IsNullOrEmpty(text.text)) output.WriteLine("text " + go.name + ": " + text.text.Replace("\n", " | "));
 			foreach (Button button in go.GetComponents<Button>())
 				if (button.enabled && button.interactable) output.WriteLine("button " + go.name);
 		}

@@ -1,5 +1,6 @@
-// The player's set-up: the project's layers and tags, the prefabs and the scenes, then the boot scene.
+// The player's set-up: the project's layers, the prefabs and the scenes, then the boot scene.
 using UnityEngine;
+using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 
 public static class Player
@@ -7,7 +8,13 @@ public static class Player
 	/// <summary>Registers everything and loads "Boot"; the scene is built on the next frame.</summary>
 	public static void Boot()
 	{
+		NetworkManager.Shutdown();
 		Engine.Reset();
+		Resources.ClearRegistered();
+		PlayerPrefs.Reload();
+		LayerMask.DefineLayer(8, "Wall");
+		LayerMask.DefineLayer(9, "Caisse");
+		Prefabs.Register();
 		Scenes.Register();
 		SceneManager.LoadScene("Boot");
 		Engine.Frame();

@@ -6,16 +6,10 @@ public static class Scenes
 {
 	public static void Register()
 	{
-		Engine.RegisterScene("Boot", Boot);
-		Engine.RegisterScene("MainMenu", () => { });
-		Engine.RegisterScene("MultiplayerInterface", () => { });
-		Engine.RegisterScene("Lobby", () => { });
-		Engine.RegisterScene("Game", () => { });
-	}
-
-	static void Boot()
-	{
-		GameObject loader = new GameObject("SceneLoader");
-		loader.AddComponent<SceneLoader>().loadSceneNameAtStart = "MainMenu";
+		Engine.RegisterScene("Boot", BootScene.Build);
+		Engine.RegisterScene("MainMenu", MainMenuScene.Build);
+		Engine.RegisterScene("MultiplayerInterface", MultiplayerScene.Build);
+		Engine.RegisterScene("Lobby", LobbyScene.Build);
+		Engine.RegisterScene("Game", GameScene.Build);
 	}
 }

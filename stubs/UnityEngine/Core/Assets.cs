@@ -106,7 +106,15 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
-		internal static void RaiseSceneLoaded(string name) { if (sceneLoaded != null) sceneLoaded(new Scene { name = name }, LoadSceneMode.Single); }
+		internal static void RaiseSceneLoaded(string name)
+		{
+			if (sceneLoaded == null) return;
+			foreach (Events.UnityAction<Scene, LoadSceneMode> handler in sceneLoaded.GetInvocationList())
+			{
+				try { handler(new Scene { name = name }, LoadSceneMode.Single); }
+				catch (Exception e) { Engine.ExceptionCount++; Debug.LogException(e); }
+			}
+		}
 		internal static void ClearListeners() { sceneLoaded = null; }
 		public static Scene GetActiveScene() { return new Scene { name = Engine.activeScene }; }
 		public static void LoadScene(string sceneName) { Engine.RequestScene(sceneName); }

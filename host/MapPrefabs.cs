@@ -1,0 +1,7 @@
+// Written by its issue.
+public static class MapPrefabs
+{
+	public static void Register()
+	{
+	}
+}

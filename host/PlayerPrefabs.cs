@@ -1,0 +1,7 @@
+// Written by its issue.
+public static class PlayerPrefabs
+{
+	public static void Register()
+	{
+	}
+}
