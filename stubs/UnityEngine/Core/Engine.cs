@@ -265,6 +265,11 @@ namespace UnityEngine
 		/// <summary>Forgets every object, scene and timer: a fresh player (used between tests).</summary>
 		public static void Reset()
 		{
+			foreach (GameObject go in objects)
+			{
+				go.destroyed = true;
+				foreach (Component c in go.components) c.destroyed = true;
+			}
 			objects.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
 			sceneBuilders.Clear(); sceneOrder.Clear(); pendingScene = null; pendingOperation = null; deferring = 0;
 			activeScene = "";
