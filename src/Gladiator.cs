@@ -208,7 +208,7 @@ public class Gladiator : NetworkBehaviour
 
 
         JumpingTimer = new GameTimer(0.25f, true);
-        JumpingTimer.IsDone();
+        JumpingTimer.SetDone();
         // Pause after a dash before recharging starts, scaled like jumpDelay; e.g. ratio 20 gives
         // 1 s and ratio 40 gives 0.5 s.
         JumpSleepTimer = new GameTimer(1 / (GameState.INSTANCE.gladiatorDashRegenRatio / 20f), true);
@@ -670,7 +670,7 @@ public class Gladiator : NetworkBehaviour
         if (SkillSystem != null)
         {
             ModifierHandlerArgs args = new ModifierHandlerArgs();
-            args.OptionalParameters.Add("secondaryweapon", false); 
+            args.OptionalParameters.Add("secondaryweapon", secondaryWeapon); 
             SkillSystem.Call(ModifierEventType.BEFORE_SHOOT, args);
         }
 
@@ -738,7 +738,7 @@ public class Gladiator : NetworkBehaviour
         if (SkillSystem != null)
         {
             ModifierHandlerArgs args = new ModifierHandlerArgs();
-            args.OptionalParameters.Add("secondaryweapon", false);
+            args.OptionalParameters.Add("secondaryweapon", secondaryWeapon);
             SkillSystem.Call(ModifierEventType.AFTER_SHOOT, args);
         }
     }
@@ -1108,7 +1108,7 @@ public class Gladiator : NetworkBehaviour
 
         float visibility = (_invisibilityLevel <= 0 ? 1 : 0);
         if(PlayerData.LOCAL_PLAYERDATA.playerTeam == this.PlayerData.playerTeam)
-            visibility = (visibility < 0.5f ? visibility : 0.5f);
+            visibility = (visibility > 0.5f ? visibility : 0.5f);
         UpdateSpriteVisibility(visibility);
     }
     void UpdateGhost()

@@ -11,7 +11,7 @@ public static class SpecializationEnum_Extension
                 author.SkillSystem.AddModifier(new DTCModifierStat(ModifierStatType.BULLET_BURN, BasicModifierStat_UpdateType.POURC, -0.25f, -0.25f, true));
                 break;
             case SpecializationEnum.RESISTANCE:
-                author.SkillSystem.AddModifier(new DTCModifierStat(ModifierStatType.REGENERATION_DELAY, BasicModifierStat_UpdateType.POURC, 0.25f, 0.25f, true));
+                author.SkillSystem.AddModifier(new DTCModifierStat(ModifierStatType.REGENERATION_DELAY, BasicModifierStat_UpdateType.POURC, -0.25f, -0.25f, true));
                 break;
             case SpecializationEnum.UTILITAIRE:
                 author.SkillSystem.AddModifier(new DTCModifierStat(ModifierStatType.DASH_DELAY, BasicModifierStat_UpdateType.POURC, -0.25f, -0.25f, true));
