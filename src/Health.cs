@@ -77,7 +77,7 @@ public class Health : MonoBehaviour
 
         // Only damage the remaining health absorbed is credited. Example: current 10, hit 25
         // leaves -15 and credits 10.
-        var hitScore = current < 0 ? value + current : value;
+        var hitScore = current < 0 ? Mathf.Max(0, value + current) : value;
 
         AddHitScore(author, hitScore);
 

@@ -155,12 +155,11 @@ public class WeaponHolder : MonoBehaviour
 		bulletInstance.DamagePower = this.CurrentWeaponData.DamagePerSecond * this.CurrentWeaponData.ShootDelay;
 		
 		bulletInstance.transform.localScale = new Vector3(bulletInstance.transform.localScale.x * this.CurrentWeaponData.BulletSize, bulletInstance.transform.localScale.y * this.CurrentWeaponData.BulletSize, bulletInstance.transform.localScale.z);
-		// Distance and speed are multiplied into the bullet's current values, so a reused bullet
-		// builds on whatever it still holds.
+		// Distance and speed are multiplied into the prefab's values that CleanNetwork put back.
 		bulletInstance.DistanceMax *= this.CurrentWeaponData.DistanceRatio;
 		bulletInstance.Speed *= this.CurrentWeaponData.SpeedRatio;
-		// Only the first bullet of a volley gets its weapon type set; the extra bullets keep their
-		// earlier value.
+		// Only the first bullet of a volley gets its weapon type set; the extra bullets keep the
+		// prefab's.
 		if(id == 0)
 		{
 			int currentWeaponIndex = (int)this.CurrentWeaponData.WeaponType;

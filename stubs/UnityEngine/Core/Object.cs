@@ -60,7 +60,10 @@ namespace UnityEngine
 				foreach (Component c in go.components)
 					if (type.IsInstanceOfType(c)) found.Add(c);
 			}
-			return found.ToArray();
+			// An array of the asked type, as Unity returns it (callers cast it: `as T[]`).
+			Object[] typed = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
+			found.CopyTo(typed);
+			return typed;
 		}
 	}
 
