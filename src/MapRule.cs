@@ -223,6 +223,7 @@ public class MapRule : IMapRule {
 			
 			// Stored by cell so ApplyRuleOnMapEnd can look at neighbouring cells.
 			particleCollisions[(int) position.x, (int) position.y] = colision;
+			obstaclePosition[Mathf.RoundToInt(position.x), Mathf.RoundToInt(position.y)] = true;
 			
 			return TileMapState.NONE;
 		}
