@@ -107,14 +107,14 @@ public class ConnectionInterface : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Runs every frame: WebGL never gets the host button, and other platforms force it back to
-	/// interactable even after ActivateButtons turns it off.
+	/// Runs every frame: WebGL never gets the host button, and other platforms keep it interactable
+	/// as long as ActivateButtons leaves the join button so.
 	/// </summary>
 	void Update() {
 		if(Application.platform == RuntimePlatform.WebGLPlayer) {
 			makeServerButton.gameObject.SetActive (false);
 		} else {
-			makeServerButton.interactable = true;
+			makeServerButton.interactable = directConnectButton.interactable;
 		}
 	}
 

@@ -40,7 +40,8 @@ namespace UnityEngine.Events
 				if (call.target == null) continue;
 				object[] callArgs = call.arguments != null && call.arguments.Length > 0 ? call.arguments : args;
 				MethodInfo m = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-					.FirstOrDefault(x => x.Name == call.methodName && x.GetParameters().Length == callArgs.Length)
+					.FirstOrDefault(x => x.Name == call.methodName && x.GetParameters().Length == callArgs.Length
+						&& x.GetParameters().Select((p, i) => callArgs[i] == null || p.ParameterType.IsInstanceOfType(callArgs[i])).All(ok => ok))
 					?? call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 					.FirstOrDefault(x => x.Name == call.methodName && x.GetParameters().Length == 0);
 				if (m == null) { Debug.LogError("No method " + call.methodName + " on " + call.target); continue; }

@@ -44,6 +44,8 @@ namespace UnityEngine.Networking
 			return new UnityWebRequest(url) { method = "POST", upload = new FormUrlEncodedContent(formData.fields), downloadHandler = new DownloadHandlerBuffer() };
 		}
 
+		const int Patience = 3000;
+
 		/// <summary>Starts the request; the operation is done when the answer (or the failure) is in.</summary>
 		public AsyncOperation Send()
 		{
@@ -52,7 +54,9 @@ namespace UnityEngine.Networking
 			request.Headers.ExpectContinue = useHttpContinue && upload != null;
 			task = Run(request);
 			if (downloadHandler != null) downloadHandler.received = () => Done != null ? Done.body : null;
-			task.ContinueWith(t => op.isDone = true);
+			// Simulated frames run faster than the wall clock: a local answer is waited for, so it comes in the next frame.
+			if (task.Wait(Patience)) op.isDone = true;
+			else task.ContinueWith(t => op.isDone = true);
 			return op;
 		}
 
