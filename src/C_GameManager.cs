@@ -160,8 +160,8 @@ public class C_GameManager : MonoBehaviour {
         packetLostInvT = packetLostDiff <= 1f ? packetLostDiff : 1f;
         pingText.transform.FindChild("!").GetComponent<Image>().color = new Color(1f, 0f, 0f, Mathf.Lerp(1f, 0f, Mathf.SmoothStep(0f, 1f, packetLostInvT)));
 
-        // Game State : WARMUP = All player must be ready, PLAYING = Game Start, Ending = Game AlltheTimesUp
-        if (GameState.INSTANCE.State == GameStateEnum.WARMUP) {
+        // Game State : CREATING = All player must be ready, PLAYING = Game Start, Ending = Game AlltheTimesUp
+        if (GameState.INSTANCE.State == GameStateEnum.CREATING) {
             GameObject[] Players = GameObject.FindGameObjectsWithTag("Player");
             if (!ClientScene.ready)
                 ClientScene.Ready(PlayerData.LOCAL_PLAYERDATA.PlayerNetwork.connectionToServer);
@@ -171,7 +171,7 @@ public class C_GameManager : MonoBehaviour {
             bool readyState = Players.Where((GameObject p) => { return p.GetComponent<PlayerData>().IsClientPlayerReady(); }).Count() == Players.Length;
             PlayerData.LOCAL_PLAYERDATA.PlayerNetwork.SetPlayerReady(readyState);
         } else if (!transitionIsClosed) {
-            // The scene transition is closed once, on the first frame that is no longer WARMUP.
+            // The scene transition is closed once, on the first frame that is no longer CREATING.
             transitionIsClosed = true;
             SceneTransition.Instance.StopTransition(1f);
         }
