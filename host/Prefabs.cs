@@ -6,11 +6,13 @@ public static class Prefabs
 		PlayerPrefabs.Register();
 		MapPrefabs.Register();
 		GamePrefabs.Register();
+		SkillPrefabs.Register();
 	}
 
 	/// <summary>GameData's prefab references, as its inspector holds them.</summary>
 	public static void Assign(GameData data)
 	{
 		GamePrefabs.Assign(data);
+		SkillPrefabs.Assign(data);
 	}
 }

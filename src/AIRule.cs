@@ -366,7 +366,9 @@ public class AIRule : IAIRule
 						ThreadedJob<bool> thread = new ThreadedJob<bool>(() =>
 						{
 							Thread.Sleep(500);
-							GetComponent<ArtificialIntelligence>().enabled = true;
+							// The bot may be gone by then (its match over): nothing to restart.
+							ArtificialIntelligence ai = GetComponent<ArtificialIntelligence>();
+							if (ai != null) ai.enabled = true;
 							return true;
 						});
 						thread.Start();

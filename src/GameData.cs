@@ -323,7 +323,7 @@ public class GameData : MonoBehaviour {
                         // The bomb is pushed one unit along -Z so it draws in front of the dying
                         // player.
                         GameObject go = (GameObject) Instantiate (this.ExplosionOnDeathPrefab, ((Vector3)args.OptionalParameters["position"]) - Vector3.forward, Quaternion.identity);
-                        go.GetComponent<ExplodeInTime>().Author = author.GetComponent<Gladiator>().PlayerData;
+                        go.GetComponent<ExplodeInTime>().Author = author.GetComponent<PlayerData>();
                         go.GetComponent<ExplodeInTime>().NetworkexplosionLevel = 1.5f;
                         go.GetComponent<ExplodeInTime>().delay = 1;
                         // 75 damage normally, 150 with the super value.

@@ -1057,6 +1057,9 @@ public class Gladiator : NetworkBehaviour
         SkillSystem.Call(ModifierEventType.ON_VICTIM_HIT, args);
 
         float finalDamage = GetFinalDamage(attacker, used, damage);
+        // One's own damage goes through the insurance; below zero it heals.
+        if (attacker == PlayerData)
+            finalDamage = SkillSystem.UpdateValue(ModifierStatType.ASSURANCE, finalDamage);
         // The player object is the hit author, so the kill score goes to the player.
         float damageDone = health.Hit(attacker.gameObject, finalDamage);
         args.OptionalParameters.Add("damage_done", damageDone);

@@ -155,6 +155,7 @@ public class PlayerNetwork : NetworkBehaviour
         }
         if (masterMode)
             skill.UseSuperValue = true;
+        RpcShowSkill(branch, id, skill.UseSuperValue);
 
         playerData.nbSkills++;
         playerData.LastTimePickupSkills = Time.realtimeSinceStartup;
@@ -162,6 +163,19 @@ public class PlayerNetwork : NetworkBehaviour
     }
 
     #region Client RPC
+    /// <summary>
+    /// Adds the skill just taken to the owner's skill bar.
+    /// </summary>
+    [ClientRpc]
+    void RpcShowSkill(int branch, int id, bool super)
+    {
+        if (!isLocalPlayer)
+            return;
+        C_GameManager manager = FindObjectOfType<C_GameManager>();
+        if (manager != null)
+            manager.AddSkillSprite(GameData.SKILL_LIST[branch][id].Sprite, super);
+    }
+
     [ClientRpc]
     public void RpcWaitingPlayers(string missingPlayers)
     {
