@@ -211,9 +211,10 @@ public class MatchTests
 		Down();
 		Until(() => GameState.INSTANCE.State == GameStateEnum.FINISH, 30);
 		float end = Time.time;
+		string shown = Play.Do("wait 8", "show");
+		// Read once the shots still flying at the end have landed.
 		PlayerData me = PlayerData.LOCAL_PLAYERDATA;
 		bool draw = me.score == Bot.score, won = me.score > Bot.score;
-		string shown = Play.Do("wait 8", "show");
 		Assert.Contains(draw ? "text WinText: DRAW!" : "text WinText: " + (won ? me : Bot).playerName + " wins!", shown);
 		Assert.Contains(">" + me.playerName + "</color>", shown);
 		Assert.Contains(">" + me.score + "</color>", shown);
