@@ -186,8 +186,10 @@ public static class GamePrefabs
 		ParticleSystem impact = Particles("BulletImpact", 0.2f, 0.3f).GetComponent<ParticleSystem>();
 		GameObject prefab = Engine.BuildPrefab("Bullet", go =>
 		{
+			go.layer = LayerMask.NameToLayer("Bullet");
 			go.AddComponent<NetworkIdentity>();
 			Rigidbody2D body = go.AddComponent<Rigidbody2D>();
+			body.mass = 0.01f;
 			CircleCollider2D round = go.AddComponent<CircleCollider2D>();
 			round.radius = 0.1f;
 			round.sharedMaterial = new PhysicsMaterial2D { bounciness = 1f };

@@ -14,6 +14,8 @@ public static class Player
 		PlayerPrefs.Reload();
 		LayerMask.DefineLayer(8, "Wall");
 		LayerMask.DefineLayer(9, "Caisse");
+		LayerMask.DefineLayer(10, "Bullet");
+		Physics2D.IgnoreLayerCollision(10, 10);
 		Prefabs.Register();
 		Scenes.Register();
 		SceneManager.LoadScene("Boot");

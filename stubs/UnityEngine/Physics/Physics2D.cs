@@ -40,6 +40,19 @@ namespace UnityEngine
 			Engine.FixedStepDone += Step;
 		}
 
+		static readonly HashSet<int> ignoredLayers = new HashSet<int>();
+		/// <summary>The project's layer collision matrix: colliders on the two layers never meet.</summary>
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			int key = Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
+			if (ignore) ignoredLayers.Add(key); else ignoredLayers.Remove(key);
+		}
+		static bool LayersIgnored(Collider2D a, Collider2D b)
+		{
+			int l1 = a.gameObject.layer, l2 = b.gameObject.layer;
+			return ignoredLayers.Contains(Math.Min(l1, l2) * 32 + Math.Max(l1, l2));
+		}
+
 		public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true)
 		{
 			Pair p = new Pair(collider1, collider2);
@@ -119,7 +132,7 @@ namespace UnityEngine
 				for (int j = 0; j < n; j++)
 				{
 					if (j == i || ReferenceEquals(bodies[j], bodies[i]) || (bodies[j] != null && j < i)) continue;
-					if (!Shape2D.Near(shapes[i], shapes[j], ContactSkin) || ignored.Contains(new Pair(cols[i], cols[j]))) continue;
+					if (!Shape2D.Near(shapes[i], shapes[j], ContactSkin) || ignored.Contains(new Pair(cols[i], cols[j])) || LayersIgnored(cols[i], cols[j])) continue;
 					pairs.Add(Tuple.Create(i, j));
 				}
 			}
@@ -154,18 +167,19 @@ namespace UnityEngine
 			foreach (KeyValuePair<Pair, bool> kv in before) if (!now.ContainsKey(kv.Key)) Tell(kv.Key, kv.Value, "Exit", live);
 		}
 
-		/// <summary>Pushes a (against the normal) and b (along it) apart and takes away the speed that closes them.</summary>
+		/// <summary>Pushes a (against the normal) and b (along it) apart and takes away the speed that closes them,
+		/// each by its share of the inverse masses (a static collider does not move).</summary>
 		static void Separate(Rigidbody2D a, Rigidbody2D b, Vector2 normal, float depth, float bounce, Shape2D[] shapes, Dictionary<Rigidbody2D, List<int>> parts)
 		{
-			float share = a != null && b != null ? 0.5f : 1f;
-			if (a != null) Move(a, normal * (-depth * share), shapes, parts);
-			if (b != null) Move(b, normal * (depth * share), shapes, parts);
+			float wa = a != null ? 1f / a.mass : 0f, wb = b != null ? 1f / b.mass : 0f, total = wa + wb;
+			if (a != null) Move(a, normal * (-depth * wa / total), shapes, parts);
+			if (b != null) Move(b, normal * (depth * wb / total), shapes, parts);
 			Vector2 va = a != null ? a.velocity : Vector2.zero, vb = b != null ? b.velocity : Vector2.zero;
 			float closing = Vector2.Dot(vb - va, normal);
 			if (closing >= 0) return;
-			Vector2 impulse = normal * (-(1 + bounce) * closing * share);
-			if (a != null) a.velocity -= impulse;
-			if (b != null) b.velocity += impulse;
+			Vector2 impulse = normal * (-(1 + bounce) * closing / total);
+			if (a != null) a.velocity -= impulse * wa;
+			if (b != null) b.velocity += impulse * wb;
 		}
 
 		static void Move(Rigidbody2D body, Vector2 delta, Shape2D[] shapes, Dictionary<Rigidbody2D, List<int>> parts)

@@ -8,6 +8,8 @@ namespace UnityEngine
 		/// <summary>Units per second; runtime state, so a clone starts at rest.</summary>
 		[NonSerialized] public Vector2 velocity;
 		[NonSerialized] Vector2? moveTarget;
+		/// <summary>Contacts share their push and their impulse by inverse mass.</summary>
+		public float mass = 1f;
 
 		static Rigidbody2D() { Physics2D.Hook(); }
 
