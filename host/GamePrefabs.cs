@@ -15,13 +15,7 @@ public static class GamePrefabs
 	public static void Register()
 	{
 		Gladiator = GladiatorPrefab();
-		Bot = Engine.BuildPrefab("Bot", go =>
-		{
-			PlayerPrefabs.AddPlayerParts(go);
-			go.AddComponent<Pathfinding2D>();
-			AIRule rule = go.AddComponent<AIRule>();
-			go.AddComponent<ArtificialIntelligence>().aiRule = rule;
-		});
+		Bot = BotPrefab.Build();
 		bullet = BulletPrefab();
 		explosion = Engine.BuildPrefab("Explosion", go =>
 		{
@@ -113,6 +107,7 @@ public static class GamePrefabs
 			Sight2DListener sight = view.AddComponent<Sight2DListener>();
 			sight.layersMask = ~LayerMask.GetMask("Wall");
 			sight.collisionLayerMask = LayerMask.GetMask("Wall");
+			sight.fieldOfViewAngle = 360f;
 			view.SetActive(false);
 
 			// The feet, inside the body's circle: own shots (which ignore the circle) never reach them.

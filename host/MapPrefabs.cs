@@ -17,6 +17,7 @@ public static class MapPrefabs
 		Resources.Register(Content + "SpawnerPowerUp", Engine.BuildPrefab("SpawnerPowerUp", go => go.AddComponent<PowerUpSpawner>()));
 		Resources.Register(Content + "PowerUpLoot", Engine.BuildPrefab("PowerUpLoot", go =>
 		{
+			go.tag = "Loot";
 			go.AddComponent<NetworkIdentity>();
 			go.AddComponent<PowerUpLoot>();
 			go.AddComponent<Animator>();

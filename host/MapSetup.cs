@@ -19,6 +19,6 @@ public static class MapSetup
 		loader.mapRule = rule;
 		loader.filename = "Maps/Entrepot";
 		// The routes built with the map are those of a gladiator's feet (its MovementCollision), as the bots ask.
-		loader.pathfindingSize = new Vector2(0.5f, 0.2f);
+		loader.pathfindingSize = new Vector2(0.5f, 0.5f);
 	}
 }

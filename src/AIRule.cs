@@ -362,16 +362,8 @@ public class AIRule : IAIRule
 
 						GetComponent<ArtificialIntelligence>().enabled = false;
 
-						// Arrete l'IA pendant 0.5s puis relance du behaviors tree
-						ThreadedJob<bool> thread = new ThreadedJob<bool>(() =>
-						{
-							Thread.Sleep(500);
-							// The bot may be gone by then (its match over): nothing to restart.
-							ArtificialIntelligence ai = GetComponent<ArtificialIntelligence>();
-							if (ai != null) ai.enabled = true;
-							return true;
-						});
-						thread.Start();
+						// Arrete l'IA pendant 0.5s (temps du jeu, sur le thread principal) puis relance du behaviors tree
+						Invoke("RelanceIA", 0.5f);
 					}
 					
 					// Being stuck makes blocking destructibles eligible as secondary targets.
@@ -929,6 +921,11 @@ public class AIRule : IAIRule
 		actionTakeBonus.SetNextElement(dashCondition);
 
 		return bonusCondition;
+	}
+
+	private void RelanceIA()
+	{
+		GetComponent<ArtificialIntelligence>().enabled = true;
 	}
 
 	public void OnHurt(PlayerData attacker)

@@ -253,14 +253,14 @@ public class AStar2DEngine {
     }
 
     /// <summary>
-    /// The rounded sum of the axis offsets picks the cost: 1 for a straight step, the square root
+    /// The rounded sum of the axis offsets, in path steps, picks the cost: 1 for a straight step, the square root
     /// of 2 for a diagonal step. Any other value throws ApplicationException.
     /// </summary>
     protected virtual double NeighborDistance(AStarPathNode inStart, AStarPathNode inEnd)
     {
         float dx = Mathf.Abs(inStart.X - inEnd.X);
         float dy = Mathf.Abs(inStart.Y - inEnd.Y);
-		int d = Mathf.RoundToInt (dx + dy);
+		int d = Mathf.RoundToInt ((dx + dy) / (float)PathfindingEngine.PATHFINDING_STEP);
 
         switch (d)
         {

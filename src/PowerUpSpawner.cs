@@ -137,12 +137,13 @@ public class PowerUpSpawner : GameObjectSpawner
         {
             enabled = false;
             int index = Random.Range(0, spawnerList.Count);
-            // The probe stops only if some spawner is both disabled and empty; when none is, it
-            // never ends.
+            // The probe looks for a spawner both disabled and empty; when none is, this one stays on.
+            int tries = spawnerList.Count;
             while (spawnerList[index].enabled ||
                    spawnerList[index].latestCreatedGameObject != null)
             {
                 index = (index + 1) % spawnerList.Count;
+                if (--tries < 0) { enabled = true; return; }
             }
 
             spawnerList[index].enabled = true;

@@ -171,6 +171,8 @@ public class MatchTests
 	public void HudShowsTutorialMenuHurtDeathAndLastSeconds()
 	{
 		Match(30, GameStateEnum.PLAYING);
+		// The bot keeps still: its sight would find the host before the hints are read.
+		Bot.GetComponent<ArtificialIntelligence>().enabled = false;
 		Assert.Contains("Press W,A,S,D", Play.Do("wait 3.5", "show"));
 		Play.Do("key Horizontal 1", "wait 0.2", "key Horizontal -1", "wait 0.2", "key Horizontal 0", "key Vertical 1", "wait 0.2", "key Vertical -1", "wait 0.2", "key Vertical 0");
 		// Then away from the spawn point, where the respawn invincibility holds.
