@@ -104,7 +104,7 @@ public static class LobbyScene
 		Ui.Button(n + "BotNext", botSelecteur, slot, "ChangeBotLevel", true);
 		Ui.Button(n + "BotPrev", botSelecteur, slot, "ChangeBotLevel", false);
 
-		Avatar(Ui.Node("Gladiator", t));
+		Ui.Avatar(Ui.Node("Gladiator", t), false);
 		Ui.Label("PlayerName", t);
 		Ui.Label("Selection", Ui.Node("Team", t).transform);
 		return slot;
@@ -124,26 +124,6 @@ public static class LobbyScene
 		Text label = Ui.Label(name, parent);
 		label.gameObject.AddComponent<Outline>();
 		label.gameObject.AddComponent<DelayedDataText>().dataType = dataType;
-	}
-
-	/// <summary>The avatar shown in a slot: the body parts GladiatorSpriteManager dresses for the chosen avatar and team.</summary>
-	static void Avatar(GameObject go)
-	{
-		GladiatorSpriteManager body = go.AddComponent<GladiatorSpriteManager>();
-		Func<string, SpriteTileset> part = name =>
-		{
-			GameObject p = Ui.Node(name, go.transform, typeof(SpriteRenderer), typeof(Animator));
-			return p.AddComponent<SpriteTileset>();
-		};
-		body.tete = part("Tete");
-		body.firetete = part("FireTete");
-		body.torse = part("Torse");
-		body.bras = part("Bras");
-		body.epaule = part("Epaule");
-		body.tshirt = part("TShirt");
-		body.chemise = part("Chemise");
-		body.bandana = part("Bandana");
-		body.pantalon = part("Pantalon");
 	}
 
 	/// <summary>The match settings popup: sliders and buttons into GameState, their value labels, reset (the sliders

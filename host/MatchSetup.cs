@@ -208,31 +208,9 @@ public static class MatchSetup
 		}
 		other.SetActive(false);
 		Transform winner = Ui.Node("Gagnant", game.scorePopup.transform).transform;
-		Avatar(Ui.Node("True", winner));
-		Avatar(Ui.Node("Shadow", winner)).shadowMask = true;
+		Ui.Avatar(Ui.Node("True", winner), true);
+		Ui.Avatar(Ui.Node("Shadow", winner), true).shadowMask = true;
 		game.scorePopup.SetActive(false);
 		game.endScreen.SetActive(false);
-	}
-
-	/// <summary>A gladiator drawn on the canvas: the parts GladiatorSpriteManager dresses (images the end screen tints).</summary>
-	static GladiatorSpriteManager Avatar(GameObject go)
-	{
-		GladiatorSpriteManager body = go.AddComponent<GladiatorSpriteManager>();
-		Func<string, SpriteTileset> part = name =>
-		{
-			GameObject p = Ui.Node(name, go.transform, typeof(SpriteRenderer), typeof(Animator), typeof(Image));
-			SpriteTileset tileset = p.AddComponent<SpriteTileset>();
-			tileset.DuplicateRenderToImageUI = true;
-			return tileset;
-		};
-		body.tete = part("Tete");
-		body.firetete = part("FireTete");
-		body.torse = part("Torse");
-		body.epaule = part("Epaule");
-		body.tshirt = part("TShirt");
-		body.chemise = part("Chemise");
-		body.bandana = part("Bandana");
-		body.pantalon = part("Pantalon");
-		return body;
 	}
 }

@@ -46,4 +46,29 @@ public static class Ui
 		if (target != null) field.onValueChanged.AddPersistentListener(target, method);
 		return field;
 	}
+
+	/// <summary>A gladiator drawn in the UI: the body parts GladiatorSpriteManager dresses for an avatar and team;
+	/// onImages copies each part to an Image (the end screen tints those).</summary>
+	public static GladiatorSpriteManager Avatar(GameObject go, bool onImages)
+	{
+		GladiatorSpriteManager body = go.AddComponent<GladiatorSpriteManager>();
+		Func<string, SpriteTileset> part = name =>
+		{
+			GameObject p = Node(name, go.transform, typeof(SpriteRenderer), typeof(Animator));
+			if (onImages) p.AddComponent<Image>();
+			SpriteTileset tileset = p.AddComponent<SpriteTileset>();
+			tileset.DuplicateRenderToImageUI = onImages;
+			return tileset;
+		};
+		body.tete = part("Tete");
+		body.firetete = part("FireTete");
+		body.torse = part("Torse");
+		body.bras = part("Bras");
+		body.epaule = part("Epaule");
+		body.tshirt = part("TShirt");
+		body.chemise = part("Chemise");
+		body.bandana = part("Bandana");
+		body.pantalon = part("Pantalon");
+		return body;
+	}
 }
