@@ -351,7 +351,7 @@ public class AStar2DEngine {
         }
 
         /// <summary>
-        /// The nodes stay allocated and are only flagged absent, which avoids building new arrays
+        /// The arrays stay allocated and are only emptied, which avoids building new arrays
         /// for every search.
         /// </summary>
         public void Clear()
@@ -367,6 +367,9 @@ public class AStar2DEngine {
 					if (m_Map [x, y] != null) {
 						m_Map[x, y].isAccessible = false;
 					}
+					// The slot is emptied too: the node is shared by the three maps, so a flag set by
+					// another map would otherwise make it look present here again.
+					m_Map[x, y] = null;
                 }
             }
         }

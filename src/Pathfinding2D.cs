@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Linq;
 
 /**
  * Pathfinding2D system
@@ -190,6 +191,9 @@ public class Pathfinding2D : MonoBehaviour
         AStar2DEngine engine = GetPathfindingSearcher(collisionSize);
         if (engine == null)
         {
+            this.CurrentPath = new List<Vector2>();
+            this.State = PathfindingState.NO_PATH;
+            this.CurrentMapObjectif = null;
             return Pathfinding_BuiltPath_Return.NO_PATH;
         }
         // A null result is turned into an empty list so the checks below never see null.
@@ -247,9 +251,8 @@ public class Pathfinding2D : MonoBehaviour
             List<Vector2> oldPath = new List<Vector2>();
             oldPath.AddRange(this.CurrentPath);
             this.BuildPathTo(this.CurrentMapObjectif.Value);
-            // List.Equals compares references, and the two lists are always distinct objects, so
-            // this returns true whenever a goal existed.
-            return !oldPath.Equals(this.CurrentPath);
+            // Compared entry by entry: false when the build was refused or gave the same path.
+            return !oldPath.SequenceEqual(this.CurrentPath);
         }
 
         return false;

@@ -14,6 +14,10 @@ public class PathfindingEngine {
 	/// Job used to calculate the routes. Can be use when the map is huge.
 	/// </summary>
 	public static ThreadedJob<bool> job;
+	/// <summary>
+	/// Counts the cleanings, so a job started before one adds no routes of the old map.
+	/// </summary>
+	static int cleanCount;
 
 	/// <summary>
 	/// Gets the routes from map.
@@ -22,6 +26,7 @@ public class PathfindingEngine {
 	/// <param name="map">Map.</param>
 	/// <param name="characterSize">Character size.</param>
 	public static IRoutes2DMap GetRoutesFromMap(IPathfindingMap map, Vector2 characterSize) {
+		lock (completeRoutesCache)
 		for (int i = 0; i < completeRoutesCache.Count; i++) {
 			RouteCache rc = completeRoutesCache [i];
 			if(rc.map.Equals(map) &&
@@ -33,6 +38,7 @@ public class PathfindingEngine {
 		if (job != null) {
 			return null;
 		}
+		int cleans = cleanCount;
 		job = new ThreadedJob<bool> (() => {
 			UnityEngine.Debug.Log ("Building routes for ["+ characterSize.x + ";" + characterSize.y + "] ...");
 			Stopwatch sw = new Stopwatch();
@@ -41,7 +47,8 @@ public class PathfindingEngine {
 			BuildRoutesMap(map, routes, characterSize);
 			// The cache entry is added before job is cleared, so a caller that finds job empty can
 			// find the routes.
-			completeRoutesCache.Add(new RouteCache { routes = routes, map = map, characterSize = characterSize });
+			lock (completeRoutesCache) if (cleans == cleanCount)
+				completeRoutesCache.Add(new RouteCache { routes = routes, map = map, characterSize = characterSize });
 			sw.Stop();
 			UnityEngine.Debug.Log("Routes done in "+ sw.ElapsedMilliseconds +"ms !");
 			job = null;
@@ -89,7 +96,10 @@ public class PathfindingEngine {
 	/// Clean the current cache. Need to be use when the map is modified like new object, opening door, ...
 	/// </summary>
 	public static void CleanCachedRoutes() {
-		completeRoutesCache.Clear ();
+		lock (completeRoutesCache) {
+			completeRoutesCache.Clear ();
+			cleanCount++;
+		}
 	}
 
 	/// <summary>

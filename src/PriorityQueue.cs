@@ -96,12 +96,17 @@ internal class PriorityQueue<T> where T : IIndexedObject
     /// </summary>
     /// <param name="item">The changed object.</param>
     public void Update(T item) {
-        int max = currentListIndex;
-        while (item.Index - 1 >= 0 && OnCompare(item.Index - 1, item.Index) > 0) {
-			SwitchElements (item.Index - 1, item.Index);
+        int max = currentListIndex, child;
+        // Up towards the root while the parent is larger, then down while a child is smaller.
+        while (item.Index > 0 && OnCompare((item.Index - 1) / 2, item.Index) > 0) {
+			SwitchElements ((item.Index - 1) / 2, item.Index);
         }
-        while (item.Index + 1 < max && OnCompare(item.Index + 1, item.Index) < 0) {
-			SwitchElements (item.Index + 1, item.Index);
+        while ((child = 2 * item.Index + 1) < max) {
+			if (child + 1 < max && OnCompare(child + 1, child) < 0)
+				child++;
+			if (OnCompare(child, item.Index) >= 0)
+				break;
+			SwitchElements (child, item.Index);
         }
     }
 

@@ -42,7 +42,7 @@ public class SimpleRoutesMap : IRoutes2DMap {
 	/// <param name="end">End.</param>
 	/// <param name="distance">Distance.</param>
 	public void AddDirectRoute (Vector2 start, Vector2 end, double distance) {
-		int h = GetVectorHashcode (start);
+		double h = GetVectorHashcode (start);
 		if (!routes.ContainsKey (h)) {
 			routes.Add (h, new List<Vector2> ());
 			hsPairs.Add (h, start);
@@ -68,7 +68,7 @@ public class SimpleRoutesMap : IRoutes2DMap {
 	/// <returns>The destinations.</returns>
 	/// <param name="position">Position.</param>
 	public List<Vector2> GetDestinations (Vector2 position) {
-		int h = GetVectorHashcode (position);
+		double h = GetVectorHashcode (position);
 		List<Vector2> rs;
 		try {
 			rs = routes [h];
@@ -86,7 +86,7 @@ public class SimpleRoutesMap : IRoutes2DMap {
     public List<Vector2> GetPredecessors(Vector2 position) {
         var predecessors = new List<Vector2>();
 
-        foreach (int h in routes.Keys) {
+        foreach (double h in routes.Keys) {
             if (routes[h].Contains(position)) {
 				predecessors.Add(hsPairs[h]);
             }
@@ -107,7 +107,7 @@ public class SimpleRoutesMap : IRoutes2DMap {
 	/// </summary>
 	/// <param name="position">Position.</param>
 	public void ClearPosition(Vector2 position) {
-		int h = GetVectorHashcode (position);
+		double h = GetVectorHashcode (position);
 		routes.Remove (h);
 		hsPairs.Remove (h);
 		List<Vector2> ps = GetPredecessors (position);
@@ -122,7 +122,8 @@ public class SimpleRoutesMap : IRoutes2DMap {
 	/// </summary>
 	/// <returns> Hashcode</returns>
 	/// <param name="vector">Vector - position</param>
-	int GetVectorHashcode (Vector2 vector) {
-		return (int) (Mathf.RoundToInt (vector.x * precision) * (mapSizeMax * 10) + Mathf.RoundToInt (vector.y * precision));
+	double GetVectorHashcode (Vector2 vector) {
+		// The y part stays under half the x factor, negative or beyond the map, and the double does not overflow.
+		return (double) Mathf.RoundToInt (vector.x * precision) * (mapSizeMax * precision * 10) + Mathf.RoundToInt (vector.y * precision);
     }
 }

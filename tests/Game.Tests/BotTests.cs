@@ -126,4 +126,50 @@ public class BotTests
 		Assert.Equal(PathfindingState.NO_PATH, pathfinding.State);
 		Assert.Null(pathfinding.CurrentMapObjectif);
 	}
+
+	/// <summary>A walker whose routes are not built yet finds no path and keeps no goal; routes built before the map
+	/// changed are not served after; a rebuild refused by the throttle reports no change.</summary>
+	[Fact]
+	public void APathIsRebuiltOnlyFromRoutesOfTheMapAsItIs()
+	{
+		Pathfinding2D pathfinding = Walker(Cup, new Vector2(2, 4));
+		PathfindingEngine.CleanCachedRoutes();
+		Assert.Equal(Pathfinding_BuiltPath_Return.NO_PATH, pathfinding.BuildPathTo(new Vector2(8.6f, 4.4f)));
+		Assert.Null(pathfinding.CurrentMapObjectif);
+		Assert.False(pathfinding.RebuildPath());
+
+		// The map changes again while its routes are being built.
+		PathfindingEngine.CleanCachedRoutes();
+		for (int i = 0; i < 500 && PathfindingEngine.job != null; i++) Thread.Sleep(10);
+		Assert.Null(PathfindingEngine.GetRoutesFromMap(Cup, new Vector2(0.5f, 0.5f)));
+
+		for (int i = 0; i < 500 && PathfindingEngine.GetRoutesFromMap(Cup, new Vector2(0.5f, 0.5f)) == null; i++) Thread.Sleep(10);
+		Engine.Run(0.2f);
+		Assert.Equal(Pathfinding_BuiltPath_Return.OK, pathfinding.BuildPathTo(new Vector2(8.6f, 4.4f)));
+		Assert.False(pathfinding.RebuildPath());
+	}
+
+	class Cell : IIndexedObject, IComparer<Cell>
+	{
+		public int Index { get; set; }
+		public int F;
+		public int Compare(Cell a, Cell b) { return a.F.CompareTo(b.F); }
+	}
+
+	/// <summary>The search's open set gives the smallest first after an entry's cost changed; route keys of distinct
+	/// positions stay distinct.</summary>
+	[Fact]
+	public void TheSearchStructuresKeepOrderAndPositionsApart()
+	{
+		Cell[] cells = new[] { 1, 5, 2, 6, 7, 3, 4 }.Select(f => new Cell { F = f }).ToArray();
+		PriorityQueue<Cell> open = new PriorityQueue<Cell>(cells[0], 10);
+		foreach (Cell cell in cells) open.Push(cell);
+		cells[0].F = 10;
+		open.Update(cells[0]);
+		Assert.Equal(new[] { 2, 3, 4, 5, 6, 7, 10 }, cells.Select(c => open.Pop().F));
+
+		SimpleRoutesMap routes = new SimpleRoutesMap(10);
+		routes.AddDirectRoute(new Vector2(0, 5), new Vector2(0, 5.5f), 0.5);
+		Assert.Null(routes.GetDestinations(new Vector2(0.05f, 0)));
+	}
 }
