@@ -513,6 +513,7 @@ public class Bullet : IBulletComponent
 	{
 		// The shot joins the pool before its state is cleared; it is only reused after Reset.
 		Bullet.bufferedBullets.Add(base.gameObject);
+		Vector2 direction = this.Direction;
 		this.Direction = Vector2.zero;
 		base.GetComponent<BulletNetwork>().Network_currentDirection = Vector2.zero;
 		this.isArchived = true;
@@ -526,8 +527,8 @@ public class Bullet : IBulletComponent
 		{
 			Vector3 targetPosition2 = targetPosition;
 			float offset = Random.Range(0.1f, 0.5f);
-			// Direction was just zeroed above, so this offset adds nothing.
-			targetPosition2 += this.Direction.ToVector3(0f) * offset;
+			// The effect goes a little further along the path, by the direction kept before zeroing.
+			targetPosition2 += direction.ToVector3(0f) * offset;
 			if (this.ExplosionLevel <= 0f)
 			{
 				Object.Instantiate(this.destroyEffect, targetPosition2, Quaternion.identity);

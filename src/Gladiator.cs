@@ -715,7 +715,7 @@ public class Gladiator : NetworkBehaviour
             float shootReload = 0.25f;
             // Firing one weapon adds 0.25 s of reload to the other. This is skipped when both
             // holders share the same weapon data, so a weapon never penalises itself.
-            if (holder == WeaponPrimary && WeaponSecondary.CurrentWeaponData != null)
+            if (holder == WeaponPrimary && WeaponSecondary.CurrentWeaponData != null && WeaponSecondary.CurrentWeaponData != WeaponPrimary.CurrentWeaponData)
             {
                 WeaponSecondary.ReloadShot(shootReload);
             }

@@ -231,7 +231,7 @@ public class GladiatorSpriteManager : MonoBehaviour
             }
         }
 
-        if (this.bras != null && this.weaponSprite != null)
+        if (this.bras != null && this.weaponSprite != null && this.weaponHolder != null)
         {
             // This cast can throw when the weapon data is not a WeaponBase, since it is a direct
             // cast.
@@ -416,7 +416,7 @@ public class GladiatorSpriteManager : MonoBehaviour
 
         #region OMBRE
 
-        if (this.ombreSprite != null)
+        if (this.ombreSprite != null && this.gladiator != null)
         {
             this.ombreSprite.color = (!this.gladiator.isInvincible ?
                 new Color(0f, 0f, 0f, this.ombreSprite.color.a) :
@@ -429,7 +429,7 @@ public class GladiatorSpriteManager : MonoBehaviour
 
         #region DASH
 
-        if (this.effetDashSprite != null)
+        if (this.effetDashSprite != null && this.gladiator != null)
         {
             this.effetDashSprite.gladiator = this.gladiator;
             this.effetDashSprite.CurrentDash = this.gladiator.clientCurrentDashCount;
@@ -642,7 +642,7 @@ public class GladiatorSpriteManager : MonoBehaviour
 
     public void SimulateOnShoot(bool secondary)
     {
-        GameTimer timer = (!secondary ? this.shootPrimarySimulationTimer : this.shootSecondarySimulationTimer);
+        GameTimer timer = (!secondary || this.gladiator.WeaponSecondary.CurrentWeaponData == null ? this.shootPrimarySimulationTimer : this.shootSecondarySimulationTimer);
         // Falls back to the primary weapon when the secondary slot is empty.
         if (this.gladiator.WeaponSecondary.CurrentWeaponData == null)
             secondary = false;

@@ -224,7 +224,8 @@ public class SkillTemp_Wallhack : ModifierEvent
         UnityEngine.Collider2D gl_collider = gl.transform.FindChild("MovementCollision").GetComponent<UnityEngine.Collider2D>();
 
         foreach (UnityEngine.GameObject go in fakewalls)
-            UnityEngine.Physics2D.IgnoreCollision(gl_collider, go.GetComponent<UnityEngine.Collider2D>(), false);
+            if (go != null)
+                UnityEngine.Physics2D.IgnoreCollision(gl_collider, go.GetComponent<UnityEngine.Collider2D>(), false);
     }
 
     public override void CalledEvent(UnityEngine.GameObject author, ModifierHandlerArgs args) {

@@ -355,15 +355,15 @@ public class MovementMotor2DOrtho : MonoBehaviour
 
             // A zero direction normalizes to zero instead of failing.
             CurrentDirection = Vector3.Normalize(dir);
-            // Facing comes from the raw input axes even in LERP mode; a tie goes to the vertical
-            // state, and zero vertical input counts as UP.
-            if (Mathf.Abs(InputHorizontal) > Mathf.Abs(InputVertical))
+            // Facing comes from the direction, so LERP mode faces its target; a tie goes to the
+            // vertical state, and a zero vertical direction counts as UP.
+            if (Mathf.Abs(dir.x) > Mathf.Abs(dir.y))
             {                
-                CurrentDirectionState = InputHorizontal < 0 ? DirectionState.LEFT : DirectionState.RIGHT;
+                CurrentDirectionState = dir.x < 0 ? DirectionState.LEFT : DirectionState.RIGHT;
             }
             else
             {                
-                CurrentDirectionState = InputVertical < 0 ? DirectionState.DOWN : DirectionState.UP;
+                CurrentDirectionState = dir.y < 0 ? DirectionState.DOWN : DirectionState.UP;
             }
         }
 

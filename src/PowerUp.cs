@@ -211,9 +211,9 @@ public class PowerUp {
 		case PowerUpTypeEnum.ULTIMATE:
 			if (modifiersUsing != null) {
 				foreach (IModifier modifier in modifiersUsing) {
-					// Moves the start back so remaining time is ratioFinal * Delay; for Delay 32
-					// and ratioFinal 0.75 the start is 8 s ago.
-					modifier.TimeStarted = Time.realtimeSinceStartup - (1F - ratioFinal) * modifier.Delay;
+					// Moves the start so remaining time is ratioFinal * 32 s, as Update reads it; for
+					// Delay 24 and ratioFinal 1 the start is 8 s ahead.
+					modifier.TimeStarted = Time.realtimeSinceStartup - (modifier.Delay - ratioFinal * MAX_DELAY_MODIFIER);
 				}
 			}
 

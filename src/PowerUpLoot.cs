@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 /// <summary>
-/// Power SyncVar, animator type and pickup light are set from _power, so client visuals follow the
-/// server's value.
+/// Power and delayRatio SyncVars: animator type and pickup light are set from them, so client
+/// visuals follow the server's values.
 /// </summary>
 [NetworkSettings(channel = 2)]
 public class PowerUpLoot : NetworkBehaviour {
@@ -25,6 +25,7 @@ public class PowerUpLoot : NetworkBehaviour {
 	/// <summary>
 	/// Fraction of full duration given on pickup; 1 for a fresh loot, lower for a dropped one.
 	/// </summary>
+	[SyncVar]
 	public float delayRatio = 1;
 
 	void Start() {

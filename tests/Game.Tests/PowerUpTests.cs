@@ -157,5 +157,9 @@ public class PowerUpTests
 		Play.Do("wait 0.1");
 		Assert.InRange(foe.PowerUps.Single().timeLeftRatio, 0.73f, 0.75f);
 		Assert.Equal(1.25f, foe.currentMovementSpeedPower, 3);
+		// Time added to it can bring it back to full.
+		foe.PowerUps.Single().AddTime(0.5f);
+		Play.Do("wait 0.02");
+		Assert.InRange(foe.PowerUps.Single().timeLeftRatio, 0.99f, 1f);
 	}
 }

@@ -176,4 +176,16 @@ public class SkillTests
 		Play.Do("key Fire2 1", "key Fire2 0", "wait 0.5");
 		Assert.True(Hp(Mine) > 50f);
 	}
+
+	[Fact]
+	public void WallhackEndsWellThoughACrateItLetThroughWasBrokenMeanwhile()
+	{
+		InMatch.Start();
+		GameObject crate = Object.FindObjectsOfType<GameObject>().First(g => g.layer == LayerMask.NameToLayer("Caisse"));
+		SkillTemp_Wallhack wallhack = new SkillTemp_Wallhack(1f);
+		Mine.SkillSystem.AddModifier(wallhack);
+		Object.Destroy(crate);
+		Play.Do("wait 1.1");
+		Assert.DoesNotContain(wallhack, Mine.SkillSystem.Modifiers);
+	}
 }

@@ -78,4 +78,29 @@ public class SlipTests
 		Assert.Equal(3f, doomed.JumpTimer.GetDelay(), 3);
 		InMatch.Until(() => doomed == null, 0.6f);
 	}
+
+	[Fact]
+	public void ABotsMotorFacesTheTargetItLerpsTo()
+	{
+		InMatch.Start();
+		MovementMotor2DOrtho motor = InMatch.Foe.GetComponent<MovementMotor2DOrtho>();
+		motor.enabled = true;
+		motor.movementType = MovementMotor_Type.LERP;
+		motor.TargetPosition = (Vector2)InMatch.Foe.transform.position + Vector2.left * 3;
+		Play.Do("wait 0.02");
+		Assert.Equal(DirectionState.LEFT, motor.CurrentDirectionState);
+	}
+
+	[Fact]
+	public void ABodyWithNoGladiatorAboveItDrawsItsWeaponAndShadow()
+	{
+		Play.Start();
+		GameObject body = new GameObject("Body");
+		body.transform.SetParent(new GameObject("Stand").transform);
+		GladiatorSpriteManager sprites = Ui.Avatar(body, false);
+		sprites.weaponSprite = new GameObject("Arme").AddComponent<SpriteRenderer>();
+		sprites.ombreSprite = new GameObject("Ombre").AddComponent<SpriteRenderer>();
+		Play.Do("wait 0.1");
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
 }
