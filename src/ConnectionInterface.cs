@@ -190,7 +190,7 @@ public class ConnectionInterface : MonoBehaviour {
 			return;
 		}
 		button.interactable = false;
-		// The 30f delay is passed but TemporaryDeactivation waits a fixed 10 seconds.
+		// The button comes back after the 30 second delay.
 		StartCoroutine (TemporaryDeactivation (button, 30f));
 		CleanServerList ();
 		PHPMasterServerConnect masterServer = GameObject.FindGameObjectWithTag ("PHPMasterServer").GetComponent<PHPMasterServerConnect> ();
@@ -203,7 +203,7 @@ public class ConnectionInterface : MonoBehaviour {
 
 	IEnumerator TemporaryDeactivation(Button button, float delay) {
 		button.interactable = false;
-		yield return new WaitForSeconds (10f);
+		yield return new WaitForSeconds (delay);
 		button.interactable = true;
 	}
 
@@ -256,12 +256,12 @@ public class ConnectionInterface : MonoBehaviour {
 		}
 		SortLock = true;
 
-		// GetComponentsInChildren includes the list's own transform; it is excluded only if it
-		// equals this component's transform.
+		// Only the rows, the list's direct children, are sorted; the list itself and the rows'
+		// own children keep their places.
 		var childs = ServerListList.GetComponentsInChildren<Transform> (true).
 			OrderByDescending(child => child.gameObject.activeInHierarchy).
 				ThenByDescending(child => child.localPosition.z).
-				Where(child => child != this.gameObject.transform);
+				Where(child => child.parent == ServerListList.transform);
 
 		// childs is a deferred LINQ query, so Count and ElementAt re-run the sort on each pass.
 		for (int i = 0; i < childs.Count(); i++) {

@@ -26,6 +26,7 @@ public class ExtendedNetworkLobbyManager : NetworkLobbyManager {
 	private string memoLobbyScene;
 
 	private Thread threadNAT;
+	private CancellationTokenSource ctsNAT;
 	private NatDevice deviceNAT;
 
 	private List<string> bannedIps;
@@ -121,11 +122,12 @@ public class ExtendedNetworkLobbyManager : NetworkLobbyManager {
 	}
 
 	/// <summary>
-	/// Aborts any discovery still running, then deletes the TCP and UDP mappings on a separate
-	/// thread so the main thread does not wait on the router.
+	/// Cancels and aborts any discovery still running, then deletes the TCP and UDP mappings on a
+	/// separate thread so the main thread does not wait on the router.
 	/// </summary>
 	public void StopOpenNat(){
 		if (threadNAT != null && threadNAT.IsAlive) {
+			if (ctsNAT != null) ctsNAT.Cancel ();
 			threadNAT.Abort();
 		}
 
@@ -149,12 +151,13 @@ public class ExtendedNetworkLobbyManager : NetworkLobbyManager {
 	}
 
 	/// <summary>
-	/// Any earlier thread is aborted and the device forgotten, so a late result from an older
-	/// discovery does not get reused.
+	/// Any earlier discovery is cancelled, its thread aborted and the device forgotten, so a late
+	/// result from an older discovery does not get reused.
 	/// </summary>
 	public void StartOpenNat(){
 
 		if (threadNAT != null && threadNAT.IsAlive) {
+			if (ctsNAT != null) ctsNAT.Cancel ();
 			threadNAT.Abort();
 		}
 		deviceNAT = null;
@@ -167,27 +170,28 @@ public class ExtendedNetworkLobbyManager : NetworkLobbyManager {
 
 		var discoverer = new NatDiscoverer ();
 
-		var cts = new CancellationTokenSource ();
+		var cts = ctsNAT = new CancellationTokenSource ();
 		// Discovery gives up after 3000 ms; a missing UPnP router then ends in an
 		// AggregateException, caught below.
 		cts.CancelAfter (3000);
 
 		var t = discoverer.DiscoverDeviceAsync (PortMapper.Upnp, cts);
 		// Runs only when discovery succeeded. The chain asks for the external IP, maps TCP, then
-		// UDP, then lists mappings; serverIsAccessible turns true once that chain has run.
+		// UDP, then lists mappings, each step only once the one before succeeded;
+		// serverIsAccessible turns true once that chain has run.
 		t.ContinueWith (tt => {
 
 			deviceNAT = tt.Result;
 
 			deviceNAT.GetExternalIPAsync ().ContinueWith (task =>
-				deviceNAT.CreatePortMapAsync (new Mapping (Protocol.Tcp, networkPort, networkPort, "Open.Nat - Dope TrashCanners (TCP)")))
+				deviceNAT.CreatePortMapAsync (new Mapping (Protocol.Tcp, networkPort, networkPort, "Open.Nat - Dope TrashCanners (TCP)")), TaskContinuationOptions.OnlyOnRanToCompletion)
 				.Unwrap ().ContinueWith (task =>
-				deviceNAT.CreatePortMapAsync (new Mapping (Protocol.Udp, networkPort, networkPort, "Open.Nat - Dope TrashCanners (UDP)")))
+				deviceNAT.CreatePortMapAsync (new Mapping (Protocol.Udp, networkPort, networkPort, "Open.Nat - Dope TrashCanners (UDP)")), TaskContinuationOptions.OnlyOnRanToCompletion)
 				.Unwrap ().ContinueWith (task =>
-				deviceNAT.GetAllMappingsAsync()).Unwrap()
+				deviceNAT.GetAllMappingsAsync(), TaskContinuationOptions.OnlyOnRanToCompletion).Unwrap()
 				.ContinueWith (task => {
 				serverIsAccessible = true;
-			});
+			}, TaskContinuationOptions.OnlyOnRanToCompletion);
 		}, TaskContinuationOptions.OnlyOnRanToCompletion);
 		try {
 			t.Wait();

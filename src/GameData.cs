@@ -224,9 +224,9 @@ public class GameData : MonoBehaviour {
                 uwr.downloadHandler = new DownloadHandlerBuffer();
                 yield return uwr.Send();
                 
-                // The reply must contain a quote character to be parsed below; anything else
-                // counts as a failed attempt.
-                if (uwr.isError || uwr.responseCode != 200 || uwr.downloadHandler.text.Length < 2 || uwr.downloadHandler.text.IndexOf("'") < 0)
+                // The reply must contain a quote, a separator and a closing quote after it to be
+                // parsed below; anything else counts as a failed attempt.
+                if (uwr.isError || uwr.responseCode != 200 || uwr.downloadHandler.text.Length < 2 || uwr.downloadHandler.text.IndexOf("'") < 0 || uwr.downloadHandler.text.IndexOf("|") < 0 || uwr.downloadHandler.text.IndexOf("'", 1) < uwr.downloadHandler.text.IndexOf("|"))
                 {
                     retries++;
                     result = uwr.error;
@@ -591,9 +591,14 @@ public class GameData : MonoBehaviour {
 
     void OnEnable()  
     {
-        // Subscribes on every enable and is never unsubscribed here, so re-enabling adds another
-        // handler.
+        // Subscribes on every enable; OnDisable unsubscribes, so re-enabling or a destroyed
+        // duplicate leaves no extra handler.
         SceneManager.sceneLoaded += OnNewLevel;
+    }
+
+    void OnDisable()
+    {
+        SceneManager.sceneLoaded -= OnNewLevel;
     }
 
     /// <summary>

@@ -255,9 +255,9 @@ public class LobbyConnectionInterface : MonoBehaviour {
 		}
 
 		if(LobbyPage.activeSelf) {
-			// Reads GameState before the null check below; the check covers only a GameState that
-			// is present but inactive.
-			GameObject.Find ("ServerName").GetComponent<Text> ().text = GameState.INSTANCE.serverName;
+			// The name is read only from a GameState that is there; the check below covers a GameState
+			// that is gone or inactive.
+			if(GameState.INSTANCE != null) GameObject.Find ("ServerName").GetComponent<Text> ().text = GameState.INSTANCE.serverName;
 
 			if(GameState.INSTANCE == null || !GameState.INSTANCE.gameObject.activeSelf) {
 				ConnectionErrorPopup.SINGLETON.Open("CLIENT CONNECTION LOST", "A network entity is gone and can not be regenerated.");

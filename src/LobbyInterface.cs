@@ -86,6 +86,7 @@ public class LobbyInterface : MonoBehaviour
         boxModeIncrease.onClick.AddListener(() => { GameState.INSTANCE.SetBoxModes(true); });
         boxModeDecrease.onClick.AddListener(() => { GameState.INSTANCE.SetBoxModes(false); });
 
+        if (GameState.INSTANCE == null) return;
         // Listeners are already attached, so setting a slider value that differs fires
         // onValueChanged and writes the same value straight back to GameState.
         gameDurationSelector.value = GameState.INSTANCE.gameDuration;
@@ -149,12 +150,12 @@ public class LobbyInterface : MonoBehaviour
             slot.transform.FindChild("Team").FindChild("Selection").gameObject.SetActive(GameState.INSTANCE != null && GameState.INSTANCE.GetSlotState(slot.slotNumber) == SlotStateEnum.OPEN);
 
             Text t = slot.transform.FindChild("Team").FindChild("Selection").GetComponent<Text>();
-            t.color = ((GladiatorAvatarColorEnum)GameState.INSTANCE.GetSlotTeam(slot.slotNumber)).GetTeamColor(t.color.a);
+            if (GameState.INSTANCE != null) t.color = ((GladiatorAvatarColorEnum)GameState.INSTANCE.GetSlotTeam(slot.slotNumber)).GetTeamColor(t.color.a);
 
             // Flips every 2 seconds: 0–2 s since level load shows the team name, 2–4 s shows
             // "Team", and so on.
             int currentFrame = (int)(Time.timeSinceLevelLoad / 2f) % 2;
-            string txt = currentFrame >= 1 ? "Team" : ((GladiatorAvatarColorEnum)GameState.INSTANCE.GetSlotTeam(slot.slotNumber)).GetTeamName();
+            string txt = currentFrame >= 1 || GameState.INSTANCE == null ? "Team" : ((GladiatorAvatarColorEnum)GameState.INSTANCE.GetSlotTeam(slot.slotNumber)).GetTeamName();
             OptimizationTool.SetText(t, txt);
 
             // so_other is only active when some lobby player has this slot's id, so First() finds
@@ -171,7 +172,7 @@ public class LobbyInterface : MonoBehaviour
                 {
                     desaturatedc = 0;
                 }
-                else if (GameState.INSTANCE.GetSlotState(slot.slotNumber) == SlotStateEnum.OPEN && player == null)
+                else if (GameState.INSTANCE.GetSlotState(slot.slotNumber) == SlotStateEnum.OPEN && player == null && !GameState.INSTANCE.isSlotBot(slot.slotNumber))
                 {
                     desaturatedc = .25f;
                 }
@@ -191,7 +192,7 @@ public class LobbyInterface : MonoBehaviour
             float newAlpha = Mathf.Lerp(c.a, desaturatedc, currtime > 1 ? 1 : currtime);
 
 
-            Color cAvatar = ((GladiatorAvatarColorEnum)GameState.INSTANCE.GetSlotTeam(slot.slotNumber)).GetTeamColor(newAlpha);
+            Color cAvatar = GameState.INSTANCE == null ? new Color(c.r, c.g, c.b, newAlpha) : ((GladiatorAvatarColorEnum)GameState.INSTANCE.GetSlotTeam(slot.slotNumber)).GetTeamColor(newAlpha);
             slot.GetComponent<Image>().color = cAvatar;
 
             if (player != null)
@@ -240,7 +241,7 @@ public class LobbyInterface : MonoBehaviour
                 string txt2 = string.Empty;
 
                 // Bot levels 0 to 3 have labels. Any other value leaves the text empty.
-                switch (GameState.INSTANCE.GetSlotBotLevel(slot.slotNumber))
+                switch (GameState.INSTANCE == null ? -1 : GameState.INSTANCE.GetSlotBotLevel(slot.slotNumber))
                 {
                     case 0:
                         txt2 = "No bot";
@@ -265,7 +266,7 @@ public class LobbyInterface : MonoBehaviour
 
                 // The sprite is rebuilt only when the avatar or team colour changed, not every
                 // frame.
-                if ((int)gsm.avatar != player.idAvatar || gsm.color != GameState.INSTANCE.GetSlotTeam(slot.slotNumber))
+                if (GameState.INSTANCE != null && ((int)gsm.avatar != player.idAvatar || gsm.color != GameState.INSTANCE.GetSlotTeam(slot.slotNumber)))
                 {
                     gsm.avatar = (GladiatorAvatarEnum)player.idAvatar;
                     gsm.color = GameState.INSTANCE.GetSlotTeam(slot.slotNumber);
@@ -320,7 +321,7 @@ public class LobbyInterface : MonoBehaviour
         List<string> teamNames = new List<string>();
         // Collects the distinct team labels of slots 0 to 3. Teams A, A, B, B give two labels and
         // the text "A VS B". Four distinct teams give "Deathmatch".
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; GameState.INSTANCE != null && i < 4; ++i)
         {
             GladiatorAvatarColorEnum c = (GladiatorAvatarColorEnum)GameState.INSTANCE.GetSlotTeam(i);
             string colorSlot = c.GetTeamColor(1).ColorToHex();
@@ -344,7 +345,7 @@ public class LobbyInterface : MonoBehaviour
         }
 
         modeSelection.transform.FindChild("Selection").GetComponent<Text>().SetText(matchType);
-        mapSelection.transform.FindChild("Selection").GetComponent<Text>().SetText(GameState.INSTANCE.MapName);
+        mapSelection.transform.FindChild("Selection").GetComponent<Text>().SetText(GameState.INSTANCE == null ? "..." : GameState.INSTANCE.MapName);
         mapSelection.transform.FindChild("Selecteur").gameObject.SetActive(NetworkServer.active);
 
         // Clients never see the game configuration panel. Only the host keeps it.

@@ -207,15 +207,15 @@ public class NetworkTransform2D : NetworkBehaviour {
                     timestampPosition++;
                 }
 
-                // A position beyond the buffer ends the whole packet, and any scale that follows
-                // is not read.
+                // A position beyond the buffer skips this state; the loop carries on with the next
+                // flag, so a scale that follows is still read.
                 if(timestampPosition > m_TimestampCount || timestampPosition >= m_BufferedState.Length){
-                    return;
+                    continue;
                 }
 
 
                 // Scroll back
-                for (int t=m_TimestampCount-1;t>timestampPosition;t--)
+                for (int t=Mathf.Min(m_TimestampCount, m_BufferedState.Length-1);t>timestampPosition;t--)
                 {
                     m_BufferedState[t] = m_BufferedState[t-1];
                 }
@@ -407,10 +407,10 @@ public class NetworkTransform2D : NetworkBehaviour {
         newClientPredictionState.pos = serverState.pos;
         newClientPredictionState.timestamp = serverState.serverTime;
 
-        // An interpolated server time is inserted before index i, otherwise it replaces the state
+        // An interpolated server time is inserted after index i, otherwise it replaces the state
         // at i. The shift then starts after the recorded state.
         if(interpolatedTimestamp){
-            predictionStates.Insert(predictionStatePosition, newClientPredictionState);
+            predictionStates.Insert(++predictionStatePosition, newClientPredictionState);
         }else{
             predictionStates[predictionStatePosition] = newClientPredictionState;
         }

@@ -65,7 +65,7 @@ public class S_GameManager : MonoBehaviour
                         var missings = string.Join(", ", notReady);
                         // The list of players who are not ready is sent through the first player's
                         // RPC, so it is repeated every second until everyone is ready.
-                        allPlayer[0].PlayerNetwork.RpcWaitingPlayers(missings);
+                        if (allPlayer.Length > 0) allPlayer[0].PlayerNetwork.RpcWaitingPlayers(missings);
                     }
                     if (waitingConnectionTimer.IsDone())
                     {

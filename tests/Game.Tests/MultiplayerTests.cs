@@ -145,14 +145,16 @@ public class MultiplayerTests : IDisposable
 		Start("Alpha 2");
 		Register("Alpha", 1);
 		Register("Beta", 3);
-		Play.Do("type PlayerNameInput Ana", "click PlayButton", "wait 10");
+		Play.Do("type PlayerNameInput Ana", "click PlayButton", "wait 30");
 		Assert.DoesNotContain("button RefreshButton", Play.Do("click RefreshButton", "show"));
 		Until(() => Rows().Length == 2);
 		Assert.Equal(new[] { "Alpha", "Beta" }, Rows());
+		// Sorting the rows leaves the list itself after the refresh button.
+		Assert.Equal(1, GameObject.Find("ServerListList").transform.GetSiblingIndex());
 		string list = Play.Show();
 		Assert.Contains("Players: 3/4", list);
 		Assert.Matches(@"Ping: \d+ ms", list);
-		Assert.Contains("button RefreshButton", Play.Do("wait 10", "show"));
+		Assert.Contains("button RefreshButton", Play.Do("wait 30", "show"));
 
 		Dictionary<int, string> names = UnityEngine.Object.FindObjectsOfType<ServerDataButton>().ToDictionary(r => r.serverId, r => r.serverName);
 		Play.Do("click ServerDataButton(Clone)", "wait 0.5");

@@ -1,10 +1,13 @@
+using System.Collections;
+using System.Linq;
+using System.Reflection;
 using System.Xml;
 using UnityEngine;
 using UnityEngine.Networking;
 using X_UniTMX;
 using Xunit;
 
-/// <summary>What the world is read and made from: a TMX map, and pooled bullets.</summary>
+/// <summary>What the world is read and made from: a TMX map, pooled bullets, and moving objects as a client sees them.</summary>
 public class WorldRulesTests
 {
 	// 3 x 2 tiles; the tileset image holds 2 x 2 tiles (gids 1..4). 2147483652 is gid 4 flipped horizontally.
@@ -98,5 +101,46 @@ public class WorldRulesTests
 		Assert.Equal(0f, bullet.ExplosionLevel);
 		Assert.Equal(-1, bullet.PlayerIdAuthor);
 		Assert.Equal(Vector2.zero, network._currentDirection);
+	}
+
+	/// <summary>A server state as OnSerialize writes it (position, no scale), with lag seconds of lag compensation.</summary>
+	static void Receive(NetworkTransform2D moving, Vector2 position, double lag)
+	{
+		NetworkWriter writer = new NetworkWriter();
+		writer.Write(0);
+		writer.Write(lag);
+		writer.WritePackedUInt32(2);
+		writer.Write(position);
+		writer.Write(Vector2.zero);
+		writer.WritePackedUInt32(1);
+		moving.OnDeserialize(new NetworkReader(writer.ToArray()), false);
+	}
+
+	[Fact]
+	public void AClientInterpolatesBetweenItsLastTwoStatesAndKeepsItsPredictionsInTimeOrder()
+	{
+		NetworkManager.Shutdown();
+		Engine.Reset();
+		new GameObject("NetworkManager").AddComponent<NetworkManager>().StartClient();
+		NetworkTransform2D shown = new GameObject("Shown", typeof(Rigidbody2D)).AddComponent<NetworkTransform2D>();
+		NetworkTransform2D predicted = new GameObject("Predicted", typeof(Rigidbody2D)).AddComponent<NetworkTransform2D>();
+		predicted.interpolationMode = false;
+		predicted.predictionMode = true;
+		predicted.clientServerPredictionLagCompensation = true;
+		predicted.GetComponent<Rigidbody2D>().velocity = new Vector2(5, 0);
+		Engine.Run(1f);
+		Receive(shown, new Vector2(10, 0), 0);
+		Receive(predicted, predicted.transform.position, 0);
+		Engine.Run(0.1f);
+		Receive(shown, new Vector2(20, 0), 0);
+		// Shown 0.1 s back: a fifth of the way from the first state to the second.
+		Engine.Frame();
+		Assert.Equal(12f, shown.transform.position.x, 1);
+
+		// A state dated between two recorded predictions, 2 off: the object snaps and the state joins the history.
+		Receive(predicted, predicted.transform.position + Vector3.up * 2, 0.03);
+		IEnumerable history = (IEnumerable)typeof(NetworkTransform2D).GetField("predictionStates", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(predicted);
+		float[] times = history.Cast<object>().Select(s => (float)s.GetType().GetField("timestamp", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s)).ToArray();
+		Assert.Equal(times.OrderBy(t => t), times);
 	}
 }
