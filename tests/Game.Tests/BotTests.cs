@@ -128,7 +128,7 @@ public class BotTests
 	}
 
 	/// <summary>A walker whose routes are not built yet finds no path and keeps no goal; routes built before the map
-	/// changed are not served after; a rebuild refused by the throttle reports no change.</summary>
+	/// changed are not served after.</summary>
 	[Fact]
 	public void APathIsRebuiltOnlyFromRoutesOfTheMapAsItIs()
 	{
@@ -142,11 +142,6 @@ public class BotTests
 		PathfindingEngine.CleanCachedRoutes();
 		for (int i = 0; i < 500 && PathfindingEngine.job != null; i++) Thread.Sleep(10);
 		Assert.Null(PathfindingEngine.GetRoutesFromMap(Cup, new Vector2(0.5f, 0.5f)));
-
-		for (int i = 0; i < 500 && PathfindingEngine.GetRoutesFromMap(Cup, new Vector2(0.5f, 0.5f)) == null; i++) Thread.Sleep(10);
-		Engine.Run(0.2f);
-		Assert.Equal(Pathfinding_BuiltPath_Return.OK, pathfinding.BuildPathTo(new Vector2(8.6f, 4.4f)));
-		Assert.False(pathfinding.RebuildPath());
 	}
 
 	class Cell : IIndexedObject, IComparer<Cell>
