@@ -135,11 +135,10 @@ public class C_GameManager : MonoBehaviour {
             activePingColor = pingColors[1];
         else
             activePingColor = pingColors[2];
-        // Each ping digit is hidden (-1) when the ping is too small to need it. At exactly 100 the
-        // hundreds digit is hidden, so 100 shows as "00"; pings of 1000 or more give a hundreds
-        // value above 9.
-        pingText.transform.FindChild("100").GetComponent<PlayerInterfaceNumberColor>().CurrentDigit = ping <= 100 ? -1 : ping/100;
-        pingText.transform.FindChild("10").GetComponent<PlayerInterfaceNumberColor>().CurrentDigit = ping <= 10 ? -1 : (ping / 10) % 10;
+        // Each ping digit is hidden (-1) when the ping is too small to need it. Pings of 1000 or
+        // more give a hundreds value above 9.
+        pingText.transform.FindChild("100").GetComponent<PlayerInterfaceNumberColor>().CurrentDigit = ping < 100 ? -1 : ping/100;
+        pingText.transform.FindChild("10").GetComponent<PlayerInterfaceNumberColor>().CurrentDigit = ping < 10 ? -1 : (ping / 10) % 10;
         pingText.transform.FindChild("1").GetComponent<PlayerInterfaceNumberColor>().CurrentDigit = ping <= 0 ? -1 : ping % 10;
         pingText.transform.FindChild("100").GetComponent<Image>().color = activePingColor;
         pingText.transform.FindChild("10").GetComponent<Image>().color = activePingColor;

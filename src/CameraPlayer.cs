@@ -172,7 +172,7 @@ public class CameraPlayer : MonoBehaviour
             // as it is.
             if (Mathf.Abs(GetComponent<Camera>().orthographicSize - orthographicSizeTarget.Value) > 0.001f)
             {
-                GetComponent<Camera>().orthographicSize = Mathf.Lerp(GetComponent<Camera>().orthographicSize, orthographicSizeTarget.Value, orthographicSizeLerp * Time.fixedDeltaTime);
+                GetComponent<Camera>().orthographicSize = Mathf.Lerp(GetComponent<Camera>().orthographicSize, orthographicSizeTarget.Value, orthographicSizeLerp * Time.deltaTime);
             }
             else
             {

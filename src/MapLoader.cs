@@ -120,8 +120,8 @@ public class MapLoader : MonoBehaviour {
         TiledMap.MapRule = mapRule;
 
         // Create a game map object
-        float tileHFactor = TiledMap.TileHeight / pixelsToUnits;
-        float tileWFactor = TiledMap.TileWidth / pixelsToUnits;
+        float tileHFactor = (float)TiledMap.TileHeight / pixelsToUnits;
+        float tileWFactor = (float)TiledMap.TileWidth / pixelsToUnits;
 
         GameObject mapObject = new GameObject("Map");
         mapObject.transform.position = new Vector3(0, TiledMap.Height * tileHFactor, 0);
@@ -468,7 +468,9 @@ public class MapLoader : MonoBehaviour {
                         float defaultX = tile.GetPropertyAsFloat("colx") - (1.0f - defaultW) / 2.0f;
                         float defaultY = (-1 * tile.GetPropertyAsFloat("coly")) + (1.0f - defaultH) / 2.0f;
 						
-                        Vector3 tilePosition = new Vector3((tile.Source.width / tile.TileSet.TileWidth) * x * tileWFactor, (tile.Source.height / tile.TileSet.TileHeight) * y * tileHFactor + yOri, 0);
+                        // In map units: the colliders are children of the map object, which is
+                        // scaled by the tile factors at the end.
+                        Vector3 tilePosition = new Vector3((tile.Source.width / tile.TileSet.TileWidth) * x, (tile.Source.height / tile.TileSet.TileHeight) * y, 0);
 
                         // Collapse tile if possible
                         if (previousObject != null && previousCollider != null)
@@ -481,10 +483,12 @@ public class MapLoader : MonoBehaviour {
                                 if(defaultX == previousCollider.offset.x)
                                 {
                                     // Only full-height boxes with the same width and x offset, and
-                                    // no y offset, are merged.
+                                    // no y offset, are merged, and only into a run of such boxes.
                                     if(defaultW == previousCollider.size.x &&
                                         defaultH == 1f &&
-                                        defaultY == 0f)
+                                        defaultY == 0f &&
+                                        previousCollider.size.y == 1f + previousDepth * 2f &&
+                                        previousCollider.offset.y == 0f)
                                     {
                                         // The collider grows one tile taller and its object moves
                                         // up half a tile, so the box stays centred on the run.

@@ -34,9 +34,8 @@ public class PlayerInterfaceHP : MonoBehaviour {
 			image.fillAmount = p.currentPourcHP / 100f;
 		}
 
-		// Integer division: with 4 frequencies each band is 25 percent; 30 percent health gives
-		// index 4 - 2 = 2.
-		float floor = 100 / freqs.Length;
+		// With 4 frequencies each band is 25 percent; 30 percent health gives index 4 - 2 = 2.
+		float floor = 100f / freqs.Length;
 		int index = freqs.Length - Mathf.CeilToInt(p.currentPourcHP / floor);
 		
 		float transparency = 1f;

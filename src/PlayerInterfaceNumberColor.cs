@@ -106,7 +106,7 @@ public class PlayerInterfaceNumberColor : MonoBehaviour {
 			return;
 		}
 
-		if (sprites == null || sprites.Length == 0)
+		if ((sprites == null || sprites.Length == 0) && (tileset != string.Empty || C_GameManager.loadedUISprites != null))
 		{
 			StartCoroutine(LoadSprites(gladiator));
 		}

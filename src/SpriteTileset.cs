@@ -86,13 +86,13 @@ public class SpriteTileset : MonoBehaviour
             }
         }
 
-        string currentSpriteName = this.Renderer != null ? Renderer.sprite.name : ImageUI.sprite.name;
+        string currentSpriteName = this.Renderer != null && Renderer.sprite != null ? Renderer.sprite.name : ImageUI.sprite.name;
 
         // Names are compared with their texture name removed. Example: "hero_3" on texture "hero"
         // matches "knight_3" in sheet "knight", since both reduce to "_3". Each result is
         // remembered per name, misses included.
         var spr = loadedSprites.ContainsKey(currentSpriteName) ? loadedSprites[currentSpriteName] : loadedSprites[currentSpriteName] = loadedTileset.FirstOrDefault(item => item.name.Replace(item.texture.name, string.Empty)
-               .Equals(currentSpriteName.Replace(this.Renderer != null ? Renderer.sprite.texture.name : ImageUI.sprite.texture.name, string.Empty)));
+               .Equals(currentSpriteName.Replace(this.Renderer != null && Renderer.sprite != null ? Renderer.sprite.texture.name : ImageUI.sprite.texture.name, string.Empty)));
 
         if (spr)
         {

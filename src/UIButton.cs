@@ -15,8 +15,8 @@ public class UIButton : MonoBehaviour {
 	}
 
 	public void Highlight(bool activate) {
-		// Only x and y are set; the Vector3 constructor sets z to 0.
-		GetComponent<RectTransform>().localScale = new Vector3(activate ? scale : 1.0f, activate ? scale : 1.0f);
+		// Only x and y grow; z stays 1.
+		GetComponent<RectTransform>().localScale = new Vector3(activate ? scale : 1.0f, activate ? scale : 1.0f, 1.0f);
 
 		if (activate == true) {
 			SoundsData.INSTANCE.PlayMenuSound(SoundsMenu_Enum.OVER);

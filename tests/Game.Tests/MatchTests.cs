@@ -207,6 +207,34 @@ public class MatchTests
 	}
 
 	[Fact]
+	public void HudPiecesShowAtFullHealthAndOnceTheUiSheetLoads()
+	{
+		InMatch.Start();
+		int errors = Engine.ExceptionCount;
+		// Three health bands (33.3 % each), the bar blinking in the lowest only.
+		Image hp = GameObject.Find("HP").GetComponent<Image>();
+		hp.GetComponent<PlayerInterfaceHP>().freqs = new[] { 0f, 0f, 0.5f };
+
+		// A digit (as MatchSetup builds them) that starts before C_GameManager has loaded the UI sheet.
+		C_GameManager game = UnityEngine.Object.FindObjectOfType<C_GameManager>();
+		PlayerInterfaceNumberColor digit = Ui.Node("Digit", game.TimeLeft.transform, typeof(Image)).AddComponent<PlayerInterfaceNumberColor>();
+		digit.spriteIdBaseByDigit = new[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 };
+		game.enabled = false;
+		C_GameManager.loadedUISprites = null;
+		// A sprite swapped from a sheet by its suffix, on an image whose sprite renderer has none.
+		Image image = Ui.Node("Part", game.TimeLeft.transform, typeof(SpriteRenderer), typeof(Image)).GetComponent<Image>();
+		image.sprite = new Sprite(new Texture2D(32, 32) { name = "hero" }) { name = "hero_3" };
+		image.gameObject.AddComponent<SpriteTileset>().tileset = "knight";
+		Play.Do("wait 0.1");
+		game.enabled = true;
+		Play.Do("wait 0.5");
+		Assert.True(digit.GetComponent<Image>().enabled);
+		Assert.Equal("knight_3", image.sprite.name);
+		Assert.Equal(1f, hp.color.a);
+		Assert.Equal(errors, Engine.ExceptionCount);
+	}
+
+	[Fact]
 	public void TimeUpShowsTheWinnerSavesTheScoreAndGoesBackToTheLobby()
 	{
 		Match(30, GameStateEnum.PLAYING);
