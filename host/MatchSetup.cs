@@ -85,7 +85,7 @@ public static class MatchSetup
 		Transform hud = game.playerInterface.transform;
 
 		PlayerInterfaceHP hp = Ui.Node("HP", hud, typeof(Image)).AddComponent<PlayerInterfaceHP>();
-		hp.freqs = new[] { 0.25f, 0.5f, 0f, 0f };
+		hp.freqs = new[] { 0f, 0f, 0.5f, 0.25f };
 		hp.white = BootScene.Art("hp_white");
 
 		// One bar per maximum: the bar for n charges is child n - 2, with "Dash1".."Dashn".

@@ -223,8 +223,7 @@ public class C_GameManager : MonoBehaviour {
         // On low quality the kill effect is pinned at 1, which adds nothing.
         killEffectT = (GameOptions.IsGraphicHighQuality) ? (killEffectT <= 1f ? killEffectT : 1f) : 1f;
         // The kill effect is added on top of the values set above, so it has to run after them
-        // each frame. With killEffectT = 0, saturation drops by 0.25 and the vignette rises by
-        // 0.125.
+        // each frame. With killEffectT = 0, saturation rises by 0.25 and the vignette by 0.125.
         cam.GetComponent<UnityStandardAssets.ImageEffects.ColorCorrectionCurves>().saturation += Mathf.Lerp(killEffectSaturation, 0f, Mathf.SmoothStep(0f, 1f, killEffectT));
         cam.GetComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>().intensity += Mathf.Lerp(killEffectBorder, 0f, Mathf.SmoothStep(0f, 1f, killEffectT));
 
