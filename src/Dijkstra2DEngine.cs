@@ -4,13 +4,13 @@ using UnityEngine;
 public class Dijkstra2DEngine
 {
     private readonly IRoutes2DMap map;
-    private readonly List<Vector2> unsettledNodes = new List<Vector2>(INITIAL_CAPAposition);
+    private readonly List<Vector2> unsettledNodes = new List<Vector2>(INITIAL_CAPACITY);
     private readonly HashSet<Vector2> settledNodes = new HashSet<Vector2>();
     private readonly Dictionary<int, double> shortestDistances = new Dictionary<int, double>();
     private readonly Dictionary<Vector2, Vector2> predecessors = new Dictionary<Vector2, Vector2>();
 
     private static readonly int INFINITE_DISTANCE = int.MaxValue;
-    private static readonly int INITIAL_CAPAposition = 16;
+    private static readonly int INITIAL_CAPACITY = 16;
 
     public Dijkstra2DEngine(IRoutes2DMap map)
     {
@@ -108,9 +108,9 @@ public class Dijkstra2DEngine
         return predecessors.ContainsKey(position) ? predecessors[position] : (Vector2?)null;
     }
 
-    private void SetPredecessor(Vector2 a, Vector2 b)
+    private void SetPredecessor(Vector2 position, Vector2 predecessor)
     {
-        predecessors[a] = b;
+        predecessors[position] = predecessor;
     }
 
     public List<Vector2> BuildPositionsList(Vector2 endPosition)
