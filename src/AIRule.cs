@@ -77,7 +77,7 @@ public class AIRule : IAIRule
 	private GameTimer reactionRandomMove;
 	private Vector2 randomMove;
 
-	private UnityEngine.Vector2 currentPositionCache = UnityEngine.Vector2.zero;
+	private Vector2 currentPositionCache = Vector2.zero;
 
 	private void Awake()
 	{
@@ -124,11 +124,11 @@ public class AIRule : IAIRule
 		{
 			// While the timer is paused, saved time is trimmed a little each tick, so an
 			// interrupted reaction is partly kept rather than restarted.
-			reactionShoot.ReduceSavedTime(UnityEngine.Time.deltaTime * 2f);
+			reactionShoot.ReduceSavedTime(Time.deltaTime * 2f);
 		}
 		if (!reactionSecondaryShoot.IsPlaying())
 		{
-			reactionSecondaryShoot.ReduceSavedTime(UnityEngine.Time.deltaTime * 2f);
+			reactionSecondaryShoot.ReduceSavedTime(Time.deltaTime * 2f);
 		}
 
 
@@ -986,7 +986,7 @@ public class AIRule : IAIRule
 
 		Vector2 direction = (go.transform.position.ToVector2() - playerData.CurrentGladiator.GetComponent<Gladiator>().shootOut.position.ToVector2()).normalized;
 
-		float distance = UnityEngine.Vector2.Distance(go.transform.position.ToVector2(), playerData.CurrentGladiator.transform.position.ToVector2());
+		float distance = Vector2.Distance(go.transform.position.ToVector2(), playerData.CurrentGladiator.transform.position.ToVector2());
 
 		// Inprecision
 		float angle = direction.ToAngle() + (-1f * currentInaccuracy + UnityEngine.Random.Range(0, currentInaccuracy * 2));
