@@ -252,13 +252,13 @@ public class AIRule : IAIRule
 				// Early game always prefers loot. Otherwise loot is chosen when the roll is at
 				// least 25 * (powerups + 1): 75% of the time with 0 powerups, 50% with 1, and
 				// never once 3 are held.
-				bool first = isEarlyGame ? true : UnityEngine.Random.Range(0, 100) >= 25 * (numberPU + 1);
+				bool preferLoot = isEarlyGame ? true : UnityEngine.Random.Range(0, 100) >= 25 * (numberPU + 1);
 
 				// Cible = Aleatoire
 				if (targetMain == null)
 				{
 					// Cible = Loot ?
-					if (first)
+					if (preferLoot)
 					{
 						GameObject[] listLoots = GameObject.FindGameObjectsWithTag("Loot");
 						if (listLoots.Length > 0)
@@ -276,16 +276,16 @@ public class AIRule : IAIRule
 					{
 						return go != null && go.GetComponent<Gladiator>() != null && go.GetComponent<Gladiator>().PlayerData != null && playerData != null && !(go.GetComponent<Gladiator>().PlayerData.playerTeam == playerData.playerTeam);
 					}).ToArray();
-					GameObject[] playergladiators = allgladiators.Where(go =>
+					GameObject[] botGladiators = allgladiators.Where(go =>
 					{
 						return go.GetComponent<Gladiator>().PlayerData != null && !go.GetComponent<Gladiator>().PlayerData.IsPlayer;
 					}).ToArray();
 
 					GameObject[] listEnnemis;
 
-					if (isEarlyGame && playergladiators.Length > 0)
+					if (isEarlyGame && botGladiators.Length > 0)
 					{
-						listEnnemis = playergladiators;
+						listEnnemis = botGladiators;
 					}
 					else
 					{
@@ -1040,16 +1040,16 @@ public class AIRule : IAIRule
 		// Falls back to the primary weapon when the secondary weapon or its data is missing.
 		WeaponHolder wh = (secondary && gladiator.WeaponSecondary != null && gladiator.WeaponSecondary.CurrentWeaponData != null) ? gladiator.WeaponSecondary : gladiator.WeaponPrimary;
 
-		float raptio = 1f;
+		float ratio = 1f;
 		float dist = 11f;
 
 		if (wh != null && wh.CurrentWeaponData != null)
 		{
-			raptio = wh.CurrentWeaponData.DistanceRatio;
+			ratio = wh.CurrentWeaponData.DistanceRatio;
 			dist = wh.CurrentWeaponData.BulletPrefab.GetComponent<BulletNetwork>()._distanceMax;
 		}
 		// With no weapon data, the reach is 11 * 1.
-		return dist * raptio;
+		return dist * ratio;
 	}
 
 	private void ResetDistanceTarget(Gladiator gladiator)
