@@ -560,8 +560,7 @@ public class AIRule : IAIRule
 			{
 				reactionRandomMove.Reset();
 
-				float p = currentProbability;
-				if (UnityEngine.Random.Range(0f, 1f) < p)
+				if (UnityEngine.Random.Range(0f, 1f) < currentProbability)
 				{
 					// A random direction at 0.9 speed. Otherwise it stays zero and the bot holds
 					// position.
