@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public class Force2DSimulation : MonoBehaviour {
 	Rigidbody2D rb;
-	List<SimulatedForce> lists = new List<SimulatedForce>();
+	List<SimulatedForce> forces = new List<SimulatedForce>();
 	public Vector2 CurrentAppliedForce { get; private set;}
 	void Start () {
 		rb = GetComponent<Rigidbody2D>();
@@ -14,19 +14,19 @@ public class Force2DSimulation : MonoBehaviour {
 	void FixedUpdate() {
 		Vector2 appliedForce = Vector2.zero;
 		// Runs backwards so RemoveAt leaves unvisited indexes valid.
-		for (int i =  lists.Count - 1; i >= 0; i--) {
-			SimulatedForce forc = lists [i];
+		for (int i =  forces.Count - 1; i >= 0; i--) {
+			SimulatedForce simulatedForce = forces [i];
 			// 前回の値
-			var old = Vector2.Lerp (Vector2.zero, forc.force, currentEasing (forc.currentT));
-			forc.currentT += Time.fixedDeltaTime / forc.delay;
-			forc.currentT = forc.currentT > 1 ? 1 : forc.currentT;
-			var current = Vector2.Lerp (Vector2.zero, forc.force, currentEasing (forc.currentT));
+			var old = Vector2.Lerp (Vector2.zero, simulatedForce.force, currentEasing (simulatedForce.currentT));
+			simulatedForce.currentT += Time.fixedDeltaTime / simulatedForce.delay;
+			simulatedForce.currentT = simulatedForce.currentT > 1 ? 1 : simulatedForce.currentT;
+			var current = Vector2.Lerp (Vector2.zero, simulatedForce.force, currentEasing (simulatedForce.currentT));
 			// Only this step's change in the eased offset is added, so each push's steps sum to
 			// exactly its force once currentT reaches 1.
 			var f = current - old;
 			appliedForce += f;
-			if (forc.currentT >= 0.9999f) {
-				lists.RemoveAt (i);
+			if (simulatedForce.currentT >= 0.9999f) {
+				forces.RemoveAt (i);
 			}
 		}
 		if (appliedForce != Vector2.zero) {
@@ -36,7 +36,7 @@ public class Force2DSimulation : MonoBehaviour {
 	}
 
 	public void AddForce(Vector2 force, float delay){
-		this.lists.Add (new SimulatedForce{ force = force, delay = delay, currentT = 0 });
+		this.forces.Add (new SimulatedForce{ force = force, delay = delay, currentT = 0 });
 	}
 
 	float currentEasing(float t){
@@ -46,6 +46,6 @@ public class Force2DSimulation : MonoBehaviour {
 	}
 
 	public bool IsForceActive() {
-		return lists.Count > 0;
+		return forces.Count > 0;
 	}
 }
