@@ -23,8 +23,7 @@ public class Force2DSimulation : MonoBehaviour {
 			var current = Vector2.Lerp (Vector2.zero, simulatedForce.force, currentEasing (simulatedForce.currentT));
 			// Only this step's change in the eased offset is added, so each push's steps sum to
 			// exactly its force once currentT reaches 1.
-			var f = current - old;
-			appliedForce += f;
+			appliedForce += current - old;
 			if (simulatedForce.currentT >= 0.9999f) {
 				forces.RemoveAt (i);
 			}
