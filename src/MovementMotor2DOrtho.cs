@@ -309,7 +309,7 @@ public class MovementMotor2DOrtho : MonoBehaviour
             if (TargetPosition == null)
                 return;
 
-            Vector2 currentPosition = LerpCurrentPosition == null ? (Vector2)mainRB.position : (Vector2)LerpCurrentPosition;
+            Vector2 currentPosition = LerpCurrentPosition == null ? mainRB.position : (Vector2)LerpCurrentPosition;
             float totalDistance = Vector2.Distance(currentPosition, (Vector2)TargetPosition);
             // A zero distance would divide by zero below, so reaching the target clears it and
             // stops.
