@@ -425,10 +425,10 @@ public class Pathfinding2D : MonoBehaviour
             };
             // After a previous skip of d entries the lookahead reaches d plus half the range, but
             // never less than fluidMovementRange; e.g. range 10, d 4 gives max(10, 9) = 10.
-            float pathFound = Mathf.Max(this.fluidMovementRange,
+            float lookahead = Mathf.Max(this.fluidMovementRange,
                 this.fluidMovementPathDecal != 0 ? this.fluidMovementPathDecal + Mathf.FloorToInt(this.fluidMovementRange / 2) : this.fluidMovementRange);
             // Capped at the last path index so CurrentPath[i] stays in range.
-            float testRange = Mathf.Min(pathFound, CurrentPath.Count - 1);
+            float testRange = Mathf.Min(lookahead, CurrentPath.Count - 1);
             fluidMovementPathDecal = 0;
             this.nextPathPosition = this.originalNextPathPosition;
             // Test range
