@@ -145,9 +145,9 @@ public class AStar2DEngine {
             // Compared by position, because ends are found by snapping to cells.
             if (currentNode.Vector == goalNode.Vector)
             {
-											LinkedList<Vector2> s = ReconstructPath(m_CameFromPFS, m_CameFromPFS[ctpfs(goalNode.X), ctpfs(goalNode.Y)]);
-								s.AddLast(goalNode.Vector);
-                return s;
+											LinkedList<Vector2> path = ReconstructPath(m_CameFromPFS, m_CameFromPFS[ctpfs(goalNode.X), ctpfs(goalNode.Y)]);
+								path.AddLast(goalNode.Vector);
+                return path;
             }
 
             m_OpenSetPFS.Remove(currentNode);
