@@ -13,15 +13,15 @@ public class DontDestroyOnLoad : MonoBehaviour
         {
             // Duplicates are other unique instances whose GameObject has the same name. Either
             // those are destroyed, or this object is and it is never marked persistent.
-            var objs = FindObjectsOfType<DontDestroyOnLoad>().Where(go => go.gameObject.name.Equals(gameObject.name) && go.IsUnique && go.gameObject != gameObject).ToList();
+            var duplicates = FindObjectsOfType<DontDestroyOnLoad>().Where(other => other.gameObject.name.Equals(gameObject.name) && other.IsUnique && other.gameObject != gameObject).ToList();
 
-            if (objs.Count > 0)
+            if (duplicates.Count > 0)
             {
                 if (DestroyOlderObject)
                 {
-                    for (int c = objs.Count - 1; c >= 0; c--)
+                    for (int c = duplicates.Count - 1; c >= 0; c--)
                     {
-                        Destroy(objs[c].gameObject);
+                        Destroy(duplicates[c].gameObject);
                     }
                 }
                 else
