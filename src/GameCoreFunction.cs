@@ -23,26 +23,26 @@ public class GameCoreFunction {
         Destructible destructible = target.GetComponent<Destructible>();
         if (gladiator != null || destructible != null) {
             float tempDamage = 0f;
-            ModifierSystem ms = null;
+            ModifierSystem modifierSystem = null;
             if (gladiator != null) {
                 tempDamage = gladiator.OnHurt(author, used, damage, forceOnTeammate);
-                ms = gladiator.SkillSystem;
+                modifierSystem = gladiator.SkillSystem;
             } else if (destructible != null) {
                 tempDamage = destructible.Hurt(author, used, damage);
-                ms = destructible.ModifierSystem;
+                modifierSystem = destructible.ModifierSystem;
             }
             if (canBurn) {
-                if (tempDamage > 0f && ms != null) {
-                    IModifier burningModifier = ms.GetModifierByName("Burn");
-                    float t = 4f;
+                if (tempDamage > 0f && modifierSystem != null) {
+                    IModifier burningModifier = modifierSystem.GetModifierByName("Burn");
+                    float burnDuration = 4f;
 
                     if (burningModifier == null) {
                         // Destructibles burn for 1.75 times the damage dealt, gladiators for the
                         // same amount.
                         float tempDamageForBurn = destructible != null ? tempDamage * 1.75f : tempDamage;
-                        // The total is spread over t seconds at one tick per second; a 20 damage
-                        // hit on a destructible burns for 8.75 per tick over 4 seconds.
-                        ms.AddModifier(new Skill_DoT("Burn", author, (tempDamageForBurn) / t, 1f, t));
+                        // The total is spread over burnDuration seconds at one tick per second; a 20
+                        // damage hit on a destructible burns for 8.75 per tick over 4 seconds.
+                        modifierSystem.AddModifier(new Skill_DoT("Burn", author, (tempDamageForBurn) / burnDuration, 1f, burnDuration));
                         PlayerData.LOCAL_PLAYERDATA.PlayerNetwork.RpcBurningEffect(target, false);
                     } else {
                         PlayerData.LOCAL_PLAYERDATA.PlayerNetwork.RpcBurningEffect(target, true);
