@@ -24,13 +24,13 @@ public class TextMeshOutline : MonoBehaviour
             GameObject outline = new GameObject("outline", typeof(TextMesh));
             outline.transform.parent = this.transform;
             outline.transform.localScale = new Vector3(1f, 1f, 1f);
-            MeshRenderer r = outline.GetComponent<MeshRenderer>();
+            MeshRenderer outlineRenderer = outline.GetComponent<MeshRenderer>();
             // Each copy gets its own material instance so that changing one does not affect the
             // source text.
-            r.material = new Material(meshRenderer.material);
-            r.receiveShadows = false;
-            r.sortingLayerID = meshRenderer.sortingLayerID;
-            r.sortingLayerName = meshRenderer.sortingLayerName;
+            outlineRenderer.material = new Material(meshRenderer.material);
+            outlineRenderer.receiveShadows = false;
+            outlineRenderer.sortingLayerID = meshRenderer.sortingLayerID;
+            outlineRenderer.sortingLayerName = meshRenderer.sortingLayerName;
         }
     }
 	
@@ -105,9 +105,9 @@ public class TextMeshOutline : MonoBehaviour
             Vector3 newWorldPos = Camera.main.ScreenToWorldPoint(screenPoint + offset);
             outlineText.transform.position = newWorldPos;
 
-            MeshRenderer r = this.transform.GetChild(i).GetComponent<MeshRenderer>();
-            r.sortingLayerID = meshRenderer.sortingLayerID;
-            r.sortingLayerName = meshRenderer.sortingLayerName;
+            MeshRenderer outlineRenderer = this.transform.GetChild(i).GetComponent<MeshRenderer>();
+            outlineRenderer.sortingLayerID = meshRenderer.sortingLayerID;
+            outlineRenderer.sortingLayerName = meshRenderer.sortingLayerName;
         }
     }
 
