@@ -15,11 +15,11 @@ public class BackgroundUI : MonoBehaviour {
 	}
 	
 	void Update () {
-		bool sceneIsMainMenu = SceneManager.GetActiveScene().name == "MainMenu" || SceneManager.GetActiveScene().name == "MultiplayerInterface" || SceneManager.GetActiveScene().name == "Lobby";
-		content.SetActive(sceneIsMainMenu);
-		black.SetActive(sceneIsMainMenu);
+		bool sceneIsMenu = SceneManager.GetActiveScene().name == "MainMenu" || SceneManager.GetActiveScene().name == "MultiplayerInterface" || SceneManager.GetActiveScene().name == "Lobby";
+		content.SetActive(sceneIsMenu);
+		black.SetActive(sceneIsMenu);
 
-		if (sceneIsMainMenu)
+		if (sceneIsMenu)
 		{
 			if (!menuMusic.isPlaying)
 				menuMusic.Play();
