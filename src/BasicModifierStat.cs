@@ -54,8 +54,7 @@ public class BasicModifierStat : ModifierStat
                 {
                     calcul = 1.0f + value_Modifier;
                 }
-                float calculted = calcul;
-                value *= calculted;
+                value *= calcul;
                 break;
         }
     }
