@@ -54,7 +54,7 @@ public class PowerUp {
 				// Only the first modifier is read, so all modifiers of one power must share Delay
 				// and TimeStarted. Divided by the full 32 s, not by Delay: a drop at ratio 0.75
 				// gets Delay 24 s and after 8 s reads (24 - 8) / 32 = 0.5.
-				timeLeftRatio =(float)(modifier.Delay - (Time.realtimeSinceStartup - modifier.TimeStarted)) / MAX_DELAY_MODIFIER;
+				timeLeftRatio = (modifier.Delay - (Time.realtimeSinceStartup - modifier.TimeStarted)) / MAX_DELAY_MODIFIER;
 			}
 
 			break;
