@@ -10,7 +10,7 @@ public class IcePath : MonoBehaviour {
 
     void Start() {
         this.timer = new GameTimer(delay, true);
-        this.GetComponent<Animator>().SetInteger("id", UnityEngine.Random.Range(0, 3));
+        this.GetComponent<Animator>().SetInteger("id", Random.Range(0, 3));
         this.GetComponent<Animator>().SetFloat("speed", 1/delay);
 
         if (GameOptions.IsGraphicHighQuality == false) {
