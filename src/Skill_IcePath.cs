@@ -32,10 +32,10 @@ public class Skill_IcePath : DTCModifierEvent
 
                 timer.Reset();
                     
-                var parallax = GameObject.FindGameObjectWithTag("WallLayer");
+                var wallLayer = GameObject.FindGameObjectWithTag("WallLayer");
                 // Placed at the wall layer depth plus 0.001 along z so it draws against that
                 // layer.
-                var icePathPosition = (author.transform.position.Duplicate(parallax.transform.position.z) + Vector3.forward * 0.001f);
+                var icePathPosition = (author.transform.position.Duplicate(wallLayer.transform.position.z) + Vector3.forward * 0.001f);
                 var icePathGO =
                     Object.Instantiate(Resources.Load("Prefabs/MapContent/IcePath"), icePathPosition, Quaternion.identity) as GameObject;
                 icePathGO.GetComponent<IcePath>().Author = author;
