@@ -27,7 +27,7 @@ public class Skill_WarmBlood : DTCModifierEvent
         bool secondary = (bool)args.OptionalParameters["secondaryweapon"];
         if (secondary) return;
 
-        IModifier m1 = gl.SkillSystem.GetModifierByName("Skill_WarmBlood_SlowerShoot");
+        IModifier modifier = gl.SkillSystem.GetModifierByName("Skill_WarmBlood_SlowerShoot");
 
         if (gl.weaponIsBurning && gl.WeaponPrimary.CurrentWeaponData != null) {
             // Cleared here and restored in AfterShoot, so heat dependence is lifted only for the
@@ -36,7 +36,7 @@ public class Skill_WarmBlood : DTCModifierEvent
 
             // The SlowerShoot modifier marks the penalty set as present, so the three modifiers
             // are added once, not on every shot.
-            if (m1 == null) {
+            if (modifier == null) {
                 // Super value halves the penalty: 0.5 instead of 1, and 1.0 instead of 2 for
                 // multi-bullet spread.
                 float pourc = (UseSuperValue ? 0.5f : 1f);
@@ -48,17 +48,17 @@ public class Skill_WarmBlood : DTCModifierEvent
         } else {
             // Once the weapon stops burning, every penalty modifier is removed by name; the Size
             // lookup finds nothing unless something else adds it.
-            m1 = gl.SkillSystem.GetModifierByName("Skill_WarmBlood_SlowerShoot");
-            if (m1 != null) gl.SkillSystem.RemoveModifier(m1);
+            modifier = gl.SkillSystem.GetModifierByName("Skill_WarmBlood_SlowerShoot");
+            if (modifier != null) gl.SkillSystem.RemoveModifier(modifier);
 
-            m1 = gl.SkillSystem.GetModifierByName("Skill_WarmBlood_Size");
-            if (m1 != null) gl.SkillSystem.RemoveModifier(m1);
+            modifier = gl.SkillSystem.GetModifierByName("Skill_WarmBlood_Size");
+            if (modifier != null) gl.SkillSystem.RemoveModifier(modifier);
 
-            m1 = gl.SkillSystem.GetModifierByName("Skill_WarmBlood_Inaccuracy");
-            if (m1 != null) gl.SkillSystem.RemoveModifier(m1);
+            modifier = gl.SkillSystem.GetModifierByName("Skill_WarmBlood_Inaccuracy");
+            if (modifier != null) gl.SkillSystem.RemoveModifier(modifier);
 
-            m1 = gl.SkillSystem.GetModifierByName("Skill_WarmBlood_MultiInaccuracy");
-            if (m1 != null) gl.SkillSystem.RemoveModifier(m1);
+            modifier = gl.SkillSystem.GetModifierByName("Skill_WarmBlood_MultiInaccuracy");
+            if (modifier != null) gl.SkillSystem.RemoveModifier(modifier);
         }
     }
 
