@@ -31,13 +31,13 @@ public class SkillUltimate_Berserker : ModifierList, IDTCModifier
         Delay = delay;
 
         // Created at zero and updated every frame by the ON_UPDATE handler below.
-        var stat1 = new DTCModifierStat(ModifierStatType.BULLET_DAMAGE, BasicModifierStat_UpdateType.POURC, 0f, 0f);
-        var stat2 = new DTCModifierStat(ModifierStatType.BULLET_SIZE, BasicModifierStat_UpdateType.POURC, 0f, 0f);
-        var stat3 = new DTCModifierStat(ModifierStatType.BULLET_DELAY, BasicModifierStat_UpdateType.POURC, 0f, 0f);
+        var bulletDamage = new DTCModifierStat(ModifierStatType.BULLET_DAMAGE, BasicModifierStat_UpdateType.POURC, 0f, 0f);
+        var bulletSize = new DTCModifierStat(ModifierStatType.BULLET_SIZE, BasicModifierStat_UpdateType.POURC, 0f, 0f);
+        var bulletDelay = new DTCModifierStat(ModifierStatType.BULLET_DELAY, BasicModifierStat_UpdateType.POURC, 0f, 0f);
 
-        AddStats(stat1);
-        AddStats(stat2);
-        AddStats(stat3);
+        AddStats(bulletDamage);
+        AddStats(bulletSize);
+        AddStats(bulletDelay);
 
         AddEvent(new DTCModifierEvent(ModifierEventType.ON_UPDATE, (author, modifier, args) => {
             if (author == null) return;
@@ -52,11 +52,11 @@ public class SkillUltimate_Berserker : ModifierList, IDTCModifier
             pv_percentage *= 1.25f;
             pv_percentage /= 3f;
 
-            stat1.SetValue(pv_percentage * 1f * 1f, pv_percentage * 1f * 1f);
-            stat2.SetValue(pv_percentage * 1f * 1f, pv_percentage * 1f * 1f);
+            bulletDamage.SetValue(pv_percentage * 1f * 1f, pv_percentage * 1f * 1f);
+            bulletSize.SetValue(pv_percentage * 1f * 1f, pv_percentage * 1f * 1f);
             // Negative so that bullet delay falls, meaning faster fire, as the other two bonuses
             // rise.
-            stat3.SetValue(-pv_percentage * 1f * 1f, -pv_percentage * 1f * 1f);
+            bulletDelay.SetValue(-pv_percentage * 1f * 1f, -pv_percentage * 1f * 1f);
         }));
     }
 
