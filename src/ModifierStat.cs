@@ -53,7 +53,7 @@ public abstract class ModifierStat : IModifier
     /// Implementations change value in place and are chained with the other modifiers of the same
     /// stat.
     /// </summary>
-    public abstract void UpdateValue(ref float obj, object author, ModifierHandlerArgs args);
+    public abstract void UpdateValue(ref float value, object author, ModifierHandlerArgs args);
     public abstract void OnStart(GameObject author);
     public abstract void OnEnd(GameObject author);
 }
