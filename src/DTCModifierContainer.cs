@@ -35,10 +35,10 @@ public class DTCModifierContainer
                 (Modifier as IDTCModifier).UseSuperValue = _useSuperValue;
 
             if (Modifier is ModifierList)
-                foreach (IModifier i in (Modifier as ModifierList).List)
+                foreach (IModifier modifier in (Modifier as ModifierList).List)
                 {
-                    if (i is IDTCModifier)
-                        (i as IDTCModifier).UseSuperValue = _useSuperValue;
+                    if (modifier is IDTCModifier)
+                        (modifier as IDTCModifier).UseSuperValue = _useSuperValue;
                 }
                     
         }
