@@ -168,32 +168,32 @@ public class Totem : NetworkBehaviour {
             writer.Write(this.activate);
             return true;
         }
-        bool flag = false;
+        bool wroteDirtyBits = false;
         if ((base.syncVarDirtyBits & 1u) != 0u) {
-            if (!flag) {
+            if (!wroteDirtyBits) {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                wroteDirtyBits = true;
             }
             writer.WritePackedUInt32((uint)this.idAuthor);
         }
         if ((base.syncVarDirtyBits & 2u) != 0u) {
-            if (!flag) {
+            if (!wroteDirtyBits) {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                wroteDirtyBits = true;
             }
             writer.WritePackedUInt32((uint)this.colorEnumId);
         }
         if ((base.syncVarDirtyBits & 4u) != 0u) {
-            if (!flag) {
+            if (!wroteDirtyBits) {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                wroteDirtyBits = true;
             }
             writer.Write(this.activate);
         }
-        if (!flag) {
+        if (!wroteDirtyBits) {
             writer.WritePackedUInt32(base.syncVarDirtyBits);
         }
-        return flag;
+        return wroteDirtyBits;
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState) {
@@ -203,14 +203,14 @@ public class Totem : NetworkBehaviour {
             this.activate = reader.ReadBoolean();
             return;
         }
-        int num = (int)reader.ReadPackedUInt32();
-        if ((num & 1) != 0) {
+        int dirtyBits = (int)reader.ReadPackedUInt32();
+        if ((dirtyBits & 1) != 0) {
             this.idAuthor = (int)reader.ReadPackedUInt32();
         }
-        if ((num & 2) != 0) {
+        if ((dirtyBits & 2) != 0) {
             this.colorEnumId = (int)reader.ReadPackedUInt32();
         }
-        if ((num & 4) != 0) {
+        if ((dirtyBits & 4) != 0) {
             this.activate = reader.ReadBoolean();
         }
     }
