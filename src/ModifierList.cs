@@ -1,148 +1,136 @@
 using System;
-using System.Runtime.CompilerServices;
-
-/// <summary>
-/// Berserker ultimate: damage, bullet size and fire rate rise as health drops, and each kill heals.
-/// </summary>
-[Serializable]
-public class SkillUltimate_Berserker : ModifierList, IDTCModifier
-{
-    public SkillUltimate_Berserker(float delay) 
-        : base("Berserker", "", 
-               new ModifierEvent[] { 
-                    new DTCModifierEvent(ModifierEventType.ON_KILL, (author, modifier, args) => {
-                        if (author == null) return;
-
-                        UnityEngine.GameObject target = args.TargetGameObject;
-                        Gladiator gl_target = target.GetComponent<Gladiator>();
-                        Health author_health = author.GetComponent<Health>();
-
-                        if (gl_target != null && author_health != null) {
-                            // Heals a quarter of maximum health per kill of a Gladiator.
-                            author_health.Heal(gl_target.PlayerData.gameObject, author_health.maximum * 0.5f / 2f);
-                        }
-                    })
-                },
-               new ModifierStat[] { 
-                    new DTCModifierStat(ModifierStatType.REGENERATION_GAIN, BasicModifierStat_UpdateType.POURC, -0.5f, -0.5f ),
-                    new DTCModifierStat(ModifierStatType.REGENERATION_DELAY, BasicModifierStat_UpdateType.POURC, 0.25f, 0.25f)
-               }) {
-        Group = "Temporary";
-        Delay = delay;
-
-        // Created at zero and updated every frame by the ON_UPDATE handler below.
-        var stat1 = new DTCModifierStat(ModifierStatType.BULLET_DAMAGE, BasicModifierStat_UpdateType.POURC, 0f, 0f);
-        var stat2 = new DTCModifierStat(ModifierStatType.BULLET_SIZE, BasicModifierStat_UpdateType.POURC, 0f, 0f);
-        var stat3 = new DTCModifierStat(ModifierStatType.BULLET_DELAY, BasicModifierStat_UpdateType.POURC, 0f, 0f);
-
-        AddStats(stat1);
-        AddStats(stat2);
-        AddStats(stat3);
-
-        AddEvent(new DTCModifierEvent(ModifierEventType.ON_UPDATE, (author, modifier, args) => {
-            if (author == null) return;
-
-            Health author_health = author.GetComponent<Health>();
-            if (author_health == null) return;
-
-            // Missing health fraction plus 0.5, scaled by 1.25/3: full health gives about 0.21,
-            // near death about 0.625.
-            float pv_percentage = 1f - author_health.current / author_health.maximum + 0.5f;
-
-            pv_percentage *= 1.25f;
-            pv_percentage /= 3f;
-
-            stat1.SetValue(pv_percentage * 1f * 1f, pv_percentage * 1f * 1f);
-            stat2.SetValue(pv_percentage * 1f * 1f, pv_percentage * 1f * 1f);
-            // Negative so that bullet delay falls, meaning faster fire, as the other two bonuses
-            // rise.
-            stat3.SetValue(-pv_percentage * 1f * 1f, -pv_percentage * 1f * 1f);
-        }));
-    }
-
-    public bool UseSuperValue { get; set; }
-}
+using System.Collections.Generic;
+using UnityEngine;
 
 [Serializable]
-public class SkillUltimate_Ghost : ModifierList, IDTCModifier
+public class ModifierList : IModifier
 {
-    public SkillUltimate_Ghost(float delay) 
-        : base("Ghost", "", 
-               new ModifierEvent[] {  
-                    new BasicModifierEvent("NoNotify", "", 1, ModifierEventType.NONE, (author, mod, args) => {})
-                },
-               new ModifierStat[] { 
-                    new DTCModifierStat(ModifierStatType.HITSLOW_RESISTANCE, BasicModifierStat_UpdateType.POURC, -0.5f, -0.5f ),
-                    new DTCModifierStat(ModifierStatType.HITSLOW_DELAY, BasicModifierStat_UpdateType.POURC, 0.5f, 0.5f ),
-                    new DTCModifierStat(ModifierStatType.BULLET_SIZE, BasicModifierStat_UpdateType.POURC, -0.25f, -0.25f),
-               }) {
-        Group = "Temporary";
-        // Ghost lasts shorter than the given delay: 10 s becomes 8 s.
-        Delay = delay / 1.25f;
-    }
+    public int _level = 0;
+    private List<ModifierEvent> _eventsList;
+    private List<ModifierStat> _statsList;
 
-    public bool UseSuperValue { get; set; }
-}
+    public ModifierList(string name, string description, ModifierEvent[] events, params ModifierStat[] stats) : this(name, description, 1, events, stats)
+    { }
 
-[Serializable]
-public class SkillUltimate_Rogue : ModifierList, IDTCModifier
-{
-    public SkillUltimate_Rogue(float delay) 
-        : base("Rogue", "", 
-               new ModifierEvent[] { 
-                    new DTCModifierEvent(ModifierEventType.ON_VICTIM_HURT, (author, modifier, args) => {
-                        if (author == null) return;
-                        Gladiator gl;
-                        if ((gl = author.GetComponent<Gladiator>()) == null) return;
+    public ModifierList(string name, string description, int level, ModifierEvent[] events, ModifierStat[] stats)
+        : this(name, description, level, -1, events, stats)
+    { }
 
-                        Health health = gl.GetComponent<Health>();
-                        float damageDone = (float)(args.OptionalParameters["damage_done"]);
-                        float pourc = damageDone / health.maximum;
-
-                        // Damage dealt refunds dash cooldown: hitting for 20% of own max health
-                        // with a 2 s delay and 2 charges adds 0.2*4*0.75 = 0.6 s.
-                        if (gl.JumpTimer != null)
-                        {
-                            float cooldown = gl.JumpTimer.GetDelay() * gl.realJumpMaxCharges;
-                            gl.JumpTimer.AddTime(pourc * cooldown * 0.75f);
-                        }
-                    })
-                },
-               new ModifierStat[] { 
-                    new DTCModifierStat(ModifierStatType.DASH_MAXIMUM, BasicModifierStat_UpdateType.ADD, 1f, 1f ),
-                    new DTCModifierStat(ModifierStatType.INACCURACY, BasicModifierStat_UpdateType.POURC, 0.5f, 0.5f ),
-                    new DTCModifierStat(ModifierStatType.MULTIPLE_BULLET_INACCURACY, BasicModifierStat_UpdateType.POURC, 0.5f, 0.5f ),
-                    new DTCModifierStat(ModifierStatType.KNOCKBACK, BasicModifierStat_UpdateType.POURC, 0.5f, 0.5f )
-               }) {
-        Group = "Temporary";
-        Delay = delay;
-    }
-
-    public bool UseSuperValue { get; set; }
-}
-
-[Serializable]
-public class SkillUltimate_Tank : ModifierList, IDTCModifier
-{
     /// <summary>
-    /// Tank trades dash power for size, hitslow resistance and endurance.
+    /// A delay of -1 is the value the shorter constructors pass by default.
     /// </summary>
-    public SkillUltimate_Tank(float delay) 
-        : base("Tank", "",
-               new ModifierEvent[] { 
-                    new Skill_Size(0.25f, 0.25f)
-                },
-               new ModifierStat[] { 
-                    new DTCModifierStat(ModifierStatType.DASH_FORCE, BasicModifierStat_UpdateType.POURC, -0.25f, -0.25f ),
-                    new DTCModifierStat(ModifierStatType.DASH_INVINCIBILITY, BasicModifierStat_UpdateType.POURC, -0.25f, -0.25f ),
-                    new DTCModifierStat(ModifierStatType.HITSLOW_RESISTANCE, BasicModifierStat_UpdateType.POURC, 0.5f, 0.5f ),
-                    new DTCModifierStat(ModifierStatType.HITSLOW_DELAY, BasicModifierStat_UpdateType.POURC, -0.5f, -0.5f ),
-                    new DTCModifierStat(ModifierStatType.DASH_DELAY, BasicModifierStat_UpdateType.POURC, 0.25f, 0.25f ),
-                    new DTCModifierStat(ModifierStatType.ENDURANCE, BasicModifierStat_UpdateType.POURC, 1.5f, 1.5f )
-               }) {
-        Group = "Temporary";
+    public ModifierList(string name, string description, int level, float delay, ModifierEvent[] events, ModifierStat[] stats)
+    {
+        _eventsList = new List<ModifierEvent>();
+        _statsList = new List<ModifierStat>();
+
+        Name = name;
+        Description = description;
+        Level = level;
         Delay = delay;
+        Group = string.Empty;
+        List = new List<IModifier>();
+
+        // Null arrays are allowed and give an empty group.
+        if (events != null)
+        {
+            _eventsList.AddRange(events);
+            // List holds events first, then stats. It mirrors the two typed lists, which are the
+            // ones iterated; the add methods below keep all three in step.
+            List.AddRange(events);
+        }
+        if (stats != null)
+        {
+            _statsList.AddRange(stats);
+            List.AddRange(stats);
+        }
+        TimeStarted = Time.realtimeSinceStartup;
     }
 
-    public bool UseSuperValue { get; set; }
+    public string Name { get; private set; }
+    public string Description { get; private set; }
+    public string Group { get; protected set; }
+    public int Level
+    {
+        get
+        {
+            return _level;
+        }
+        set
+        {
+            // Passes the level down to every child, replacing the level each child had before.
+            _level = value;
+            foreach (ModifierEvent e in _eventsList)
+            {
+                e.Level = value;
+            }
+            foreach (ModifierStat e in _statsList)
+            {
+                e.Level = value;
+            }
+        }
+    }
+    public float Delay { get; set; }
+    public float TimeStarted { get; set; }
+    public List<IModifier> List { get; private set; }
+
+    protected void AddEvent(ModifierEvent e)
+    {
+        _eventsList.Add(e);
+        List.Add(e);
+    }
+    protected void AddStats(ModifierStat e)
+    {
+        _statsList.Add(e);
+        List.Add(e);
+    }
+
+    /// <summary>
+    /// Each child uses its own Attach, so calling it twice adds each handler twice.
+    /// </summary>
+    public void Attach(Dictionary<ModifierEventType, ModifierEventHandler> eventsHandler, Dictionary<ModifierStatType, ModifierStatHandler<float>> statsHandler)
+    {
+        foreach (ModifierEvent e in _eventsList)
+        {
+            e.Attach(eventsHandler, statsHandler);
+        }
+        foreach (ModifierStat e in _statsList)
+        {
+            e.Attach(eventsHandler, statsHandler);
+        }
+    }
+    public void Detach(Dictionary<ModifierEventType, ModifierEventHandler> eventsHandler, Dictionary<ModifierStatType, ModifierStatHandler<float>> statsHandler)
+    {
+        foreach (ModifierEvent e in _eventsList)
+        {
+            e.Detach(eventsHandler, statsHandler);
+        }
+        foreach (ModifierStat e in _statsList)
+        {
+            e.Detach(eventsHandler, statsHandler);
+        }
+    }
+
+    public void OnStart(GameObject author)
+    {
+        foreach (ModifierEvent e in _eventsList)
+        {
+            e.OnStart(author);
+        }
+        foreach (ModifierStat e in _statsList)
+        {
+            e.OnStart(author);
+        }
+    }
+    public void OnEnd(GameObject author)
+    {
+        foreach (ModifierEvent e in _eventsList)
+        {
+            e.OnEnd(author);
+        }
+        foreach (ModifierStat e in _statsList)
+        {
+            e.OnEnd(author);
+        }
+    }
 }
