@@ -32,17 +32,17 @@ public class ArmeChauffeUI : MonoBehaviour
         // index past the end, hence the fallback to the last sprite.
         int stepSprite = (int)Mathf.Floor(uiChauffePourc / inter);
         Sprite currentSprite = stepSprite < cachedSprites.Length ? cachedSprites[stepSprite] : cachedSprites[cachedSprites.Length - 1];
-        Image SpriteRenderer = GetComponent<Image>();
+        Image image = GetComponent<Image>();
         // If the weapon is not heated, hide the cursor
         if (uiChauffePourc <= 0.001f && !isBurning)
         {
-            SpriteRenderer.enabled = false;
+            image.enabled = false;
         }
         else
         {
-            SpriteRenderer.enabled = true;
-            SpriteRenderer.sprite = currentSprite;
-            SpriteRenderer.color = (!isBurning) ? Color.white : Color.red;
+            image.enabled = true;
+            image.sprite = currentSprite;
+            image.color = (!isBurning) ? Color.white : Color.red;
 
             if (!isBurning)
             {
@@ -59,7 +59,7 @@ public class ArmeChauffeUI : MonoBehaviour
                     alpha = (((int)(Time.time / freqs[clignotementIndice]) % 2) != 0) ? 0.5f : 1;
                 }
 
-                SpriteRenderer.color = new Color(SpriteRenderer.color.r, SpriteRenderer.color.g, SpriteRenderer.color.b, alpha);
+                image.color = new Color(image.color.r, image.color.g, image.color.b, alpha);
             }
         }
 
