@@ -17,14 +17,14 @@ public class PlayerInterfaceAvatar : MonoBehaviour
 
     void Update()
     {
-        if ((PlayerData.LOCAL_PLAYERDATA == null))
+        if (PlayerData.LOCAL_PLAYERDATA == null)
             return;
 
         PlayerData playerData = PlayerData.LOCAL_PLAYERDATA;
 
-        Gladiator playerPlayer = (playerData.CurrentGladiator != null) ? playerData.CurrentGladiator.GetComponent<Gladiator>() : null;
+        Gladiator gladiator = (playerData.CurrentGladiator != null) ? playerData.CurrentGladiator.GetComponent<Gladiator>() : null;
 
-        if (GameState.INSTANCE.State != GameStateEnum.PLAYING || PlayerData.LOCAL_PLAYERDATA.PlayerMode != PlayerMode.PLAYING || playerPlayer == null)
+        if (GameState.INSTANCE.State != GameStateEnum.PLAYING || PlayerData.LOCAL_PLAYERDATA.PlayerMode != PlayerMode.PLAYING || gladiator == null)
         {
             ImageUI.sprite = null;
             return;
@@ -35,7 +35,7 @@ public class PlayerInterfaceAvatar : MonoBehaviour
             Sprite[] visages = Resources.LoadAll<Sprite>(tileset);
             // Sprite index is VisageId - 1 plus one row of nbColByRow per color above 1, e.g.
             // visage 2 with color 3 and 6 per row gives 13.
-            int spriteId = playerPlayer.spriteManager.avatar.GetAvatar(playerPlayer.spriteManager.color).VisageId - 1 + (playerPlayer.spriteManager.color - 1) * nbColByRow;
+            int spriteId = gladiator.spriteManager.avatar.GetAvatar(gladiator.spriteManager.color).VisageId - 1 + (gladiator.spriteManager.color - 1) * nbColByRow;
             // Matches sprites named as the texture name plus "_" and the index, as produced by
             // slicing a sheet.
             Sprite selectedSprite = Array.Find(visages, item => item.name.Replace(item.texture.name + "_", string.Empty).Equals(spriteId.ToString()));

@@ -26,15 +26,15 @@ public class PlayerInterfaceColor : MonoBehaviour {
 		if (PlayerData.LOCAL_PLAYERDATA == null)
 			return;
 
-		Gladiator p = (PlayerData.LOCAL_PLAYERDATA.CurrentGladiator != null) ? PlayerData.LOCAL_PLAYERDATA.CurrentGladiator.GetComponent<Gladiator>() : null;
+		Gladiator gladiator = (PlayerData.LOCAL_PLAYERDATA.CurrentGladiator != null) ? PlayerData.LOCAL_PLAYERDATA.CurrentGladiator.GetComponent<Gladiator>() : null;
 
-		if (GameState.INSTANCE.State != GameStateEnum.PLAYING || PlayerData.LOCAL_PLAYERDATA.PlayerMode != PlayerMode.PLAYING || p == null) {
+		if (GameState.INSTANCE.State != GameStateEnum.PLAYING || PlayerData.LOCAL_PLAYERDATA.PlayerMode != PlayerMode.PLAYING || gladiator == null) {
 			ImageUI.sprite = null;
 			return;
 		}
 
 		if (ImageUI.sprite == null && C_GameManager.loadedUISprites != null) {
-			int index = p.spriteManager.color - 1;
+			int index = gladiator.spriteManager.color - 1;
 
 			// Colour index steps by spriteIdDecal: base 0, decal 10, colour 3 gives sprite id 20.
 			int spriteId = spriteIdBase + index * spriteIdDecal;

@@ -14,15 +14,15 @@ public class PlayerInterfaceDash : MonoBehaviour {
 		if (PlayerData.LOCAL_PLAYERDATA == null)
 			return;
 		
-		Gladiator p = (PlayerData.LOCAL_PLAYERDATA.CurrentGladiator != null) ? PlayerData.LOCAL_PLAYERDATA.CurrentGladiator.GetComponent<Gladiator>() : null;
+		Gladiator gladiator = (PlayerData.LOCAL_PLAYERDATA.CurrentGladiator != null) ? PlayerData.LOCAL_PLAYERDATA.CurrentGladiator.GetComponent<Gladiator>() : null;
 
-		if (GameState.INSTANCE.State != GameStateEnum.PLAYING || PlayerData.LOCAL_PLAYERDATA.PlayerMode != PlayerMode.PLAYING || p == null) {
+		if (GameState.INSTANCE.State != GameStateEnum.PLAYING || PlayerData.LOCAL_PLAYERDATA.PlayerMode != PlayerMode.PLAYING || gladiator == null) {
 			return;
 		}
 
-		var max = p.clientMaxDashCount;
-		var current = p.clientCurrentDashCount;
-		var remainingTime = p.clientDashReloadTime;
+		var max = gladiator.clientMaxDashCount;
+		var current = gladiator.clientCurrentDashCount;
+		var remainingTime = gladiator.clientDashReloadTime;
 
 		// SWITCH PARTIE RENDU DES BONNES SPRITES
 

@@ -17,26 +17,26 @@ public class PlayerInterfaceHP : MonoBehaviour {
 		if (PlayerData.LOCAL_PLAYERDATA == null)
 			return;
 		
-		Gladiator p = (PlayerData.LOCAL_PLAYERDATA.CurrentGladiator != null) ? PlayerData.LOCAL_PLAYERDATA.CurrentGladiator.GetComponent<Gladiator>() : null;
+		Gladiator gladiator = (PlayerData.LOCAL_PLAYERDATA.CurrentGladiator != null) ? PlayerData.LOCAL_PLAYERDATA.CurrentGladiator.GetComponent<Gladiator>() : null;
 
 		Image image = GetComponent<Image>();
 
-		if (GameState.INSTANCE.State != GameStateEnum.PLAYING || PlayerData.LOCAL_PLAYERDATA.PlayerMode != PlayerMode.PLAYING || p == null) {
+		if (GameState.INSTANCE.State != GameStateEnum.PLAYING || PlayerData.LOCAL_PLAYERDATA.PlayerMode != PlayerMode.PLAYING || gladiator == null) {
 			return;
 		}
 
 		// At 0.1 percent or less the bar swaps to the white sprite at full fill.
-		if (p.currentPourcHP <= 0.1f) {
+		if (gladiator.currentPourcHP <= 0.1f) {
 			image.sprite = white;
 			image.fillAmount = 1f;
 		} else {
 			image.sprite = current;
-			image.fillAmount = p.currentPourcHP / 100f;
+			image.fillAmount = gladiator.currentPourcHP / 100f;
 		}
 
 		// With 4 frequencies each band is 25 percent; 30 percent health gives index 4 - 2 = 2.
 		float floor = 100f / freqs.Length;
-		int index = freqs.Length - Mathf.CeilToInt(p.currentPourcHP / floor);
+		int index = freqs.Length - Mathf.CeilToInt(gladiator.currentPourcHP / floor);
 		
 		float transparency = 1f;
 		
