@@ -15,11 +15,9 @@ public class GameUI : MonoBehaviour {
     /// </summary>
     public void SelectSkill(int choice)
     {
-        if ((PlayerData.LOCAL_PLAYERDATA == null))
+        if (PlayerData.LOCAL_PLAYERDATA == null)
             return;
 
-        PlayerData pD = PlayerData.LOCAL_PLAYERDATA;
-
-        pD.GetComponent<PlayerNetwork>().TakeSkill(choice);
+        PlayerData.LOCAL_PLAYERDATA.GetComponent<PlayerNetwork>().TakeSkill(choice);
     }
 }
