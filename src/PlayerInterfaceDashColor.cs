@@ -56,16 +56,16 @@ public class PlayerInterfaceDashColor : MonoBehaviour {
 		if (render.sprite == null && C_GameManager.loadedUISprites != null)
 		{
 			int index = gladiator.spriteManager.color - 1;
-			int ability = (PlayerData.LOCAL_PLAYERDATA.CurrentGladiator == gladiator.gameObject) ? gladiator.clientCurrentDashCount : 2;
+			int dashCount = (PlayerData.LOCAL_PLAYERDATA.CurrentGladiator == gladiator.gameObject) ? gladiator.clientCurrentDashCount : 2;
 
-			int spriteId = spriteIdBase[ability] + index * spriteIdDecal;
+			int spriteId = spriteIdBase[dashCount] + index * spriteIdDecal;
 			Sprite result = System.Array.Find<Sprite>(C_GameManager.loadedUISprites, (Sprite item) =>
 			{
 				return item.name.Replace(item.texture.name + "_", string.Empty).Equals(spriteId.ToString());
 			});
 			render.sprite = result;
 			// Zero charges shows at 0.25 alpha, any charge at 0.75.
-			render.color = new Color(render.color.r, render.color.g, render.color.b, (ability != 0) ? 0.75f : 0.25f);
+			render.color = new Color(render.color.r, render.color.g, render.color.b, (dashCount != 0) ? 0.75f : 0.25f);
 		}
 	}
 
