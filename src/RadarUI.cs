@@ -119,7 +119,7 @@ public class RadarUI : MonoBehaviour {
 
 	void CreateRadarElement(GameObject author, Gladiator glad, float duration, bool isEnemySprite)
 	{
-		RadarElement element = Instantiate(prefab, Vector3.zero, Quaternion.identity) as RadarElement;
+		RadarElement element = Instantiate(prefab, Vector3.zero, Quaternion.identity);
 		element.transform.SetParent(transform, false);
 		element.transform.localPosition = Vector3.zero;
 
@@ -178,11 +178,9 @@ public class RadarUI : MonoBehaviour {
 		// every frame while they stay there.
 		foreach (GameObject item in GameObject.FindGameObjectsWithTag("Gladiator"))
 		{
-			Gladiator glad2 = item.GetComponent<Gladiator>();
+			glad = item.GetComponent<Gladiator>();
 
-			glad = glad2;
-
-			if (glad2 == null || glad.IsInvisible())
+			if (glad == null || glad.IsInvisible())
 				continue;
 			
 			Vector3 screenPoint = Camera.main.WorldToViewportPoint(item.transform.position);
