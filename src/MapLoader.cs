@@ -280,13 +280,13 @@ public class MapLoader : MonoBehaviour {
                             // Flips are applied in the order diagonal, horizontal, vertical. Each
                             // one permutes the corner UVs, so reordering them changes the result
                             // for combined flags.
-                            if ((tile.SpriteEffects & X_UniTMX.SpriteEffects.FlipDiagonally) == X_UniTMX.SpriteEffects.FlipDiagonally) {
+                            if ((tile.SpriteEffects & SpriteEffects.FlipDiagonally) == SpriteEffects.FlipDiagonally) {
                                 currentUV = new Vector2[] { currentUV[3], currentUV[1], currentUV[2], currentUV[0] };
                             }
-                            if ((tile.SpriteEffects & X_UniTMX.SpriteEffects.FlipHorizontally) == X_UniTMX.SpriteEffects.FlipHorizontally) {
+                            if ((tile.SpriteEffects & SpriteEffects.FlipHorizontally) == SpriteEffects.FlipHorizontally) {
                                 currentUV = new Vector2[] { currentUV[2], currentUV[3], currentUV[0], currentUV[1] };
                             }
-                            if ((tile.SpriteEffects & X_UniTMX.SpriteEffects.FlipVertically) == X_UniTMX.SpriteEffects.FlipVertically) {
+                            if ((tile.SpriteEffects & SpriteEffects.FlipVertically) == SpriteEffects.FlipVertically) {
                                 currentUV = new Vector2[] { currentUV[1], currentUV[0], currentUV[3], currentUV[2] };
                             }
                             uvs[index].AddRange(currentUV);
@@ -334,15 +334,15 @@ public class MapLoader : MonoBehaviour {
                     new Vector2(tx, ty),
                     new Vector2(tx, ty-th)
                             };
-                            if ((tile.SpriteEffects & X_UniTMX.SpriteEffects.FlipDiagonally) == X_UniTMX.SpriteEffects.FlipDiagonally)
+                            if ((tile.SpriteEffects & SpriteEffects.FlipDiagonally) == SpriteEffects.FlipDiagonally)
                             {
                                 currentUV = new Vector2[] { currentUV[3], currentUV[1], currentUV[2], currentUV[0] };
                             }
-                            if ((tile.SpriteEffects & X_UniTMX.SpriteEffects.FlipHorizontally) == X_UniTMX.SpriteEffects.FlipHorizontally)
+                            if ((tile.SpriteEffects & SpriteEffects.FlipHorizontally) == SpriteEffects.FlipHorizontally)
                             {
                                 currentUV = new Vector2[] { currentUV[2], currentUV[3], currentUV[0], currentUV[1] };
                             }
-                            if ((tile.SpriteEffects & X_UniTMX.SpriteEffects.FlipVertically) == X_UniTMX.SpriteEffects.FlipVertically)
+                            if ((tile.SpriteEffects & SpriteEffects.FlipVertically) == SpriteEffects.FlipVertically)
                             {
                                 currentUV = new Vector2[] { currentUV[1], currentUV[0], currentUV[3], currentUV[2] };
                             }

@@ -307,7 +307,7 @@ public class MapRule : IMapRule {
 				double characterX = mapX + stepX;
 				double characterY = mapY + stepY;
 
-				var nearest = mapData.GetNearestMapPositions(new UnityEngine.Vector2((float) characterX, (float) characterY));
+				var nearest = mapData.GetNearestMapPositions(new Vector2((float) characterX, (float) characterY));
 
 				for (int i = 0; i < nearest.Count; ++i) {
 					var near = nearest[i];
