@@ -112,7 +112,7 @@ public class CameraPlayer : MonoBehaviour
             if (velocityLerpData != null)
             {
                 velocityLerpData.Update(Time.deltaTime);
-                target += velocityLerpData.CurrentPosition(); ;
+                target += velocityLerpData.CurrentPosition();
             }
 
             if (shakeLerpData != null)
