@@ -55,16 +55,16 @@ public class SetTextFromValue : MonoBehaviour
 
 		if (useFormat)
 		{
-			List<string> s = new List<string>();
+			List<string> values = new List<string>();
 
 			// One argument per target, in target order, so {0} is targets[0]; a format index past
 			// targets.Length throws FormatException.
 			for (int i = 0; i < targets.Length; i++)
 			{
-				s.Add((GetValue(targets[i]) * multiplier).ToString());
+				values.Add((GetValue(targets[i]) * multiplier).ToString());
             }
 			
-			finalString = string.Format(format, s.ToArray());
+			finalString = string.Format(format, values.ToArray());
         }
 
 		// Runs after the format step, so a matching label replaces the formatted string; the
