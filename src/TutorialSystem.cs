@@ -196,12 +196,12 @@ public class TutorialSystem {
 	/// <param name="playerData">Player data.</param>
 	public TutorialType GetNextTutorial(PlayerData playerData) {
 
-		Array array = Enum.GetValues(typeof(TutorialType));
+		Array tutorialTypes = Enum.GetValues(typeof(TutorialType));
 		// Enum.GetValues returns values sorted by their numeric value, so that order, not the
 		// order of Add in Init, decides which ready tutorial comes first.
-		for (int i = 0; i < array.Length; ++i) {
+		for (int i = 0; i < tutorialTypes.Length; ++i) {
 
-			TutorialType tutorialType = (TutorialType)array.GetValue(i);
+			TutorialType tutorialType = (TutorialType)tutorialTypes.GetValue(i);
 			if (tutorials.ContainsKey(tutorialType) && tutorials[tutorialType].Condition(playerData)) {
 				return tutorialType;
 			}
@@ -231,9 +231,9 @@ public class TutorialSystem {
 		if (cacheTutorialTypes == null) {
 
 			cacheTutorialTypes = new List<TutorialType>();
-			Array array = Enum.GetValues(typeof(TutorialType));
-			for (int i = 0; i < array.Length; ++i) {
-				cacheTutorialTypes.Add((TutorialType)array.GetValue(i));
+			Array tutorialTypes = Enum.GetValues(typeof(TutorialType));
+			for (int i = 0; i < tutorialTypes.Length; ++i) {
+				cacheTutorialTypes.Add((TutorialType)tutorialTypes.GetValue(i));
 			}
 		}
 			
