@@ -433,8 +433,8 @@ public class C_GameManager : MonoBehaviour {
                 // Values over 99 show as 99.
                 float currentSecondaryWeaponDelay = (1f / (gladiator.WeaponSecondary.CurrentWeaponData.BurnAddPerSecond * gladiator.WeaponSecondary.CurrentWeaponData.ShootDelay));
                 float currentSecondaryWeapon = Mathf.Ceil(currentSecondaryWeaponDelay - (currentSecondaryWeaponDelay * gladiator.secondaryWeaponBurnPourc));
-                SecondaryWeapon.transform.FindChild("10").GetComponent<PlayerInterfaceNumberColor>().CurrentDigit = (float)currentSecondaryWeapon > 99 ? 9 : (int)(currentSecondaryWeapon / 10f);
-                SecondaryWeapon.transform.FindChild("1").GetComponent<PlayerInterfaceNumberColor>().CurrentDigit = (float)currentSecondaryWeapon > 99 ? 9 : (int)(currentSecondaryWeapon % 10f);
+                SecondaryWeapon.transform.FindChild("10").GetComponent<PlayerInterfaceNumberColor>().CurrentDigit = currentSecondaryWeapon > 99 ? 9 : (int)(currentSecondaryWeapon / 10f);
+                SecondaryWeapon.transform.FindChild("1").GetComponent<PlayerInterfaceNumberColor>().CurrentDigit = currentSecondaryWeapon > 99 ? 9 : (int)(currentSecondaryWeapon % 10f);
                 SecondaryWeapon.transform.FindChild("Value").GetComponent<Image>().fillAmount = 1f - (minusSquare * nbShiftSquare);
                 SecondaryWeapon.transform.FindChild("Weapon").GetComponent<Image>().sprite = gladiator.WeaponSecondary.CurrentWeaponData.WeaponType.GetWeaponGameData().icon;
             }
