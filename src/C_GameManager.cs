@@ -501,7 +501,7 @@ public class C_GameManager : MonoBehaviour {
         MusicData.INSTANCE.ForceMusicTwoVolume(true);
         SoundsData.INSTANCE.PlayGameSound(SoundsGame_Enum.GLADIATOR_ONDEAD);
         string[] deadText = { "You died", "Nope", "Git gud", "Rekt" , "EZ", "Yolo", "Scrub", "Yo", "Try again mofo", "Shit" };
-        this.deadText.transform.FindChild("DeadText").GetComponent<Text>().text = deadText[UnityEngine.Random.Range(0, deadText.Length)];
+        this.deadText.transform.FindChild("DeadText").GetComponent<Text>().text = deadText[Random.Range(0, deadText.Length)];
 
         yield return new WaitForSeconds(1);
         // The branch is chosen after one second, so a mode change during that second decides
