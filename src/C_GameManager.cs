@@ -500,8 +500,8 @@ public class C_GameManager : MonoBehaviour {
         MusicData.INSTANCE.musicMode = 0;
         MusicData.INSTANCE.ForceMusicTwoVolume(true);
         SoundsData.INSTANCE.PlayGameSound(SoundsGame_Enum.GLADIATOR_ONDEAD);
-        string[] deadText = { "You died", "Nope", "Git gud", "Rekt" , "EZ", "Yolo", "Scrub", "Yo", "Try again mofo", "Shit" };
-        this.deadText.transform.FindChild("DeadText").GetComponent<Text>().text = deadText[Random.Range(0, deadText.Length)];
+        string[] deadTexts = { "You died", "Nope", "Git gud", "Rekt" , "EZ", "Yolo", "Scrub", "Yo", "Try again mofo", "Shit" };
+        this.deadText.transform.FindChild("DeadText").GetComponent<Text>().text = deadTexts[Random.Range(0, deadTexts.Length)];
 
         yield return new WaitForSeconds(1);
         // The branch is chosen after one second, so a mode change during that second decides
