@@ -274,8 +274,7 @@ public class C_GameManager : MonoBehaviour {
                 GameObject[] LootPoints = GameObject.FindGameObjectsWithTag("Loot");
                 if (LootPoints.Length > 0) {
                     GameObject loot = LootPoints[Random.Range(0, LootPoints.Count())];
-                    Vector3 camTarget = loot.transform.position;
-                    camTargetPosition = new Vector3(camTarget.x, loot.transform.position.y, Camera.main.transform.position.z);
+                    camTargetPosition = new Vector3(loot.transform.position.x, loot.transform.position.y, Camera.main.transform.position.z);
                 }
                 else
                     camTargetPosition = new Vector3(MapLoader.INSTANCE.TiledMap.Width / 2, MapLoader.INSTANCE.TiledMap.Height / 2, Camera.main.transform.position.z);
@@ -645,8 +644,7 @@ public class C_GameManager : MonoBehaviour {
         while (t < 1f) {
             t += Time.deltaTime * 0.5f;
             float value = Mathf.Lerp(-Screen.width, 0f, Mathf.SmoothStep(0f, 1f, t));
-            RectTransform rect = score1;
-            rect.anchoredPosition = new Vector2(value, rect.anchoredPosition.y);
+            score1.anchoredPosition = new Vector2(value, score1.anchoredPosition.y);
             if (gsm2 != null) {
                 Color matColor = new Color(1f, 1f, 1f, 1f - Mathf.SmoothStep(0f, 1f, t));
                 Shader guiText = Shader.Find("GUI/Text Shader");
