@@ -605,22 +605,22 @@ public class C_GameManager : MonoBehaviour {
         // SCORE DISPLAY
         Transform scorePanel = scorePopup.transform.FindChild("Panel");
         scorePanel.FindChild("WinText").GetComponent<Text>().text = (isDraw ? "DRAW!\n" : string.Empty) + winningNames + " " + (winningPlayers.Count() == 1 ? "wins" : "win") + "!\n";
-        GladiatorSpriteManager gsm1 = null;
-        GladiatorSpriteManager gsm2 = null;
+        GladiatorSpriteManager winnerAvatar = null;
+        GladiatorSpriteManager winnerShadow = null;
         Image[] oldAvatarShadowChildsMat = null;
         if (!isDraw && bestPlayer != null) {
-            gsm1 = scorePopup.transform.FindChild("Gagnant").FindChild("True").GetComponent<GladiatorSpriteManager>();
-            gsm2 = scorePopup.transform.FindChild("Gagnant").FindChild("Shadow").GetComponent<GladiatorSpriteManager>();
-            gsm1.avatar = (GladiatorAvatarEnum)bestPlayer.avatarId;
-            gsm1.color = bestPlayer.playerTeam;
-            gsm2.avatar = (GladiatorAvatarEnum)bestPlayer.avatarId;
-            gsm2.color = bestPlayer.playerTeam;
-            gsm1.SetProperties();
-            gsm1.avatar.UpdateSpriteTileset(gsm1);
-            gsm2.SetProperties();
-            gsm2.avatar.UpdateSpriteTileset(gsm2, true);
+            winnerAvatar = scorePopup.transform.FindChild("Gagnant").FindChild("True").GetComponent<GladiatorSpriteManager>();
+            winnerShadow = scorePopup.transform.FindChild("Gagnant").FindChild("Shadow").GetComponent<GladiatorSpriteManager>();
+            winnerAvatar.avatar = (GladiatorAvatarEnum)bestPlayer.avatarId;
+            winnerAvatar.color = bestPlayer.playerTeam;
+            winnerShadow.avatar = (GladiatorAvatarEnum)bestPlayer.avatarId;
+            winnerShadow.color = bestPlayer.playerTeam;
+            winnerAvatar.SetProperties();
+            winnerAvatar.avatar.UpdateSpriteTileset(winnerAvatar);
+            winnerShadow.SetProperties();
+            winnerShadow.avatar.UpdateSpriteTileset(winnerShadow, true);
             // TEXT IMAGE PLUGIN
-            oldAvatarShadowChildsMat = gsm2.GetComponentsInChildren<Image>();
+            oldAvatarShadowChildsMat = winnerShadow.GetComponentsInChildren<Image>();
             // The shadow avatar is redrawn with the text shader so it shows as a flat silhouette.
             // It fades to transparent as the panel slides in.
             Shader guiText = Shader.Find("GUI/Text Shader");
@@ -632,8 +632,8 @@ public class C_GameManager : MonoBehaviour {
             scorePopup.transform.FindChild("Gagnant").gameObject.SetActive(false);
         }
 
-        RectTransform score1 = (RectTransform)scorePanel;
-        score1.anchoredPosition = new Vector2(-Screen.width, score1.anchoredPosition.y);
+        RectTransform scorePanelRect = (RectTransform)scorePanel;
+        scorePanelRect.anchoredPosition = new Vector2(-Screen.width, scorePanelRect.anchoredPosition.y);
         AudioSource audioEndSound = GetComponent<AudioSource>();
         // Wait one frame so the layout is built before the slide starts.
         yield return new WaitForEndOfFrame();
@@ -644,8 +644,8 @@ public class C_GameManager : MonoBehaviour {
         while (t < 1f) {
             t += Time.deltaTime * 0.5f;
             float value = Mathf.Lerp(-Screen.width, 0f, Mathf.SmoothStep(0f, 1f, t));
-            score1.anchoredPosition = new Vector2(value, score1.anchoredPosition.y);
-            if (gsm2 != null) {
+            scorePanelRect.anchoredPosition = new Vector2(value, scorePanelRect.anchoredPosition.y);
+            if (winnerShadow != null) {
                 Color matColor = new Color(1f, 1f, 1f, 1f - Mathf.SmoothStep(0f, 1f, t));
                 Shader guiText = Shader.Find("GUI/Text Shader");
                 foreach (var img in oldAvatarShadowChildsMat) {
@@ -655,7 +655,7 @@ public class C_GameManager : MonoBehaviour {
             }
             yield return new WaitForEndOfFrame();
         }
-        score1.anchoredPosition = new Vector2(0f, score1.anchoredPosition.y);
+        scorePanelRect.anchoredPosition = new Vector2(0f, scorePanelRect.anchoredPosition.y);
 
         yield return new WaitForSeconds(2.0f);
 
@@ -669,8 +669,8 @@ public class C_GameManager : MonoBehaviour {
             PlayerData pd = go.GetComponent<PlayerData>();
             if (pd == null) continue;
 
-            GladiatorAvatarColorEnum gaca = (GladiatorAvatarColorEnum)pd.playerTeam;
-            string colorHex = Tools.ColorToHex(GladiatorAvatarColorEnum_Extension.GetTeamColor(gaca));
+            GladiatorAvatarColorEnum teamColor = (GladiatorAvatarColorEnum)pd.playerTeam;
+            string colorHex = Tools.ColorToHex(GladiatorAvatarColorEnum_Extension.GetTeamColor(teamColor));
             scoreInfo.FindChild("Score").FindChild(players[currentPlayer]).FindChild("Nom").GetComponent<Text>().text = "<color=#" + colorHex + ">" + pd.playerName + "</color>";
             scoreInfo.FindChild("Score").FindChild(players[currentPlayer]).FindChild("Score").GetComponent<Text>().text = "<color=#" + colorHex + ">" + pd.score.ToString() + "</color>";
             scoreInfo.FindChild("Score").FindChild(players[currentPlayer]).FindChild("Level").GetComponent<Text>().text = "<color=#" + colorHex + ">" + pd.nbSkills.ToString() + "</color>";
