@@ -454,9 +454,9 @@ public class C_GameManager : MonoBehaviour {
             } else {
                 // timeLeft counts down to the lobby return. It is clamped so it never shows a
                 // negative number.
-                int gminute = Mathf.CeilToInt(PlayerData.LOCAL_PLAYERDATA.timeLeft);
-				if (gminute < 0) gminute = 0;
-                endText.text = "Back to lobby in <color='#E6E6E6FF'>" + gminute + " second" + (gminute > 1 ? "s" : string.Empty) + "</color>";
+                int secondsLeft = Mathf.CeilToInt(PlayerData.LOCAL_PLAYERDATA.timeLeft);
+				if (secondsLeft < 0) secondsLeft = 0;
+                endText.text = "Back to lobby in <color='#E6E6E6FF'>" + secondsLeft + " second" + (secondsLeft > 1 ? "s" : string.Empty) + "</color>";
             }
         }
     }
