@@ -274,8 +274,7 @@ public class C_GameManager : MonoBehaviour {
                 GameObject[] LootPoints = GameObject.FindGameObjectsWithTag("Loot");
                 if (LootPoints.Length > 0) {
                     GameObject loot = LootPoints[Random.Range(0, LootPoints.Count())];
-                    Vector3 camTarget = loot.transform.position;
-                    camTargetPosition = new Vector3(camTarget.x, loot.transform.position.y, Camera.main.transform.position.z);
+                    camTargetPosition = new Vector3(loot.transform.position.x, loot.transform.position.y, Camera.main.transform.position.z);
                 }
                 else
                     camTargetPosition = new Vector3(MapLoader.INSTANCE.TiledMap.Width / 2, MapLoader.INSTANCE.TiledMap.Height / 2, Camera.main.transform.position.z);
@@ -433,8 +432,8 @@ public class C_GameManager : MonoBehaviour {
                 // Values over 99 show as 99.
                 float currentSecondaryWeaponDelay = (1f / (gladiator.WeaponSecondary.CurrentWeaponData.BurnAddPerSecond * gladiator.WeaponSecondary.CurrentWeaponData.ShootDelay));
                 float currentSecondaryWeapon = Mathf.Ceil(currentSecondaryWeaponDelay - (currentSecondaryWeaponDelay * gladiator.secondaryWeaponBurnPourc));
-                SecondaryWeapon.transform.FindChild("10").GetComponent<PlayerInterfaceNumberColor>().CurrentDigit = (float)currentSecondaryWeapon > 99 ? 9 : (int)(currentSecondaryWeapon / 10f);
-                SecondaryWeapon.transform.FindChild("1").GetComponent<PlayerInterfaceNumberColor>().CurrentDigit = (float)currentSecondaryWeapon > 99 ? 9 : (int)(currentSecondaryWeapon % 10f);
+                SecondaryWeapon.transform.FindChild("10").GetComponent<PlayerInterfaceNumberColor>().CurrentDigit = currentSecondaryWeapon > 99 ? 9 : (int)(currentSecondaryWeapon / 10f);
+                SecondaryWeapon.transform.FindChild("1").GetComponent<PlayerInterfaceNumberColor>().CurrentDigit = currentSecondaryWeapon > 99 ? 9 : (int)(currentSecondaryWeapon % 10f);
                 SecondaryWeapon.transform.FindChild("Value").GetComponent<Image>().fillAmount = 1f - (minusSquare * nbShiftSquare);
                 SecondaryWeapon.transform.FindChild("Weapon").GetComponent<Image>().sprite = gladiator.WeaponSecondary.CurrentWeaponData.WeaponType.GetWeaponGameData().icon;
             }
@@ -455,9 +454,9 @@ public class C_GameManager : MonoBehaviour {
             } else {
                 // timeLeft counts down to the lobby return. It is clamped so it never shows a
                 // negative number.
-                int gminute = Mathf.CeilToInt(PlayerData.LOCAL_PLAYERDATA.timeLeft);
-				if (gminute < 0) gminute = 0;
-                endText.text = "Back to lobby in <color='#E6E6E6FF'>" + gminute + " second" + (gminute > 1 ? "s" : string.Empty) + "</color>";
+                int secondsLeft = Mathf.CeilToInt(PlayerData.LOCAL_PLAYERDATA.timeLeft);
+				if (secondsLeft < 0) secondsLeft = 0;
+                endText.text = "Back to lobby in <color='#E6E6E6FF'>" + secondsLeft + " second" + (secondsLeft > 1 ? "s" : string.Empty) + "</color>";
             }
         }
     }
@@ -500,8 +499,8 @@ public class C_GameManager : MonoBehaviour {
         MusicData.INSTANCE.musicMode = 0;
         MusicData.INSTANCE.ForceMusicTwoVolume(true);
         SoundsData.INSTANCE.PlayGameSound(SoundsGame_Enum.GLADIATOR_ONDEAD);
-        string[] deadText = { "You died", "Nope", "Git gud", "Rekt" , "EZ", "Yolo", "Scrub", "Yo", "Try again mofo", "Shit" };
-        this.deadText.transform.FindChild("DeadText").GetComponent<Text>().text = deadText[UnityEngine.Random.Range(0, deadText.Length)];
+        string[] deadTexts = { "You died", "Nope", "Git gud", "Rekt" , "EZ", "Yolo", "Scrub", "Yo", "Try again mofo", "Shit" };
+        this.deadText.transform.FindChild("DeadText").GetComponent<Text>().text = deadTexts[Random.Range(0, deadTexts.Length)];
 
         yield return new WaitForSeconds(1);
         // The branch is chosen after one second, so a mode change during that second decides
@@ -606,22 +605,22 @@ public class C_GameManager : MonoBehaviour {
         // SCORE DISPLAY
         Transform scorePanel = scorePopup.transform.FindChild("Panel");
         scorePanel.FindChild("WinText").GetComponent<Text>().text = (isDraw ? "DRAW!\n" : string.Empty) + winningNames + " " + (winningPlayers.Count() == 1 ? "wins" : "win") + "!\n";
-        GladiatorSpriteManager gsm1 = null;
-        GladiatorSpriteManager gsm2 = null;
+        GladiatorSpriteManager winnerAvatar = null;
+        GladiatorSpriteManager winnerShadow = null;
         Image[] oldAvatarShadowChildsMat = null;
         if (!isDraw && bestPlayer != null) {
-            gsm1 = scorePopup.transform.FindChild("Gagnant").FindChild("True").GetComponent<GladiatorSpriteManager>();
-            gsm2 = scorePopup.transform.FindChild("Gagnant").FindChild("Shadow").GetComponent<GladiatorSpriteManager>();
-            gsm1.avatar = (GladiatorAvatarEnum)bestPlayer.avatarId;
-            gsm1.color = bestPlayer.playerTeam;
-            gsm2.avatar = (GladiatorAvatarEnum)bestPlayer.avatarId;
-            gsm2.color = bestPlayer.playerTeam;
-            gsm1.SetProperties();
-            gsm1.avatar.UpdateSpriteTileset(gsm1);
-            gsm2.SetProperties();
-            gsm2.avatar.UpdateSpriteTileset(gsm2, true);
+            winnerAvatar = scorePopup.transform.FindChild("Gagnant").FindChild("True").GetComponent<GladiatorSpriteManager>();
+            winnerShadow = scorePopup.transform.FindChild("Gagnant").FindChild("Shadow").GetComponent<GladiatorSpriteManager>();
+            winnerAvatar.avatar = (GladiatorAvatarEnum)bestPlayer.avatarId;
+            winnerAvatar.color = bestPlayer.playerTeam;
+            winnerShadow.avatar = (GladiatorAvatarEnum)bestPlayer.avatarId;
+            winnerShadow.color = bestPlayer.playerTeam;
+            winnerAvatar.SetProperties();
+            winnerAvatar.avatar.UpdateSpriteTileset(winnerAvatar);
+            winnerShadow.SetProperties();
+            winnerShadow.avatar.UpdateSpriteTileset(winnerShadow, true);
             // TEXT IMAGE PLUGIN
-            oldAvatarShadowChildsMat = gsm2.GetComponentsInChildren<Image>();
+            oldAvatarShadowChildsMat = winnerShadow.GetComponentsInChildren<Image>();
             // The shadow avatar is redrawn with the text shader so it shows as a flat silhouette.
             // It fades to transparent as the panel slides in.
             Shader guiText = Shader.Find("GUI/Text Shader");
@@ -633,8 +632,8 @@ public class C_GameManager : MonoBehaviour {
             scorePopup.transform.FindChild("Gagnant").gameObject.SetActive(false);
         }
 
-        RectTransform score1 = (RectTransform)scorePanel;
-        score1.anchoredPosition = new Vector2(-Screen.width, score1.anchoredPosition.y);
+        RectTransform scorePanelRect = (RectTransform)scorePanel;
+        scorePanelRect.anchoredPosition = new Vector2(-Screen.width, scorePanelRect.anchoredPosition.y);
         AudioSource audioEndSound = GetComponent<AudioSource>();
         // Wait one frame so the layout is built before the slide starts.
         yield return new WaitForEndOfFrame();
@@ -645,9 +644,8 @@ public class C_GameManager : MonoBehaviour {
         while (t < 1f) {
             t += Time.deltaTime * 0.5f;
             float value = Mathf.Lerp(-Screen.width, 0f, Mathf.SmoothStep(0f, 1f, t));
-            RectTransform rect = score1;
-            rect.anchoredPosition = new Vector2(value, rect.anchoredPosition.y);
-            if (gsm2 != null) {
+            scorePanelRect.anchoredPosition = new Vector2(value, scorePanelRect.anchoredPosition.y);
+            if (winnerShadow != null) {
                 Color matColor = new Color(1f, 1f, 1f, 1f - Mathf.SmoothStep(0f, 1f, t));
                 Shader guiText = Shader.Find("GUI/Text Shader");
                 foreach (var img in oldAvatarShadowChildsMat) {
@@ -657,7 +655,7 @@ public class C_GameManager : MonoBehaviour {
             }
             yield return new WaitForEndOfFrame();
         }
-        score1.anchoredPosition = new Vector2(0f, score1.anchoredPosition.y);
+        scorePanelRect.anchoredPosition = new Vector2(0f, scorePanelRect.anchoredPosition.y);
 
         yield return new WaitForSeconds(2.0f);
 
@@ -671,8 +669,8 @@ public class C_GameManager : MonoBehaviour {
             PlayerData pd = go.GetComponent<PlayerData>();
             if (pd == null) continue;
 
-            GladiatorAvatarColorEnum gaca = (GladiatorAvatarColorEnum)pd.playerTeam;
-            string colorHex = Tools.ColorToHex(GladiatorAvatarColorEnum_Extension.GetTeamColor(gaca));
+            GladiatorAvatarColorEnum teamColor = (GladiatorAvatarColorEnum)pd.playerTeam;
+            string colorHex = Tools.ColorToHex(GladiatorAvatarColorEnum_Extension.GetTeamColor(teamColor));
             scoreInfo.FindChild("Score").FindChild(players[currentPlayer]).FindChild("Nom").GetComponent<Text>().text = "<color=#" + colorHex + ">" + pd.playerName + "</color>";
             scoreInfo.FindChild("Score").FindChild(players[currentPlayer]).FindChild("Score").GetComponent<Text>().text = "<color=#" + colorHex + ">" + pd.score.ToString() + "</color>";
             scoreInfo.FindChild("Score").FindChild(players[currentPlayer]).FindChild("Level").GetComponent<Text>().text = "<color=#" + colorHex + ">" + pd.nbSkills.ToString() + "</color>";
