@@ -68,7 +68,7 @@ public class Destructible : NetworkBehaviour
 
 		if (spawnOnDead != null)
 		{
-			GameObject go = Instantiate(spawnOnDead, transform.position.Duplicate(), Quaternion.identity);
+			GameObject go = Instantiate(spawnOnDead, transform.position.Duplicate(), Quaternion.identity) as GameObject;
 			ExplodeInTime explodeInTime = go.GetComponent<ExplodeInTime>();
 			if (explodeInTime != null)
 				explodeInTime.Author = breaker;

@@ -404,7 +404,7 @@ public class MapLoader : MonoBehaviour {
                     if (shadowTiles && layer.GetPropertyAsString("shadow") == "1")
                     {
                         // Add a shadow copy
-                        GameObject shadow = GameObject.Instantiate(layerObject);
+                        GameObject shadow = (GameObject)GameObject.Instantiate(layerObject);
                         shadow.name = textures[t].name + "_shadow";
                         shadow.transform.parent = layer.LayerGameObject.transform;
                         // The shadow copy is shifted down slightly and pushed behind the layer on

@@ -103,7 +103,7 @@ public class MapRule : IMapRule {
 					light = orangeMapLight;
 				
 				// The light sits one unit along z from the tile position.
-				GameObject lightInstance = Instantiate(light, position.Duplicate(-1), Quaternion.Euler(new Vector3(0, 0, lightRotation)));
+				GameObject lightInstance = Instantiate(light, position.Duplicate(-1), Quaternion.Euler(new Vector3(0, 0, lightRotation))) as GameObject;
 
 				lightInstance.transform.parent = lightLayer.transform;
 				
@@ -191,7 +191,7 @@ public class MapRule : IMapRule {
 			dx -= (1 - w)/2.0f;
 			dy += (1 - h)/2.0f;
 			
-			GameObject colision = Instantiate(grille, position, Quaternion.identity);
+			GameObject colision = Instantiate(grille, position, Quaternion.identity) as GameObject;
 			colision.transform.parent = tileLayer.LayerGameObject.transform;
 			colision.isStatic = true;
 			
@@ -203,7 +203,7 @@ public class MapRule : IMapRule {
 			
 			return tileLayer.Name.ToLower().Equals("grillecollision") ? TileMapState.NONE : TileMapState.OBJECT;
 		} else if (tileLayer.Name.ToLower().Equals("collision")) {
-			BoxCollider2D colision = Instantiate(particleCollision, position, Quaternion.identity);
+			BoxCollider2D colision = Instantiate(particleCollision, position, Quaternion.identity) as BoxCollider2D;
 			colision.transform.parent = particleCollisionLayer.transform;
 			colision.transform.localPosition = position;
 			colision.gameObject.isStatic = true;

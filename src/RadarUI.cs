@@ -119,7 +119,7 @@ public class RadarUI : MonoBehaviour {
 
 	void CreateRadarElement(GameObject author, Gladiator glad, float duration, bool isEnemySprite)
 	{
-		RadarElement element = Instantiate(prefab, Vector3.zero, Quaternion.identity);
+		RadarElement element = Instantiate(prefab, Vector3.zero, Quaternion.identity) as RadarElement;
 		element.transform.SetParent(transform, false);
 		element.transform.localPosition = Vector3.zero;
 
