@@ -250,9 +250,9 @@ public class Bullet : IBulletComponent
 		CleanBufferedBullets();
 		if (Bullet.bufferedBullets.Count() > 0)
 		{
-			Bullet component = Bullet.bufferedBullets[0].GetComponent<Bullet>();
+			Bullet bullet = Bullet.bufferedBullets[0].GetComponent<Bullet>();
 			Bullet.bufferedBullets.RemoveAt(0);
-			return component;
+			return bullet;
 		}
 		return null;
 	}
@@ -316,8 +316,8 @@ public class Bullet : IBulletComponent
 		// at the lagging synced position.
 		if (this.isPositionPredicted && !NetworkServer.active && PlayerData.LOCAL_PLAYERDATA.CurrentGladiator != null && PlayerData.LOCAL_PLAYERDATA.playerId == this.PlayerIdAuthor)
 		{
-			Gladiator component = PlayerData.LOCAL_PLAYERDATA.CurrentGladiator.GetComponent<Gladiator>();
-			Vector3 shootOutPosition = component.GetShootOutPosition(this.GetComponent<BulletNetwork>()._currentDirection, base.transform.localScale.x);
+			Gladiator localGladiator = PlayerData.LOCAL_PLAYERDATA.CurrentGladiator.GetComponent<Gladiator>();
+			Vector3 shootOutPosition = localGladiator.GetShootOutPosition(this.GetComponent<BulletNetwork>()._currentDirection, base.transform.localScale.x);
 			base.transform.position = Extension.Duplicate(shootOutPosition, base.transform.position.z);
 		}
 		if (this.WeaponType > -1)
@@ -520,23 +520,23 @@ public class Bullet : IBulletComponent
 		base.transform.FindChild("Trail").GetComponent<TrailRenderer>().Clear();
 		base.transform.FindChild("Trail").gameObject.SetActive(false);
 		base.GetComponent<SpriteRenderer>().enabled = false;
-		Vector3 targetPosition = base.transform.position.Duplicate();
+		Vector3 lastPosition = base.transform.position.Duplicate();
 		base.transform.position = new Vector3(-10000f, -10000f, 10000f);
 		// Visual effects are skipped once the match is over.
 		if (!(GameState.INSTANCE.State == GameStateEnum.FINISH))
 		{
-			Vector3 targetPosition2 = targetPosition;
+			Vector3 effectPosition = lastPosition;
 			float offset = Random.Range(0.1f, 0.5f);
 			// The effect goes a little further along the path, by the direction kept before zeroing.
-			targetPosition2 += direction.ToVector3(0f) * offset;
+			effectPosition += direction.ToVector3(0f) * offset;
 			if (this.ExplosionLevel <= 0f)
 			{
-				Object.Instantiate(this.destroyEffect, targetPosition2, Quaternion.identity);
+				Object.Instantiate(this.destroyEffect, effectPosition, Quaternion.identity);
 			}
 			else
 			{
 				Explosion explosion = GameCoreFunction.BuildExplosion(this.ExplosionLevel, this.explosionLayerMask, this.explosionCollisionLayerMask);
-				explosion.InstantiateGraphicsAndSounds(targetPosition2 + Vector3.back * 0.1f);
+				explosion.InstantiateGraphicsAndSounds(effectPosition + Vector3.back * 0.1f);
 			}
 		}
 	}
@@ -550,21 +550,21 @@ public class Bullet : IBulletComponent
 
 	public void UpdateBushCollision()
 	{
-		GameObject gameObject = Enumerable.FirstOrDefault(Enumerable.Where(GameObject.FindGameObjectsWithTag("Gladiator"), (GameObject g) => g.GetComponent<Gladiator>() != null && g.GetComponent<Gladiator>().IdPlayer == this.PlayerIdAuthor));
+		GameObject authorObject = Enumerable.FirstOrDefault(Enumerable.Where(GameObject.FindGameObjectsWithTag("Gladiator"), (GameObject g) => g.GetComponent<Gladiator>() != null && g.GetComponent<Gladiator>().IdPlayer == this.PlayerIdAuthor));
 		if (Bush.hiddenGladiators != null)
 		{
-			foreach (int current in Bush.hiddenGladiators.Keys)
+			foreach (int bushId in Bush.hiddenGladiators.Keys)
 			{
-				using (List<GladiatorBushData>.Enumerator enumerator2 = Bush.hiddenGladiators[current].GetEnumerator())
+				using (List<GladiatorBushData>.Enumerator enumerator = Bush.hiddenGladiators[bushId].GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (enumerator.MoveNext())
 					{
-						GladiatorBushData gbd = enumerator2.Current;
+						GladiatorBushData gbd = enumerator.Current;
 						if (!(gbd.gladiator == null) && gbd.gladiator.IdPlayer != this.PlayerIdAuthor)
 						{
 							// Burning shots still hit gladiators hidden in bushes; others pass
 							// through those the author cannot see.
-							bool ignore = gbd.gladiator.IsBushInvisible((!(gameObject != null)) ? null : gameObject.GetComponent<Gladiator>()) && !this.canBurn;
+							bool ignore = gbd.gladiator.IsBushInvisible((!(authorObject != null)) ? null : authorObject.GetComponent<Gladiator>()) && !this.canBurn;
 							Physics2D.IgnoreCollision(base.GetComponent<Collider2D>(), gbd.gladiator.GetComponent<Collider2D>(), ignore);
 						}
 					}
