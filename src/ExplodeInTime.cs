@@ -97,16 +97,16 @@ public class ExplodeInTime : NetworkBehaviour
 		if (this.timerTilt.IsDone())
 		{
 			this.timerTilt.ResetSynchro();
-			SpriteRenderer component = base.GetComponent<SpriteRenderer>();
-			if (component.material.shader.Equals(this.shaderGUItext))
+			SpriteRenderer spriteRenderer = base.GetComponent<SpriteRenderer>();
+			if (spriteRenderer.material.shader.Equals(this.shaderGUItext))
 			{
-				component.material.shader = this.shaderGUIclassic;
-				component.color = Color.red;
+				spriteRenderer.material.shader = this.shaderGUIclassic;
+				spriteRenderer.color = Color.red;
 			}
 			else
 			{
-				component.material.shader = this.shaderGUItext;
-				component.color = Color.white;
+				spriteRenderer.material.shader = this.shaderGUItext;
+				spriteRenderer.color = Color.white;
 			}
 		}
 	}
