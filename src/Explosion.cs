@@ -58,8 +58,7 @@ public class Explosion
 	
 	public void InstantiateGraphicsAndSounds(Vector3 position)
 	{
-		Quaternion quat = Quaternion.identity;
-		GameObject exp = Object.Instantiate(GameData.SINGLETON.ExplosionPrefab, position, quat) as GameObject;
+		GameObject exp = Object.Instantiate(GameData.SINGLETON.ExplosionPrefab, position, Quaternion.identity);
 		
 		// Scale grows with the damage radius; a radius of 1.5 gives 2, then a random spread of
 		// plus or minus five percent.
@@ -80,7 +79,7 @@ public class Explosion
 		Vector3 auraPosition = position.Duplicate(wallLayer.transform.position.z) + Vector3.forward * 0.001f;
 		exp.transform.FindChild("Aura").transform.position = auraPosition;
 
-		SoundsData.INSTANCE.PlayGameSound(SoundsGame_Enum.WEAPONS_EXPLOSION, (Vector3)position.ToVector2(), 0.75f, UnityEngine.Random.Range(0.95f, 1.05f));
+		SoundsData.INSTANCE.PlayGameSound(SoundsGame_Enum.WEAPONS_EXPLOSION, position.ToVector2(), 0.75f, UnityEngine.Random.Range(0.95f, 1.05f));
 	}
 
 }
