@@ -431,7 +431,7 @@ public class Gladiator : NetworkBehaviour
             Health health = GetComponent<Health>();
 
             // Truncated to a whole percentage from 0 to 100; e.g. 33.9 % is sent as 33.
-            currentPourcHP = (int)(((float)health.current / health.maximum) * 100);
+            currentPourcHP = (int)((health.current / health.maximum) * 100);
             isInvincible = health.Invincible;
 
             clientCurrentDashCount = JumpCharges;
@@ -658,8 +658,7 @@ public class Gladiator : NetworkBehaviour
 
     public Vector3 GetShootOutPosition(Vector2 direction, float bulletSize)
     {
-        Vector3 result = shootOut.position.Duplicate(transform.position.z) + direction.ToVector3() * (bulletSize * shootOutDecal) + Vector3.forward * 0.01f;
-        return result;
+        return shootOut.position.Duplicate(transform.position.z) + direction.ToVector3() * (bulletSize * shootOutDecal) + Vector3.forward * 0.01f;
     }
 
     [Server]
@@ -965,7 +964,7 @@ public class Gladiator : NetworkBehaviour
 
     public void OnDestroy()
     {
-        GameObject go = GameObject.Instantiate(cadavrePrefab, transform.position.Duplicate(), Quaternion.identity) as GameObject;
+        GameObject go = GameObject.Instantiate(cadavrePrefab, transform.position.Duplicate(), Quaternion.identity);
         GladiatorSpriteManager sm = go.transform.GetChild(0).GetComponent<GladiatorSpriteManager>();
         DestroyAuto da = go.AddComponent<DestroyAuto>();
         // The corpse removes itself after 15 s.
@@ -990,7 +989,7 @@ public class Gladiator : NetworkBehaviour
 
         if (GameOptions.IsGraphicHighQuality)
         {
-            ParticleSystem blood = GameObject.Instantiate(bloodSplash, transform.position.Duplicate() + Vector3.forward * 0.005f, Quaternion.identity) as ParticleSystem;
+            ParticleSystem blood = GameObject.Instantiate(bloodSplash, transform.position.Duplicate() + Vector3.forward * 0.005f, Quaternion.identity);
             // Particle count is bloodParticlePerPercent × half the maximum health; e.g. 100 HP
             // gives 50.
             blood.maxParticles = (int)(bloodParticlePerPercent * (GetComponent<Health>().maximum / 2));
