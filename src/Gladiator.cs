@@ -859,17 +859,17 @@ public class Gladiator : NetworkBehaviour
         float _maxHealth = GetComponent<Health>().maximum;
         
         //Spawn du pouvoir
-        float temp = 0;
+        float maxTimeLeftRatio = 0;
         PowerUp power = null;
         // Ends and removes every power-up, and drops only the unfinished one with the most time
         // left, if any.
         for (int i = PowerUps.Count - 1; i >= 0; i--)
         {
             PowerUp powerUpSelect = PowerUps[i];
-            if (powerUpSelect.timeLeftRatio > temp && !powerUpSelect.IsFinish())
+            if (powerUpSelect.timeLeftRatio > maxTimeLeftRatio && !powerUpSelect.IsFinish())
             {
                 power = powerUpSelect;
-                temp = power.timeLeftRatio;
+                maxTimeLeftRatio = power.timeLeftRatio;
             }
             powerUpSelect.EndPower();
             PowerUps.RemoveAt(i);
