@@ -186,8 +186,8 @@ public class GladiatorSpriteManager : MonoBehaviour
         float pixaletedAngle;
         bool back;
         bool droite;
-        float angle2;
-        float pixaletedAngle2;
+        float mirroredAngle;
+        float pixaletedMirroredAngle;
         float currentMagnitude;
 
         int dirAngleX;
@@ -204,12 +204,12 @@ public class GladiatorSpriteManager : MonoBehaviour
 
         // The mirrored arm (scale x of -1) uses the opposite angle so the weapon still points
         // along the aim.
-        angle2 = 180 + angle;
-        pixaletedAngle2 = this.pixaletedAngle(angle2);
+        mirroredAngle = 180 + angle;
+        pixaletedMirroredAngle = this.pixaletedAngle(mirroredAngle);
 
         if (this.brasMouvement != null)
         {
-            this.brasMouvement.transform.rotation = Quaternion.Euler(new Vector3(0, 0, (this.brasMouvement.transform.localScale.x == 1f ? pixaletedAngle : pixaletedAngle2)));
+            this.brasMouvement.transform.rotation = Quaternion.Euler(new Vector3(0, 0, (this.brasMouvement.transform.localScale.x == 1f ? pixaletedAngle : pixaletedMirroredAngle)));
             // Keeps the z magnitude and sets its sign from back, so the arm moves behind or in
             // front of the body.
             this.brasMouvement.localPosition = new Vector3(this.brasMouvement.localPosition.x, this.brasMouvement.localPosition.y,
@@ -728,8 +728,8 @@ public class GladiatorSpriteManager : MonoBehaviour
     private IEnumerator LightShootCurrent;
     IEnumerator LightShoot(float lightPower)
     {
-        Light l = this.bulletOut.GetComponent<Light>();
-        l.intensity = shootLightIntensity;
+        Light shootLight = this.bulletOut.GetComponent<Light>();
+        shootLight.intensity = shootLightIntensity;
 
         RefreshBrasWeaponPosition();
         if (this.bras != null)
@@ -745,7 +745,7 @@ public class GladiatorSpriteManager : MonoBehaviour
             // t reaches 1 after lightPower seconds; the light fades out by t = 0.5 while the
             // recoil returns over the full span.
             t += Time.deltaTime * (1f/lightPower);
-            l.intensity = Mathf.Lerp(shootLightIntensity, 0, Mathf.SmoothStep(0f, 1f, t*2f));
+            shootLight.intensity = Mathf.Lerp(shootLightIntensity, 0, Mathf.SmoothStep(0f, 1f, t*2f));
 
             float currentBrasWeaponMovementX = Mathf.Lerp(this.shootWeaponDecal, 0f, Mathf.SmoothStep(0f, 1f, t));
             RefreshBrasWeaponPosition();
@@ -756,7 +756,7 @@ public class GladiatorSpriteManager : MonoBehaviour
 
             yield return new WaitForEndOfFrame();
         }
-        l.intensity = 0;
+        shootLight.intensity = 0;
 
         // Restores the rest position at the end so no recoil offset is left behind.
         RefreshBrasWeaponPosition();
