@@ -56,7 +56,7 @@ public class Health : MonoBehaviour
 
     public float GetRatio()
     {
-        return ((float)current) / maximum;
+        return current / maximum;
     }
 
     public float Hit(GameObject author, float value)
