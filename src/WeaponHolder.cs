@@ -95,7 +95,7 @@ public class WeaponHolder : MonoBehaviour
 
 		// Chooses on which side the first extra bullet goes, so the spread is not always lopsided
 		// the same way.
-		int rand = UnityEngine.Random.Range(0, 2);
+		int rand = Random.Range(0, 2);
 
 		for(int aS = 0; aS <= this.BonusBulletCount; aS++)
 		{
@@ -132,7 +132,7 @@ public class WeaponHolder : MonoBehaviour
 	{
 		// Each bullet, the first one included, gets a random offset in the range plus or minus the
 		// inaccuracy.
-		float angleShoot = shootDirection.ToAngle(false) + (-1f * this.CurrentWeaponData.Inaccuracy + UnityEngine.Random.Range(0f, this.CurrentWeaponData.Inaccuracy * 2f));
+		float angleShoot = shootDirection.ToAngle(false) + (-1f * this.CurrentWeaponData.Inaccuracy + Random.Range(0f, this.CurrentWeaponData.Inaccuracy * 2f));
 		Vector2 direction = Tools.GetVectorDirectionFromAngle(angleShoot); 
 							
 		bool launch = false;
@@ -162,8 +162,7 @@ public class WeaponHolder : MonoBehaviour
 		// prefab's.
 		if(id == 0)
 		{
-			int currentWeaponIndex = (int)this.CurrentWeaponData.WeaponType;
-			bulletInstance.WeaponType = currentWeaponIndex;
+			bulletInstance.WeaponType = (int)this.CurrentWeaponData.WeaponType;
 		}
 		
 		// Stops the bullet from hitting the shooter's own collider.
