@@ -97,19 +97,19 @@ public class WeaponHolder : MonoBehaviour
 		// the same way.
 		int rand = Random.Range(0, 2);
 
-		for(int aS = 0; aS <= this.BonusBulletCount; aS++)
+		for(int bulletIndex = 0; bulletIndex <= this.BonusBulletCount; bulletIndex++)
 		{
-			if(aS == 0)
+			if(bulletIndex == 0)
 			{
-				this.MakeBullet(aS, spawnPosition, shootDirection);
+				this.MakeBullet(bulletIndex, spawnPosition, shootDirection);
 			}
 			else
 			{
 				// Extra bullets alternate sides in widening pairs: with a spread of 10, bullets 1
 				// and 2 go out at 10 degrees on opposite sides, bullets 3 and 4 at 20.
-				float angleShoot = shootDirection.ToAngle(false) + ((aS + rand) % 2 != 0 ? 1 : -1) * this.CurrentWeaponData.MultipleShotInaccuracy * ((aS - 1) / 2 + 1);
+				float angleShoot = shootDirection.ToAngle(false) + ((bulletIndex + rand) % 2 != 0 ? 1 : -1) * this.CurrentWeaponData.MultipleShotInaccuracy * ((bulletIndex - 1) / 2 + 1);
 				Vector2 direction = Tools.GetVectorDirectionFromAngle(angleShoot); 
-				this.MakeBullet(aS, spawnPosition, direction);
+				this.MakeBullet(bulletIndex, spawnPosition, direction);
 			}
 		}
 		shootedBullets = this.BonusBulletCount + 1;
