@@ -27,11 +27,11 @@ public static class SpecializationEnum_Extension
     public static int[] GetSkillBranchs(this SpecializationEnum spe) {
         switch (spe) {
             case SpecializationEnum.NONE:
-                int[] @return = new int[GameData.SKILL_BRANCH_COUNT];
-                @return[0] = UnityEngine.Random.Range(0, GameData.SKILL_BRANCH_COUNT);
-                @return[1] = (@return[0] + 1) % GameData.SKILL_BRANCH_COUNT;
-                @return[2] = (@return[1] + 1) % GameData.SKILL_BRANCH_COUNT;
-                return @return;
+                int[] branches = new int[GameData.SKILL_BRANCH_COUNT];
+                branches[0] = UnityEngine.Random.Range(0, GameData.SKILL_BRANCH_COUNT);
+                branches[1] = (branches[0] + 1) % GameData.SKILL_BRANCH_COUNT;
+                branches[2] = (branches[1] + 1) % GameData.SKILL_BRANCH_COUNT;
+                return branches;
             case SpecializationEnum.ATTAQUE:
                 return new int[2] { 0, 0 };
             case SpecializationEnum.RESISTANCE:
