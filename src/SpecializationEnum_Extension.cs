@@ -28,7 +28,7 @@ public static class SpecializationEnum_Extension
         switch (spe) {
             case SpecializationEnum.NONE:
                 int[] branches = new int[GameData.SKILL_BRANCH_COUNT];
-                branches[0] = UnityEngine.Random.Range(0, GameData.SKILL_BRANCH_COUNT);
+                branches[0] = Random.Range(0, GameData.SKILL_BRANCH_COUNT);
                 branches[1] = (branches[0] + 1) % GameData.SKILL_BRANCH_COUNT;
                 branches[2] = (branches[1] + 1) % GameData.SKILL_BRANCH_COUNT;
                 return branches;
@@ -58,7 +58,7 @@ public static class SpecializationEnum_Extension
     /// <summary>
     /// Index 0 is the unspecialized icon, and 1 to 3 follow the specialization order.
     /// </summary>
-    public static UnityEngine.Sprite GetSprite(this SpecializationEnum spe) {
+    public static Sprite GetSprite(this SpecializationEnum spe) {
         switch (spe) {
             case SpecializationEnum.ATTAQUE:
                 return GameData.SINGLETON.specialisationSprites[1];
