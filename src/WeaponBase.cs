@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 
-[System.Serializable]
+[Serializable]
 public abstract class WeaponBase : IWeaponData<WeaponEnum>
 {
     protected ModifierSystem skillSystem;
@@ -87,22 +87,22 @@ public abstract class WeaponBase : IWeaponData<WeaponEnum>
 
 
     public IBulletComponent BulletPrefab { get; set; }
-    public System.Action<GameObject, WeaponHolder, IBulletComponent> UpdateBullet
+    public Action<GameObject, WeaponHolder, IBulletComponent> UpdateBullet
     {
         get;
         protected set;
     }
-    public System.Action<GameObject, WeaponHolder, IBulletComponent> LateUpdateBullet
+    public Action<GameObject, WeaponHolder, IBulletComponent> LateUpdateBullet
     {
         get;
         protected set;
     }
-    public System.Action<GameObject, WeaponHolder> AfterShoot
+    public Action<GameObject, WeaponHolder> AfterShoot
     {
         get;
         protected set;
     }
-    public System.Action<GameObject, WeaponHolder> BeforeShoot
+    public Action<GameObject, WeaponHolder> BeforeShoot
     {
         get;
         protected set;
@@ -289,7 +289,7 @@ public static class WeaponEnum_Extension
         return 6;
     }
 }
-[System.Serializable]
+[Serializable]
 public class Weapon_Flame : WeaponBase
 {
     public Weapon_Flame(IBulletComponent bulletPrefab, ModifierSystem skillSystem) : base(bulletPrefab, skillSystem)
@@ -329,7 +329,7 @@ public class Weapon_Flame : WeaponBase
         get { return WeaponEnum.FLAME; }
     }
 }
-[System.Serializable]
+[Serializable]
 public class Weapon_GoldenGun : WeaponBase
 {
     public Weapon_GoldenGun(IBulletComponent bulletPrefab, ModifierSystem skillSystem) : base(bulletPrefab, skillSystem)
@@ -368,7 +368,7 @@ public class Weapon_GoldenGun : WeaponBase
         get { return WeaponEnum.GOLDENGUN; }
     }
 }
-[System.Serializable]
+[Serializable]
 public class Weapon_HMG : WeaponBase
 {
     public Weapon_HMG(IBulletComponent bulletPrefab, ModifierSystem skillSystem) : base(bulletPrefab, skillSystem)
@@ -404,7 +404,7 @@ public class Weapon_HMG : WeaponBase
         get { return WeaponEnum.HMG; }
     }
 }
-[System.Serializable]
+[Serializable]
 public class Weapon_Rocket : WeaponBase
 {
 
@@ -434,7 +434,7 @@ public class Weapon_Rocket : WeaponBase
         get { return WeaponEnum.ROCKET; }
     }
 }
-[System.Serializable]
+[Serializable]
 public class Weapon_CanonScie : WeaponBase
 {
     public Weapon_CanonScie(IBulletComponent bulletPrefab, ModifierSystem skillSystem) : base(bulletPrefab, skillSystem)
@@ -472,7 +472,7 @@ public class Weapon_CanonScie : WeaponBase
         get { return WeaponEnum.SHOTGUN; }
     }
 }
-[System.Serializable]
+[Serializable]
 public class Weapon_Sniper : WeaponBase
 {
     public Weapon_Sniper(IBulletComponent bulletPrefab, ModifierSystem skillSystem) : base(bulletPrefab, skillSystem)
@@ -503,7 +503,7 @@ public class Weapon_Sniper : WeaponBase
         get { return WeaponEnum.SNIPER; }
     }
 }
-[System.Serializable]
+[Serializable]
 public class Weapon_Tactical : WeaponBase
 {
     public Weapon_Tactical(IBulletComponent bulletPrefab, ModifierSystem skillSystem) : base(bulletPrefab, skillSystem)
