@@ -23,9 +23,9 @@ public abstract class WeaponBase : IWeaponData<WeaponEnum>
             Gladiator gladiator = author.GetComponent<Gladiator>();
             if (gladiator)
             {
-                float f = bullet.DamagePower;
-                f = gladiator.SkillSystem.UpdateValue(ModifierStatType.BULLET_DAMAGE, f);
-                bullet.DamagePower = f;
+                float damage = bullet.DamagePower;
+                damage = gladiator.SkillSystem.UpdateValue(ModifierStatType.BULLET_DAMAGE, damage);
+                bullet.DamagePower = damage;
             }
             // X and Y are scaled separately by the same BULLET_SIZE modifier and Z is kept, so the
             // bullet grows in the plane only.
