@@ -213,7 +213,7 @@ public static class WeaponEnum_Extension
         string specialDescription = string.Empty;
 
         //Colors
-        string yellow = "#F55";
+        string lRed = "#F55";
         string red = "#B00";
         string lGreen = "#AFA";
         string green = "#5F5";
@@ -245,7 +245,7 @@ public static class WeaponEnum_Extension
             case WeaponEnum.SHOTGUN:
                 damageText = $"<color='{green}'>50% x3</color>";
                 rofText = $"<color=''>2/seconds</color>";
-                accText = $"<color='{yellow}'>Low</color>";
+                accText = $"<color='{lRed}'>Low</color>";
                 heatText = $"<color=''>Normal</color>";
                 specialDescription = $"Shoots several bullets in a short range.\nLow effect at high range.";
                 break;
@@ -253,14 +253,14 @@ public static class WeaponEnum_Extension
                 damageText = $"<color=''>100%</color>";
                 rofText = $"<color=''>3/seconds</color>";
                 accText = $"<color='{green}'>Normal (Bouncing)</color>";
-                heatText = $"<color='{yellow}'>Low</color>";
+                heatText = $"<color='{lRed}'>Low</color>";
                 specialDescription = $"Loaded with bouncing bullets.\nBut which melts quickly.";
                 break;
             case WeaponEnum.SNIPER:
-                damageText = $"<color='{yellow}'>65%</color>";
+                damageText = $"<color='{lRed}'>65%</color>";
                 rofText = $"<color=''>1/seconds</color>";
                 accText = $"<color='{vGreen}'>Very high</color>";
-                heatText = $"<color='{yellow}'>Low</color>";
+                heatText = $"<color='{lRed}'>Low</color>";
                 specialDescription = $"Can hit distant targets at high velocity.\nLowest RoF and bad with multi-shots.";
                 break;
 
