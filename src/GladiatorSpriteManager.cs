@@ -319,8 +319,7 @@ public class GladiatorSpriteManager : MonoBehaviour
             
             this.secondaryWeaponHolderSprite.transform.localPosition = new Vector3(params_armure_secondaire.x, params_armure_secondaire.y,
 				params_armure_secondaire.z * (back && params_armure_secondaire.z > 0 ? -1 : (!back && params_armure_secondaire.z < 0 ? -1 : 1)));
-            Vector3 currentrotation = secondaryWeaponHolderSprite.transform.eulerAngles;
-            float currRotZArmureSecondaire = currentrotation.z;
+            float currRotZArmureSecondaire = secondaryWeaponHolderSprite.transform.eulerAngles.z;
 
             // Both targets are non-zero while a turn is in progress; they reset to zero once
             // rotation is within 0.01 degrees.
