@@ -95,21 +95,21 @@ public class WeaponHolder : MonoBehaviour
 
 		// Chooses on which side the first extra bullet goes, so the spread is not always lopsided
 		// the same way.
-		int rand = UnityEngine.Random.Range(0, 2);
+		int rand = Random.Range(0, 2);
 
-		for(int aS = 0; aS <= this.BonusBulletCount; aS++)
+		for(int bulletIndex = 0; bulletIndex <= this.BonusBulletCount; bulletIndex++)
 		{
-			if(aS == 0)
+			if(bulletIndex == 0)
 			{
-				this.MakeBullet(aS, spawnPosition, shootDirection);
+				this.MakeBullet(bulletIndex, spawnPosition, shootDirection);
 			}
 			else
 			{
 				// Extra bullets alternate sides in widening pairs: with a spread of 10, bullets 1
 				// and 2 go out at 10 degrees on opposite sides, bullets 3 and 4 at 20.
-				float angleShoot = shootDirection.ToAngle(false) + ((aS + rand) % 2 != 0 ? 1 : -1) * this.CurrentWeaponData.MultipleShotInaccuracy * ((aS - 1) / 2 + 1);
+				float angleShoot = shootDirection.ToAngle(false) + ((bulletIndex + rand) % 2 != 0 ? 1 : -1) * this.CurrentWeaponData.MultipleShotInaccuracy * ((bulletIndex - 1) / 2 + 1);
 				Vector2 direction = Tools.GetVectorDirectionFromAngle(angleShoot); 
-				this.MakeBullet(aS, spawnPosition, direction);
+				this.MakeBullet(bulletIndex, spawnPosition, direction);
 			}
 		}
 		shootedBullets = this.BonusBulletCount + 1;
@@ -132,7 +132,7 @@ public class WeaponHolder : MonoBehaviour
 	{
 		// Each bullet, the first one included, gets a random offset in the range plus or minus the
 		// inaccuracy.
-		float angleShoot = shootDirection.ToAngle(false) + (-1f * this.CurrentWeaponData.Inaccuracy + UnityEngine.Random.Range(0f, this.CurrentWeaponData.Inaccuracy * 2f));
+		float angleShoot = shootDirection.ToAngle(false) + (-1f * this.CurrentWeaponData.Inaccuracy + Random.Range(0f, this.CurrentWeaponData.Inaccuracy * 2f));
 		Vector2 direction = Tools.GetVectorDirectionFromAngle(angleShoot); 
 							
 		bool launch = false;
@@ -162,8 +162,7 @@ public class WeaponHolder : MonoBehaviour
 		// prefab's.
 		if(id == 0)
 		{
-			int currentWeaponIndex = (int)this.CurrentWeaponData.WeaponType;
-			bulletInstance.WeaponType = currentWeaponIndex;
+			bulletInstance.WeaponType = (int)this.CurrentWeaponData.WeaponType;
 		}
 		
 		// Stops the bullet from hitting the shooter's own collider.
