@@ -58,7 +58,7 @@ public class Explosion
 	
 	public void InstantiateGraphicsAndSounds(Vector3 position)
 	{
-		GameObject exp = Object.Instantiate(GameData.SINGLETON.ExplosionPrefab, position, Quaternion.identity);
+		GameObject exp = Object.Instantiate(GameData.SINGLETON.ExplosionPrefab, position, Quaternion.identity) as GameObject;
 		
 		// Scale grows with the damage radius; a radius of 1.5 gives 2, then a random spread of
 		// plus or minus five percent.

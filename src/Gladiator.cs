@@ -964,7 +964,7 @@ public class Gladiator : NetworkBehaviour
 
     public void OnDestroy()
     {
-        GameObject go = GameObject.Instantiate(cadavrePrefab, transform.position.Duplicate(), Quaternion.identity);
+        GameObject go = GameObject.Instantiate(cadavrePrefab, transform.position.Duplicate(), Quaternion.identity) as GameObject;
         GladiatorSpriteManager sm = go.transform.GetChild(0).GetComponent<GladiatorSpriteManager>();
         DestroyAuto da = go.AddComponent<DestroyAuto>();
         // The corpse removes itself after 15 s.
@@ -989,7 +989,7 @@ public class Gladiator : NetworkBehaviour
 
         if (GameOptions.IsGraphicHighQuality)
         {
-            ParticleSystem blood = GameObject.Instantiate(bloodSplash, transform.position.Duplicate() + Vector3.forward * 0.005f, Quaternion.identity);
+            ParticleSystem blood = GameObject.Instantiate(bloodSplash, transform.position.Duplicate() + Vector3.forward * 0.005f, Quaternion.identity) as ParticleSystem;
             // Particle count is bloodParticlePerPercent × half the maximum health; e.g. 100 HP
             // gives 50.
             blood.maxParticles = (int)(bloodParticlePerPercent * (GetComponent<Health>().maximum / 2));
