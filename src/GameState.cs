@@ -159,10 +159,10 @@ public class GameState : NetworkBehaviour, IComponentValue
 		if (!AreSlotsAccessible()) return false;
 		if (SyncListSlotStates[id] == (int)SlotStateEnum.CLOSED) return false;
 
-		PlayerLobby[] a = (from go in GameObject.FindGameObjectsWithTag("LobbyPlayer") select go.GetComponent<PlayerLobby>()).ToArray();
-		int[] b = (from go in a select go.playerId).ToArray();
+		PlayerLobby[] lobbyPlayers = (from go in GameObject.FindGameObjectsWithTag("LobbyPlayer") select go.GetComponent<PlayerLobby>()).ToArray();
+		int[] playerIds = (from player in lobbyPlayers select player.playerId).ToArray();
 
-		return !b.Contains(id) && SyncListSlotBot[id] > 0;
+		return !playerIds.Contains(id) && SyncListSlotBot[id] > 0;
 	}
 	/// <summary>
 	/// Open slots count as occupied by either a human with this id or a nonzero bot level.
@@ -172,10 +172,10 @@ public class GameState : NetworkBehaviour, IComponentValue
 		if (!AreSlotsAccessible()) return false;
 		if (SyncListSlotStates[id] == (int)SlotStateEnum.CLOSED) return false;
 
-		PlayerLobby[] a = (from go in GameObject.FindGameObjectsWithTag("LobbyPlayer") select go.GetComponent<PlayerLobby>()).ToArray();
-		int[] b = (from go in a select go.playerId).ToArray();
+		PlayerLobby[] lobbyPlayers = (from go in GameObject.FindGameObjectsWithTag("LobbyPlayer") select go.GetComponent<PlayerLobby>()).ToArray();
+		int[] playerIds = (from player in lobbyPlayers select player.playerId).ToArray();
 
-		return b.Contains(id) || SyncListSlotBot[id] > 0;
+		return playerIds.Contains(id) || SyncListSlotBot[id] > 0;
 	}
 	public int GetSlotBotLevel(int id)
 	{
@@ -366,8 +366,8 @@ public class GameState : NetworkBehaviour, IComponentValue
 		NetworktimeLeftBeforeStart	= float.MaxValue;
 
 		// Chooses randomly a daytime
-		Array A = Enum.GetValues(typeof(DayNightEnum));
-		MapDayNight	= (DayNightEnum)A.GetValue(UnityEngine.Random.Range(0, A.Length));
+		Array dayNights = Enum.GetValues(typeof(DayNightEnum));
+		MapDayNight	= (DayNightEnum)dayNights.GetValue(UnityEngine.Random.Range(0, dayNights.Length));
 
 		// Chooses randomly a different map
 		NetworkmapId	= (mapId + UnityEngine.Random.Range(1, GameData.SINGLETON.mapNames.Length)) % GameData.SINGLETON.mapNames.Length;
