@@ -731,247 +731,247 @@ public class GameState : NetworkBehaviour, IComponentValue
 			return true;
 		}
 
-		bool b = false;
+		bool maskWritten = false;
 		// Each dirty bit below matches the bit passed to SetSyncVar in the Network* setters. The
 		// mask is written once, before the first changed value, and OnDeserialize reads it back in
 		// the same bit order.
 		if ((syncVarDirtyBits & 1U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			SyncListInt.WriteInstance(writer, SyncListSlotStates);
 		}
 
 		if ((syncVarDirtyBits & 2U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			SyncListInt.WriteInstance(writer, SyncListTeamStates);
 		}
 
 		if ((syncVarDirtyBits & 4U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			SyncListInt.WriteInstance(writer, SyncListSlotBot);
 		}
 
 		if ((syncVarDirtyBits & 8U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.WritePackedUInt32((uint)_stateId);
 		}
 
 		if ((syncVarDirtyBits & 16U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.Write(timeLeftBeforeStart);
 		}
 
 		if ((syncVarDirtyBits & 32U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.Write(serverName);
 		}
 
 		if ((syncVarDirtyBits & 64U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.WritePackedUInt32((uint)mapId);
 		}
 
 		if ((syncVarDirtyBits & 128U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.WritePackedUInt32((uint)_dayNightId);
 		}
 
 		if ((syncVarDirtyBits & 256U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.Write(gameDuration);
 		}
 
 		if ((syncVarDirtyBits & 512U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.Write(gladiatorMovementSpeedRatio);
 		}
 
 		if ((syncVarDirtyBits & 1024U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.Write(powerupSpeedRatio);
 		}
 
 		if ((syncVarDirtyBits & 2048U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.Write(gladiatorHpRatio);
 		}
 
 		if ((syncVarDirtyBits & 4096U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.Write(gladiatorDashRegenRatio);
 		}
 
 		if ((syncVarDirtyBits & 8192U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.Write(gladiatorScoreRatio);
 		}
 
 		if ((syncVarDirtyBits & 16384U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.Write(boxScoreRatio);
 		}
 
 		if ((syncVarDirtyBits & 32768U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.Write(boxHpRatio);
 		}
 
 		if ((syncVarDirtyBits & 65536U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.Write(skillSpeedRatio);
 		}
 
 		if ((syncVarDirtyBits & 131072U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.WritePackedUInt32((uint)forcedWeapon);
 		}
 
 		if ((syncVarDirtyBits & 262144U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.WritePackedUInt32((uint)forcedSkillBranch);
 		}
 
 		if ((syncVarDirtyBits & 524288U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.WritePackedUInt32((uint)boxModes);
 		}
 
 		if ((syncVarDirtyBits & 1048576U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.WritePackedUInt32((uint)respawnMode);
 		}
 
 		if ((syncVarDirtyBits & 2097152U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.Write(gameTimeleft);
 		}
 
 		if ((syncVarDirtyBits & 4194304U) != 0)
 		{
-			if (!b)
+			if (!maskWritten)
 			{
 				writer.WritePackedUInt32(syncVarDirtyBits);
-				b = true;
+				maskWritten = true;
 			}
 			writer.Write(serverVersion);
 		}
 
 		// If nothing was dirty, the mask is still written so the reader always finds a leading
 		// mask, and false tells UNET nothing changed.
-		if (!b)
+		if (!maskWritten)
 		{
 			writer.WritePackedUInt32(syncVarDirtyBits);
 		}
-		return b;
+		return maskWritten;
 	}
 
 	/// <summary>
@@ -1010,118 +1010,118 @@ public class GameState : NetworkBehaviour, IComponentValue
 
 		// The mask written by OnSerialize; each set bit means the matching value follows, in
 		// ascending bit order.
-		int num = (int)reader.ReadPackedUInt32();
-		if ((num & 1) != 0)
+		int mask = (int)reader.ReadPackedUInt32();
+		if ((mask & 1) != 0)
 		{
 			SyncListInt.ReadReference(reader, SyncListSlotStates);
 		}
 
-		if ((num & 2) != 0)
+		if ((mask & 2) != 0)
 		{
 			SyncListInt.ReadReference(reader, SyncListTeamStates);
 		}
 
-		if ((num & 4) != 0)
+		if ((mask & 4) != 0)
 		{
 			SyncListInt.ReadReference(reader, SyncListSlotBot);
 		}
 
-		if ((num & 8) != 0)
+		if ((mask & 8) != 0)
 		{
 			_stateId = (int)reader.ReadPackedUInt32();
 		}
 
-		if ((num & 16) != 0)
+		if ((mask & 16) != 0)
 		{
 			timeLeftBeforeStart = reader.ReadSingle();
 		}
 
-		if ((num & 32) != 0)
+		if ((mask & 32) != 0)
 		{
 			serverName = reader.ReadString();
 		}
 
-		if ((num & 64) != 0)
+		if ((mask & 64) != 0)
 		{
 			mapId = (int)reader.ReadPackedUInt32();
 		}
 
-		if ((num & 128) != 0)
+		if ((mask & 128) != 0)
 		{
 			_dayNightId = (int)reader.ReadPackedUInt32();
 		}
 
-		if ((num & 256) != 0)
+		if ((mask & 256) != 0)
 		{
 			gameDuration = reader.ReadSingle();
 		}
 
-		if ((num & 512) != 0)
+		if ((mask & 512) != 0)
 		{
 			gladiatorMovementSpeedRatio = reader.ReadSingle();
 		}
 
-		if ((num & 1024) != 0)
+		if ((mask & 1024) != 0)
 		{
 			powerupSpeedRatio = reader.ReadSingle();
 		}
 
-		if ((num & 2048) != 0)
+		if ((mask & 2048) != 0)
 		{
 			gladiatorHpRatio = reader.ReadSingle();
 		}
 
-		if ((num & 4096) != 0)
+		if ((mask & 4096) != 0)
 		{
 			gladiatorDashRegenRatio = reader.ReadSingle();
 		}
 
-		if ((num & 8192) != 0)
+		if ((mask & 8192) != 0)
 		{
 			gladiatorScoreRatio = reader.ReadSingle();
 		}
 
-		if ((num & 16384) != 0)
+		if ((mask & 16384) != 0)
 		{
 			boxScoreRatio = reader.ReadSingle();
 		}
 
-		if ((num & 32768) != 0)
+		if ((mask & 32768) != 0)
 		{
 			boxHpRatio = reader.ReadSingle();
 		}
 
-		if ((num & 65536) != 0)
+		if ((mask & 65536) != 0)
 		{
 			skillSpeedRatio = reader.ReadSingle();
 		}
 
-		if ((num & 131072) != 0)
+		if ((mask & 131072) != 0)
 		{
 			forcedWeapon = (int)reader.ReadPackedUInt32();
 		}
 
-		if ((num & 262144) != 0)
+		if ((mask & 262144) != 0)
 		{
 			forcedSkillBranch = (int)reader.ReadPackedUInt32();
 		}
 
-		if ((num & 524288) != 0)
+		if ((mask & 524288) != 0)
 		{
 			boxModes = (int)reader.ReadPackedUInt32();
 		}
 
-		if ((num & 1048576) != 0)
+		if ((mask & 1048576) != 0)
 		{
 			respawnMode = (int)reader.ReadPackedUInt32();
 		}
 
-		if ((num & 2097152) != 0)
+		if ((mask & 2097152) != 0)
 		{
 			gameTimeleft = reader.ReadSingle();
 		}
 
-		if ((num & 4194304) != 0)
+		if ((mask & 4194304) != 0)
 		{
 			serverVersion = reader.ReadString();
 		}
