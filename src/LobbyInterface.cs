@@ -124,11 +124,10 @@ public class LobbyInterface : MonoBehaviour
         // -1 matches no slot number, so without a local player no slot shows the author panel.
         int localplayerId = PlayerLobby.LOCAL_PLAYERLOBBY == null ? -1 : PlayerLobby.LOCAL_PLAYERLOBBY.playerId;
         PlayerLobby[] playerLobbies = GameObject.FindGameObjectsWithTag("LobbyPlayer").Select(go => go.GetComponent<PlayerLobby>()).ToArray();
-        int[] playerLobbiesIds = playerLobbies.Select(go => go.playerId).ToArray();
+        int[] playerLobbiesIds = playerLobbies.Select(lobbyPlayer => lobbyPlayer.playerId).ToArray();
         bool active;
-        foreach (LobbySlot l in slots)
+        foreach (LobbySlot slot in slots)
         {
-            LobbySlot slot = l;
             active = playerLobbiesIds.Contains(slot.slotNumber);
 
             GameObject so_player = slot.transform.FindChild("PanelAuthor").gameObject;
@@ -149,50 +148,50 @@ public class LobbyInterface : MonoBehaviour
 
             slot.transform.FindChild("Team").FindChild("Selection").gameObject.SetActive(GameState.INSTANCE != null && GameState.INSTANCE.GetSlotState(slot.slotNumber) == SlotStateEnum.OPEN);
 
-            Text t = slot.transform.FindChild("Team").FindChild("Selection").GetComponent<Text>();
-            if (GameState.INSTANCE != null) t.color = ((GladiatorAvatarColorEnum)GameState.INSTANCE.GetSlotTeam(slot.slotNumber)).GetTeamColor(t.color.a);
+            Text teamText = slot.transform.FindChild("Team").FindChild("Selection").GetComponent<Text>();
+            if (GameState.INSTANCE != null) teamText.color = ((GladiatorAvatarColorEnum)GameState.INSTANCE.GetSlotTeam(slot.slotNumber)).GetTeamColor(teamText.color.a);
 
             // Flips every 2 seconds: 0–2 s since level load shows the team name, 2–4 s shows
             // "Team", and so on.
             int currentFrame = (int)(Time.timeSinceLevelLoad / 2f) % 2;
-            string txt = currentFrame >= 1 || GameState.INSTANCE == null ? "Team" : ((GladiatorAvatarColorEnum)GameState.INSTANCE.GetSlotTeam(slot.slotNumber)).GetTeamName();
-            OptimizationTool.SetText(t, txt);
+            string teamLabel = currentFrame >= 1 || GameState.INSTANCE == null ? "Team" : ((GladiatorAvatarColorEnum)GameState.INSTANCE.GetSlotTeam(slot.slotNumber)).GetTeamName();
+            OptimizationTool.SetText(teamText, teamLabel);
 
             // so_other is only active when some lobby player has this slot's id, so First() finds
             // a match here.
-            PlayerLobby player = so_player.activeSelf ? PlayerLobby.LOCAL_PLAYERLOBBY : so_other.activeSelf ? playerLobbies.Where(go => go.playerId == slot.slotNumber).First() : null;
+            PlayerLobby player = so_player.activeSelf ? PlayerLobby.LOCAL_PLAYERLOBBY : so_other.activeSelf ? playerLobbies.Where(lobbyPlayer => lobbyPlayer.playerId == slot.slotNumber).First() : null;
 
-            Color c = slot.GetComponent<Image>().color;
-            float desaturatedc = 0;
+            Color slotColor = slot.GetComponent<Image>().color;
+            float targetAlpha = 0;
             if (GameState.INSTANCE != null)
             {
                 // Slot alpha encodes state: closed 0, open and empty 0.25, occupied but not ready
                 // 0.5, ready or bot 1.
                 if (GameState.INSTANCE.GetSlotState(slot.slotNumber) == SlotStateEnum.CLOSED)
                 {
-                    desaturatedc = 0;
+                    targetAlpha = 0;
                 }
                 else if (GameState.INSTANCE.GetSlotState(slot.slotNumber) == SlotStateEnum.OPEN && player == null && !GameState.INSTANCE.isSlotBot(slot.slotNumber))
                 {
-                    desaturatedc = .25f;
+                    targetAlpha = .25f;
                 }
                 else if (GameState.INSTANCE.GetSlotState(slot.slotNumber) == SlotStateEnum.OPEN && player != null && !player.GetComponent<NetworkLobbyPlayer>().readyToBegin)
                 {
-                    desaturatedc = .5f;
+                    targetAlpha = .5f;
                 }
                 else if (GameState.INSTANCE.GetSlotState(slot.slotNumber) == SlotStateEnum.OPEN && player != null && player.GetComponent<NetworkLobbyPlayer>().readyToBegin || GameState.INSTANCE.isSlotBot(slot.slotNumber))
                 {
-                    desaturatedc = 1;
+                    targetAlpha = 1;
                 }
             }
 
             // The lerp factor is clamped to 1 so a long frame cannot overshoot the target. At 60
             // fps, 0.0167 * 4 ≈ 0.067, so alpha closes about 7% of the remaining gap each frame.
-            float currtime = Time.deltaTime * 4;
-            float newAlpha = Mathf.Lerp(c.a, desaturatedc, currtime > 1 ? 1 : currtime);
+            float fadeStep = Time.deltaTime * 4;
+            float newAlpha = Mathf.Lerp(slotColor.a, targetAlpha, fadeStep > 1 ? 1 : fadeStep);
 
 
-            Color cAvatar = GameState.INSTANCE == null ? new Color(c.r, c.g, c.b, newAlpha) : ((GladiatorAvatarColorEnum)GameState.INSTANCE.GetSlotTeam(slot.slotNumber)).GetTeamColor(newAlpha);
+            Color cAvatar = GameState.INSTANCE == null ? new Color(slotColor.r, slotColor.g, slotColor.b, newAlpha) : ((GladiatorAvatarColorEnum)GameState.INSTANCE.GetSlotTeam(slot.slotNumber)).GetTeamColor(newAlpha);
             slot.GetComponent<Image>().color = cAvatar;
 
             if (player != null)
@@ -238,26 +237,26 @@ public class LobbyInterface : MonoBehaviour
                 so_free.transform.FindChild("BotOptions").gameObject.SetActive(GameState.INSTANCE != null && GameState.INSTANCE.GetSlotState(slot.slotNumber) == SlotStateEnum.OPEN);
                 so_free.transform.FindChild("BotOptions").FindChild("Selecteur").gameObject.SetActive(NetworkServer.active);
 
-                string txt2 = string.Empty;
+                string botLabel = string.Empty;
 
                 // Bot levels 0 to 3 have labels. Any other value leaves the text empty.
                 switch (GameState.INSTANCE == null ? -1 : GameState.INSTANCE.GetSlotBotLevel(slot.slotNumber))
                 {
                     case 0:
-                        txt2 = "No bot";
+                        botLabel = "No bot";
                         break;
                     case 1:
-                        txt2 = "<color=\"#6b9e47\">Easy\nbot</color>";
+                        botLabel = "<color=\"#6b9e47\">Easy\nbot</color>";
                         break;
                     case 2:
-                        txt2 = "<color=\"#479e8c\">Medium\nbot</color>";
+                        botLabel = "<color=\"#479e8c\">Medium\nbot</color>";
                         break;
                     case 3:
-                        txt2 = "<color=\"#f26000\">Hard\nbot</color>";
+                        botLabel = "<color=\"#f26000\">Hard\nbot</color>";
                         break;
                 }
 
-                so_free.transform.FindChild("BotOptions").FindChild("Selection").GetComponent<Text>().SetText(txt2);
+                so_free.transform.FindChild("BotOptions").FindChild("Selection").GetComponent<Text>().SetText(botLabel);
             }
 
             if (so_gladiator.activeSelf)
@@ -284,14 +283,14 @@ public class LobbyInterface : MonoBehaviour
 
         // Clients see their ping. The host sees its external IP instead, with port 7777 written as
         // a fixed value.
-        string txt3 = !NetworkServer.active ? NetworkingTools.GetPing() + " ms" : string.Empty;
+        string statusText = !NetworkServer.active ? NetworkingTools.GetPing() + " ms" : string.Empty;
         if (NetworkServer.active)
         {
             // Shows "Loading..." until the external IP lookup reports it is ready.
             if (GameData.SINGLETON.UpdateExternalIP())
-                txt3 = "IP: " + GameData.SINGLETON.GetExternalIP() + "\nPort: 7777";
+                statusText = "IP: " + GameData.SINGLETON.GetExternalIP() + "\nPort: 7777";
             else
-                txt3 = "IP: Loading...";
+                statusText = "IP: Loading...";
 
 
             PHPMasterServerConnect masterserver = GameObject.FindGameObjectWithTag("PHPMasterServer").GetComponent<PHPMasterServerConnect>();
@@ -299,35 +298,35 @@ public class LobbyInterface : MonoBehaviour
             // Master-server status is shown only when the server is listed publicly.
             if (!masterserver.PrivateMode)
             {
-                txt3 += "\n";
+                statusText += "\n";
 
                 if (masterserver.IsRegistered)
                 {
-                    txt3 += "<color=\"green\">Connected to Master.</color>\n";
+                    statusText += "<color=\"green\">Connected to Master.</color>\n";
                 }
                 else if (masterserver.RegistrationLooping)
                 {
-                    txt3 += "Connecting to Master...\n";
+                    statusText += "Connecting to Master...\n";
                 }
                 else
                 {
-                    txt3 += "<color=\"red\">Connection failed.</color>\n";
+                    statusText += "<color=\"red\">Connection failed.</color>\n";
                 }
             }
         }
 
-        ping.SetText(txt3);
+        ping.SetText(statusText);
 
         List<string> teamNames = new List<string>();
         // Collects the distinct team labels of slots 0 to 3. Teams A, A, B, B give two labels and
         // the text "A VS B". Four distinct teams give "Deathmatch".
         for (int i = 0; GameState.INSTANCE != null && i < 4; ++i)
         {
-            GladiatorAvatarColorEnum c = (GladiatorAvatarColorEnum)GameState.INSTANCE.GetSlotTeam(i);
-            string colorSlot = c.GetTeamColor(1).ColorToHex();
-            string t = "<color='#" + colorSlot + "'>" + c.GetTeamName() + "</color>";
-            if (!teamNames.Contains(t))
-                teamNames.Add(t);
+            GladiatorAvatarColorEnum team = (GladiatorAvatarColorEnum)GameState.INSTANCE.GetSlotTeam(i);
+            string colorSlot = team.GetTeamColor(1).ColorToHex();
+            string teamName = "<color='#" + colorSlot + "'>" + team.GetTeamName() + "</color>";
+            if (!teamNames.Contains(teamName))
+                teamNames.Add(teamName);
         }
 
         string matchType = string.Empty;
