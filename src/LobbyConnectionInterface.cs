@@ -65,7 +65,7 @@ public class LobbyConnectionInterface : MonoBehaviour {
 
 			if(ConnectingPage != null && ConnectingPage.activeSelf) {
 				float elapsedTime = Time.timeSinceLevelLoad;
-				float timeoutLimit = (float)NetworkManager.singleton.connectionConfig.ConnectTimeout / 1000f;
+				float timeoutLimit = NetworkManager.singleton.connectionConfig.ConnectTimeout / 1000f;
 				// A drop within three times the configured connect timeout (ms converted to
 				// seconds) since scene load is read as a refused lobby; a later one as a timeout
 				// that bans the server id.
@@ -282,14 +282,14 @@ public class LobbyConnectionInterface : MonoBehaviour {
 	}
 
 	public void Kick(LobbySlot slot) {
-		PlayerLobby[] gos = GameObject.FindGameObjectsWithTag ("LobbyPlayer").Select(go => go.GetComponent<PlayerLobby>()).ToArray();
-		int[] ids = gos.Select(go => go.playerId).ToArray();
+		PlayerLobby[] lobbyPlayers = GameObject.FindGameObjectsWithTag ("LobbyPlayer").Select(go => go.GetComponent<PlayerLobby>()).ToArray();
+		int[] ids = lobbyPlayers.Select(lobbyPlayer => lobbyPlayer.playerId).ToArray();
 		//Server kicking
 		if (NetworkServer.active && ids.Contains (slot.slotNumber)) {
-			PlayerLobby kicked = gos.Where (go => go.GetComponent<PlayerLobby>().playerId == slot.slotNumber).First ();
-			NetworkIdentity ni = kicked.GetComponent<NetworkIdentity> ();
-			networkManager.AddBannedIp (ni.connectionToClient.address);
-			ni.connectionToClient.Disconnect ();
+			PlayerLobby kicked = lobbyPlayers.Where (lobbyPlayer => lobbyPlayer.GetComponent<PlayerLobby>().playerId == slot.slotNumber).First ();
+			NetworkIdentity identity = kicked.GetComponent<NetworkIdentity> ();
+			networkManager.AddBannedIp (identity.connectionToClient.address);
+			identity.connectionToClient.Disconnect ();
 		}
 	}
 
