@@ -123,17 +123,17 @@ public class S_GameManager : MonoBehaviour
                                 //attend que tous le monde soit mort pour dire de respawn
                                 var teamref = -1;
                                 var cancelRespawn = false;
-                                foreach (var goo in players)
+                                foreach (var otherPlayer in players)
                                 {
-                                    var data2 = goo.GetComponent<PlayerData>();
-                                    if (data2.PlayerMode == PlayerMode.PLAYING)
+                                    var otherData = otherPlayer.GetComponent<PlayerData>();
+                                    if (otherData.PlayerMode == PlayerMode.PLAYING)
                                     {
                                         // Only gladiators still alive are counted. If they all
                                         // belong to one team, the round is over and respawns can
                                         // go ahead.
-                                        if (teamref < 0 || teamref == data2.playerTeam)
+                                        if (teamref < 0 || teamref == otherData.playerTeam)
                                         {
-                                            teamref = data2.playerTeam;
+                                            teamref = otherData.playerTeam;
                                         } else
                                         {
                                             cancelRespawn = true;
@@ -310,12 +310,12 @@ public class S_GameManager : MonoBehaviour
             // Bots are spawned here, after all players are ready, so that they also get starting
             // spawn points.
             if (GameState.INSTANCE.isSlotBot(k)) {
-                var b = (GameObject)Instantiate(botPrefab);
-                var dataBot = b.GetComponent<PlayerData>();
+                var bot = (GameObject)Instantiate(botPrefab);
+                var dataBot = bot.GetComponent<PlayerData>();
                 
                 dataBot.ApplyBotConfiguration(k, GameState.INSTANCE.GetSlotTeam(k));
-                NetworkServer.Spawn(b);
-                allplayer.Add(b);
+                NetworkServer.Spawn(bot);
+                allplayer.Add(bot);
             }
         }
 
@@ -456,12 +456,12 @@ public class S_GameManager : MonoBehaviour
 
         data.PlayerMode = PlayerMode.CHOOSING_SKILLS;
         //use to forceSkillbranch for debug !!
-        var bg = SpecializationEnum_Extension.GetSkillBranchs(data.Specialization);
+        var branches = SpecializationEnum_Extension.GetSkillBranchs(data.Specialization);
         
         if (nbSkill == 0)
         {
-            c1branch = (GameState.INSTANCE.forcedSkillBranch < 0)?bg[0] :GameState.INSTANCE.forcedSkillBranch;
-            c2branch = (GameState.INSTANCE.forcedSkillBranch < 0) ? bg[1] : GameState.INSTANCE.forcedSkillBranch;
+            c1branch = (GameState.INSTANCE.forcedSkillBranch < 0)?branches[0] :GameState.INSTANCE.forcedSkillBranch;
+            c2branch = (GameState.INSTANCE.forcedSkillBranch < 0) ? branches[1] : GameState.INSTANCE.forcedSkillBranch;
             c1 = UnityEngine.Random.Range(0, data.UnchosenSkillsList[c1branch].Count);
             c2 = UnityEngine.Random.Range(0, data.UnchosenSkillsList[c2branch].Count);
             // In the first offer both branches may be the same when forcedSkillBranch is set.
@@ -471,7 +471,7 @@ public class S_GameManager : MonoBehaviour
         }
         else
         {
-            c1branch = (GameState.INSTANCE.forcedSkillBranch < 0) ? bg[UnityEngine.Random.Range(0, bg.Length)] : GameState.INSTANCE.forcedSkillBranch;
+            c1branch = (GameState.INSTANCE.forcedSkillBranch < 0) ? branches[UnityEngine.Random.Range(0, branches.Length)] : GameState.INSTANCE.forcedSkillBranch;
             //pickup a skill not only the modifier
             var nbSkillChosenInBranch = GameData.SKILL_LIST[c1branch].Count - data.UnchosenSkillsList[c1branch].Count;
             //force swap branch to hard if alot of skills picked like 3 for 4 possibilities
@@ -512,11 +512,11 @@ public class S_GameManager : MonoBehaviour
                 if (UnityEngine.Random.Range(0, 100) < chance)//25% par bonus de skillpoints - incompétence
                 {
                     //take a random branch
-                    var randomBranch = bg[UnityEngine.Random.Range(0, bg.Length)];
+                    var randomBranch = branches[UnityEngine.Random.Range(0, branches.Length)];
                     //look for another one if the random branch doesnt have a masterbranch that is unchosen
                     for (var cpt = 0;
-                        cpt < bg.Length &&
-                        data.ChosenSkillsList[randomBranch].Where(e => !e.Value.UseSuperValue).Count() <= 0; randomBranch= (randomBranch+1)%bg.Length, cpt++) ;
+                        cpt < branches.Length &&
+                        data.ChosenSkillsList[randomBranch].Where(e => !e.Value.UseSuperValue).Count() <= 0; randomBranch= (randomBranch+1)%branches.Length, cpt++) ;
 
                     var specialBranch = data.ChosenSkillsList[randomBranch].Where(e => !e.Value.UseSuperValue).ToArray();
                     if (specialBranch.Length > 0)
