@@ -200,7 +200,7 @@ public class S_GameManager : MonoBehaviour
                 {
                     EndGameTimer.Stop();
                     GameState.INSTANCE.ResetGame();
-                    var manager = (UnityEngine.Networking.NetworkLobbyManager)NetworkManager.singleton;
+                    var manager = (NetworkLobbyManager)NetworkManager.singleton;
                     manager.SendReturnToLobby();
                 }
 
@@ -477,7 +477,7 @@ public class S_GameManager : MonoBehaviour
             //force swap branch to hard if alot of skills picked like 3 for 4 possibilities
             if (!isNoob)
             {
-                if (hasEnoughSkills && ((float) nbSkillChosenInBranch / (float)nbSkill) > (0.85f))
+                if (hasEnoughSkills && ((float) nbSkillChosenInBranch / nbSkill) > (0.85f))
                 {
                     //take another branch
                     c1branch = (c1branch + UnityEngine.Random.Range(1, maxskilltotake)) % maxskilltotake;
