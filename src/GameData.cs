@@ -77,8 +77,7 @@ public class GameData : MonoBehaviour {
         this.TutorialSystem = new TutorialSystem ();
         // The saved tutorial level is cast straight to TutorialType, so its stored value must
         // match the enum.
-        TutorialType ttorial = (TutorialType) CurrentSave.tutorialLevel;
-        this.TutorialSystem.RemoveTutorialDone (ttorial);
+        this.TutorialSystem.RemoveTutorialDone ((TutorialType) CurrentSave.tutorialLevel);
 		
 		DontDestroyOnLoad (this.gameObject);
 	}
