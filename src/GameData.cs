@@ -121,7 +121,7 @@ public class GameData : MonoBehaviour {
 	{
 		// Keeps the larger of the stored high score and this score; an equal score leaves it
 		// unchanged.
-		CurrentSave.hiScore  = CurrentSave.hiScore <= score == true ? score : CurrentSave.hiScore;
+		CurrentSave.hiScore  = CurrentSave.hiScore <= score ? score : CurrentSave.hiScore;
 		CurrentSave.totalScore += score;
 		CurrentSave.totalVictory += isVictory ? 1 : 0;
 		Save ();
