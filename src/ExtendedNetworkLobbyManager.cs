@@ -31,17 +31,17 @@ public class ExtendedNetworkLobbyManager : NetworkLobbyManager {
 
 	private List<string> bannedIps;
 
-	public System.Action OnClientConnectDelegate { get; set; }
-	public System.Action OnClientDisconnectDelegate { get; set; }
-	public System.Action<NetworkError> OnClientErrorDelegate { get; set; }
+	public Action OnClientConnectDelegate { get; set; }
+	public Action OnClientDisconnectDelegate { get; set; }
+	public Action<NetworkError> OnClientErrorDelegate { get; set; }
 
-	public System.Action OnServerStartDelegate { get; set; }
-	public System.Action OnServerStopDelegate { get; set; }
-	public System.Action<NetworkError> OnServerErrorDelegate { get; set; }
-	public System.Action OnServerClientConnectionDelegate { get; set; }
-	public System.Action<NetworkConnection> OnServerClientDisconnectDelegate { get; set; }
+	public Action OnServerStartDelegate { get; set; }
+	public Action OnServerStopDelegate { get; set; }
+	public Action<NetworkError> OnServerErrorDelegate { get; set; }
+	public Action OnServerClientConnectionDelegate { get; set; }
+	public Action<NetworkConnection> OnServerClientDisconnectDelegate { get; set; }
 
-    public System.Action<GameObject, GameObject> TransitionLobbyToGamePlayer { get; set; }
+    public Action<GameObject, GameObject> TransitionLobbyToGamePlayer { get; set; }
 
     /// <summary>
     /// Any other manager already alive is disconnected and destroyed, so the one in the newly
