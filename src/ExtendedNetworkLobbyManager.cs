@@ -51,16 +51,16 @@ public class ExtendedNetworkLobbyManager : NetworkLobbyManager {
         // destroy already created ExtendedLobbyManager
 
         ExtendedNetworkLobbyManager[] managers = FindObjectsOfType(typeof(ExtendedNetworkLobbyManager)) as ExtendedNetworkLobbyManager[];
-		foreach (ExtendedNetworkLobbyManager slm in managers) {
-            if(slm == this){
+		foreach (ExtendedNetworkLobbyManager manager in managers) {
+            if(manager == this){
                 continue;
 
             }
 
-			if(slm.isNetworkActive){
-				slm.Disconnect();
+			if(manager.isNetworkActive){
+				manager.Disconnect();
 			}
-            Destroy(slm.gameObject);
+            Destroy(manager.gameObject);
 
         }
 
