@@ -157,9 +157,9 @@ public class PlayerData : NetworkBehaviour
         isPlayer = false;
         playerId = slot;
         playerTeam = team;
-        avatarId = UnityEngine.Random.Range((int)GladiatorAvatarEnum.ROLLO, (int)GladiatorAvatarEnum.KAIKUROGO + 1);
-        weaponId = GameState.INSTANCE.forcedWeapon > 0 ? GameState.INSTANCE.forcedWeapon : UnityEngine.Random.Range(1, WeaponEnum_Extension.MaxWeaponEquipedId() + 1);
-        specializationId = UnityEngine.Random.Range((int)SpecializationEnum.NONE, (int)SpecializationEnum.UTILITAIRE + 1);
+        avatarId = Random.Range((int)GladiatorAvatarEnum.ROLLO, (int)GladiatorAvatarEnum.KAIKUROGO + 1);
+        weaponId = GameState.INSTANCE.forcedWeapon > 0 ? GameState.INSTANCE.forcedWeapon : Random.Range(1, WeaponEnum_Extension.MaxWeaponEquipedId() + 1);
+        specializationId = Random.Range((int)SpecializationEnum.NONE, (int)SpecializationEnum.UTILITAIRE + 1);
         playerName = Avatar.GetAvatar(playerTeam).Name + " (Bot)";
 
         GetComponent<AIRule>().LevelDifficulty = GameState.INSTANCE.GetSlotBotLevel(slot);
