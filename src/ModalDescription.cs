@@ -23,7 +23,7 @@ public class ModalDescription : MonoBehaviour
 	{
 
 		float x, y;
-		Vector2 d;
+		Vector2 position;
 
 		// Scales the pointer into an 800x600 reference space, e.g. x 400 at 1600 wide becomes 200.
 		x = Input.mousePosition.x * (800f / Screen.width);
@@ -31,16 +31,16 @@ public class ModalDescription : MonoBehaviour
 
 		// Places the panel its own size plus the gap before the pointer; below zero it flips past
 		// the pointer, e.g. x 100, width 150: 100-150-8 = -58, so 108.
-		d.x = x - rt.rect.width - this.distanceFromMouse;
-		d.y = y - rt.rect.height - this.distanceFromMouse;
+		position.x = x - rt.rect.width - this.distanceFromMouse;
+		position.y = y - rt.rect.height - this.distanceFromMouse;
 
-		if (d.x < 0f)
-			d.x = x + this.distanceFromMouse;
+		if (position.x < 0f)
+			position.x = x + this.distanceFromMouse;
 
-		if (d.y < 0f)
-			d.y = y + this.distanceFromMouse;
+		if (position.y < 0f)
+			position.y = y + this.distanceFromMouse;
 
-		rt.anchoredPosition = new Vector2 (d.x, d.y);
+		rt.anchoredPosition = new Vector2 (position.x, position.y);
 	}
 
 	public void SetPlayerLobbyTitleContent (int dataType)
