@@ -22,8 +22,7 @@ public class NetworkingTools {
         }
         byte err;
         // The error code is ignored, so a failed call returns whatever the transport gives back.
-        var rtt = NetworkTransport.GetCurrentRtt(conn.hostId, conn.connectionId, out err);
-        return rtt;
+        return NetworkTransport.GetCurrentRtt(conn.hostId, conn.connectionId, out err);
     }
 
     public static int GetLastPacketLostNumber()
@@ -38,8 +37,7 @@ public class NetworkingTools {
             return 0;
         }
         byte err;
-        int lostPacket = NetworkTransport.GetNetworkLostPacketNum(conn.hostId, conn.connectionId, out err);
-        return lostPacket;
+        return NetworkTransport.GetNetworkLostPacketNum(conn.hostId, conn.connectionId, out err);
     }
 
     #endregion
