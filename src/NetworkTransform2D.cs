@@ -141,7 +141,7 @@ public class NetworkTransform2D : NetworkBehaviour {
     public override void OnDeserialize (NetworkReader reader, bool initialState) {
         byte error;
         
-        var timestamp = NetworkTransport.GetRemoteDelayTimeMS (
+        var remoteDelayMs = NetworkTransport.GetRemoteDelayTimeMS (
             NetworkManager.singleton.client.connection.hostId,
             NetworkManager.singleton.client.connection.connectionId,
             reader.ReadInt32(),
@@ -149,11 +149,11 @@ public class NetworkTransform2D : NetworkBehaviour {
         );
         // Remote delay in ms, converted to seconds and subtracted from local time to date the
         // state on this client's clock.
-        var latency = timestamp / 1000f;
+        var latency = remoteDelayMs / 1000f;
         if(initialState){
-            currentServerToClientLatencyMs = timestamp;
+            currentServerToClientLatencyMs = remoteDelayMs;
         }
-        lastGettedServerToClientLatency = timestamp;
+        lastGettedServerToClientLatency = remoteDelayMs;
 
         SetRB ();
 
