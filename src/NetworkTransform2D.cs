@@ -543,12 +543,12 @@ public class NetworkTransform2D : NetworkBehaviour {
 		state.timestamp = GetTime();
 
 		if(predictionStates.Count > 2){
-			var x2 = predictionStates[predictionStates.Count - 1];
-			var x1 = predictionStates[predictionStates.Count - 2];
+			var lastState = predictionStates[predictionStates.Count - 1];
+			var previousState = predictionStates[predictionStates.Count - 2];
 
 			// While the object stands still, the last entry is overwritten rather than appended,
 			// so resting does not fill the history.
-			if(x1.pos == x2.pos && x2.pos == GetPosition()){
+			if(previousState.pos == lastState.pos && lastState.pos == GetPosition()){
 				// nessun cambiamento di posizione, modifico semplicemente la posizione
 				predictionStates[predictionStates.Count - 1] = state;
 			}else{
