@@ -46,7 +46,7 @@ public static class MatchSetup
 		GameMessage messages = Ui.Node("GameMessage", canvas).AddComponent<GameMessage>();
 		messages.systemMessage = Ui.Label("SystemMessage", messages.transform);
 		messages.scoreMessages = new GameMessage.ScoreMessage[4];
-		for (int i = 0; i < 4; i++) messages.scoreMessages[i] = new GameMessage.ScoreMessage { obj = Ui.Label("KillFeed" + i, messages.transform) };
+		for (int i = 0; i < 4; i++) messages.scoreMessages[i] = new GameMessage.ScoreMessage { label = Ui.Label("KillFeed" + i, messages.transform) };
 
 		ArmeChauffeUI heat = Ui.Node("HeatCursor", canvas, typeof(Image)).AddComponent<ArmeChauffeUI>();
 		heat.sprites = Sheet("chauffe_", 8);

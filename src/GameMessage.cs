@@ -9,7 +9,7 @@ public class GameMessage : MonoBehaviour {
     
     [System.Serializable]
     public class ScoreMessage {
-        public Text obj;
+        public Text label;
         public float time;
         /// <summary>
         /// 0 - OFF
@@ -48,7 +48,7 @@ public class GameMessage : MonoBehaviour {
                 scoreMessage.time += Time.deltaTime * 8f;
                 scoreMessage.time = scoreMessage.time > 1 ? 1 : scoreMessage.time;
 
-                scoreMessage.obj.color = new Color(scoreMessage.obj.color.r, scoreMessage.obj.color.g, scoreMessage.obj.color.b, scoreMessage.time * 0.9f);
+                scoreMessage.label.color = new Color(scoreMessage.label.color.r, scoreMessage.label.color.g, scoreMessage.label.color.b, scoreMessage.time * 0.9f);
 
                 if (scoreMessage.time >= 1)
                 {
@@ -72,7 +72,7 @@ public class GameMessage : MonoBehaviour {
             {
                 scoreMessage.time += Time.deltaTime * 2f;
                 float val = Mathf.Lerp(0.9f, 0, Mathf.SmoothStep(0, 1, scoreMessage.time));
-                scoreMessage.obj.color = new Color(scoreMessage.obj.color.r, scoreMessage.obj.color.g, scoreMessage.obj.color.b, val);
+                scoreMessage.label.color = new Color(scoreMessage.label.color.r, scoreMessage.label.color.g, scoreMessage.label.color.b, val);
 
                 if (scoreMessage.time >= 1)
                 {
@@ -105,9 +105,9 @@ public class GameMessage : MonoBehaviour {
         // overwritten.
         TranslateScoreMessages();
         ScoreMessage sm = GetNextScoreMessage();
-        sm.obj.text = message;
-        sm.obj.color = (type == GameMessageType_Enum.DEAD) ? Color.red : Color.white;
-        sm.obj.color = new Color(sm.obj.color.r, sm.obj.color.g, sm.obj.color.b, 0);
+        sm.label.text = message;
+        sm.label.color = (type == GameMessageType_Enum.DEAD) ? Color.red : Color.white;
+        sm.label.color = new Color(sm.label.color.r, sm.label.color.g, sm.label.color.b, 0);
         sm.state = 1;
     }
 
@@ -137,8 +137,8 @@ public class GameMessage : MonoBehaviour {
         // Runs from the end so each slot is copied before being overwritten.
         for (int i = scoreMessages.Length - 2; i >= 0; i--)
         {
-            scoreMessages[i + 1].obj.color = scoreMessages[i].obj.color;
-            scoreMessages[i + 1].obj.text = scoreMessages[i].obj.text;
+            scoreMessages[i + 1].label.color = scoreMessages[i].label.color;
+            scoreMessages[i + 1].label.text = scoreMessages[i].label.text;
             scoreMessages[i + 1].time = scoreMessages[i].time;
             scoreMessages[i + 1].state = scoreMessages[i].state;
         }
@@ -146,8 +146,8 @@ public class GameMessage : MonoBehaviour {
     }
 
     private void ResetScoreMessage(ScoreMessage sm) {
-        sm.obj.color = new Color(1, 1, 1, 0);
-        sm.obj.text = string.Empty;
+        sm.label.color = new Color(1, 1, 1, 0);
+        sm.label.text = string.Empty;
         sm.time = 0;
         sm.state = 0;
     }
