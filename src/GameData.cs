@@ -77,8 +77,7 @@ public class GameData : MonoBehaviour {
         this.TutorialSystem = new TutorialSystem ();
         // The saved tutorial level is cast straight to TutorialType, so its stored value must
         // match the enum.
-        TutorialType ttorial = (TutorialType) CurrentSave.tutorialLevel;
-        this.TutorialSystem.RemoveTutorialDone (ttorial);
+        this.TutorialSystem.RemoveTutorialDone ((TutorialType) CurrentSave.tutorialLevel);
 		
 		DontDestroyOnLoad (this.gameObject);
 	}
@@ -122,7 +121,7 @@ public class GameData : MonoBehaviour {
 	{
 		// Keeps the larger of the stored high score and this score; an equal score leaves it
 		// unchanged.
-		CurrentSave.hiScore  = CurrentSave.hiScore <= score == true ? score : CurrentSave.hiScore;
+		CurrentSave.hiScore  = CurrentSave.hiScore <= score ? score : CurrentSave.hiScore;
 		CurrentSave.totalScore += score;
 		CurrentSave.totalVictory += isVictory ? 1 : 0;
 		Save ();

@@ -141,7 +141,7 @@ public class NetworkTransform2D : NetworkBehaviour {
     public override void OnDeserialize (NetworkReader reader, bool initialState) {
         byte error;
         
-        var timestamp = NetworkTransport.GetRemoteDelayTimeMS (
+        var remoteDelayMs = NetworkTransport.GetRemoteDelayTimeMS (
             NetworkManager.singleton.client.connection.hostId,
             NetworkManager.singleton.client.connection.connectionId,
             reader.ReadInt32(),
@@ -149,11 +149,11 @@ public class NetworkTransform2D : NetworkBehaviour {
         );
         // Remote delay in ms, converted to seconds and subtracted from local time to date the
         // state on this client's clock.
-        var latency = timestamp / 1000f;
+        var latency = remoteDelayMs / 1000f;
         if(initialState){
-            currentServerToClientLatencyMs = timestamp;
+            currentServerToClientLatencyMs = remoteDelayMs;
         }
-        lastGettedServerToClientLatency = timestamp;
+        lastGettedServerToClientLatency = remoteDelayMs;
 
         SetRB ();
 
@@ -543,12 +543,12 @@ public class NetworkTransform2D : NetworkBehaviour {
 		state.timestamp = GetTime();
 
 		if(predictionStates.Count > 2){
-			var x2 = predictionStates[predictionStates.Count - 1];
-			var x1 = predictionStates[predictionStates.Count - 2];
+			var lastState = predictionStates[predictionStates.Count - 1];
+			var previousState = predictionStates[predictionStates.Count - 2];
 
 			// While the object stands still, the last entry is overwritten rather than appended,
 			// so resting does not fill the history.
-			if(x1.pos == x2.pos && x2.pos == GetPosition()){
+			if(previousState.pos == lastState.pos && lastState.pos == GetPosition()){
 				// nessun cambiamento di posizione, modifico semplicemente la posizione
 				predictionStates[predictionStates.Count - 1] = state;
 			}else{
