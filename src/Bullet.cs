@@ -265,11 +265,11 @@ public class Bullet : IBulletComponent
 	{
 		if (newPosition.HasValue)
 		{
-			base.transform.position = newPosition.Value;
+			transform.position = newPosition.Value;
 		}
-		base.GetComponent<SpriteRenderer>().enabled = false;
-		base.transform.FindChild("Trail").GetComponent<TrailRenderer>().Clear();
-		base.transform.FindChild("Trail").gameObject.SetActive(false);
+		GetComponent<SpriteRenderer>().enabled = false;
+		transform.FindChild("Trail").GetComponent<TrailRenderer>().Clear();
+		transform.FindChild("Trail").gameObject.SetActive(false);
 		this.needToReset = true;
 		this.isArchived = true;
 		// A zero synced direction means the server has not sent this shot's firing data yet.
@@ -277,14 +277,14 @@ public class Bullet : IBulletComponent
 		{
 			return;
 		}
-		this.startPosition = base.transform.position.Duplicate();
+		this.startPosition = transform.position.Duplicate();
 		if (this.IsSpriteRotating)
 		{
-			base.transform.rotation = Tools.GetQuaternion2DFromDirection(this.Direction, 360f);
+			transform.rotation = Tools.GetQuaternion2DFromDirection(this.Direction, 360f);
 		}
 		else
 		{
-			base.transform.rotation = Quaternion.Euler(Vector3.zero);
+			transform.rotation = Quaternion.Euler(Vector3.zero);
 		}
 		if (!NetworkServer.active)
 		{
@@ -299,13 +299,13 @@ public class Bullet : IBulletComponent
 			GameObject previousAuthorObject = Enumerable.FirstOrDefault(Enumerable.Where(GameObject.FindGameObjectsWithTag("Gladiator"), (GameObject g) => g.GetComponent<Gladiator>() != null && g.GetComponent<Gladiator>().IdPlayer == this.appliedPhysicsIdAuthor));
 			if (previousAuthorObject != null)
 			{
-				Physics2D.IgnoreCollision(base.GetComponent<Collider2D>(), previousAuthorObject.GetComponent<Collider2D>(), false);
+				Physics2D.IgnoreCollision(GetComponent<Collider2D>(), previousAuthorObject.GetComponent<Collider2D>(), false);
 			}
 		}
 		GameObject authorObject = Enumerable.FirstOrDefault(Enumerable.Where(GameObject.FindGameObjectsWithTag("Gladiator"), (GameObject g) => g.GetComponent<Gladiator>() != null && g.GetComponent<Gladiator>().IdPlayer == this.PlayerIdAuthor));
 		if (authorObject != null)
 		{
-			Physics2D.IgnoreCollision(base.GetComponent<Collider2D>(), authorObject.GetComponent<Collider2D>(), true);
+			Physics2D.IgnoreCollision(GetComponent<Collider2D>(), authorObject.GetComponent<Collider2D>(), true);
 			this.appliedPhysicsIdAuthor = this.PlayerIdAuthor;
 		}
 		else
@@ -317,8 +317,8 @@ public class Bullet : IBulletComponent
 		if (this.isPositionPredicted && !NetworkServer.active && PlayerData.LOCAL_PLAYERDATA.CurrentGladiator != null && PlayerData.LOCAL_PLAYERDATA.playerId == this.PlayerIdAuthor)
 		{
 			Gladiator localGladiator = PlayerData.LOCAL_PLAYERDATA.CurrentGladiator.GetComponent<Gladiator>();
-			Vector3 shootOutPosition = localGladiator.GetShootOutPosition(this.GetComponent<BulletNetwork>()._currentDirection, base.transform.localScale.x);
-			base.transform.position = Extension.Duplicate(shootOutPosition, base.transform.position.z);
+			Vector3 shootOutPosition = localGladiator.GetShootOutPosition(this.GetComponent<BulletNetwork>()._currentDirection, transform.localScale.x);
+			transform.position = Extension.Duplicate(shootOutPosition, transform.position.z);
 		}
 		if (this.WeaponType > -1)
 		{
@@ -334,30 +334,30 @@ public class Bullet : IBulletComponent
 			// Pitch rises only above pitchBurnLimit and only for the local shooter; e.g. NextBurn
 			// 0.875 with limit 0.75 and effect 0.1 gives (0.125/0.25)*0.1 = 0.05.
 			float pitchOffset = (this.NextBurn < this.pitchBurnLimit || !isEquipable || this.PlayerIdAuthor != PlayerData.LOCAL_PLAYERDATA.playerId) ? 0f : ((this.NextBurn - this.pitchBurnLimit) / (1f - this.pitchBurnLimit) * this.pitchBurnEffect);
-			SoundsData.INSTANCE.PlayBulletSound(weaponEnum.GetWeaponGameData(), base.transform.position.ToVector2(), volume, 1f + pitchOffset);
+			SoundsData.INSTANCE.PlayBulletSound(weaponEnum.GetWeaponGameData(), transform.position.ToVector2(), volume, 1f + pitchOffset);
 		}
 		if (this.ExplosionLevel > 0f)
 		{
 			this.AnimationID = 2;
 		}
-		base.GetComponent<Animator>().SetInteger("IdAnimation", this.AnimationID);
-		base.GetComponent<Animator>().SetInteger("AnimationRandom", Random.Range(0, 3));
+		GetComponent<Animator>().SetInteger("IdAnimation", this.AnimationID);
+		GetComponent<Animator>().SetInteger("AnimationRandom", Random.Range(0, 3));
 		// Animation speed scales with speed over range, so a shot covering its range faster
 		// animates faster; DistanceMax of zero divides by zero.
-		base.GetComponent<Animator>().SetFloat("SpeedMod", this.Speed / this.DistanceMax);
-		base.GetComponent<Animator>().SetTrigger("Update");
-		base.GetComponent<SpriteRenderer>().enabled = true;
-		base.GetComponent<SpriteRenderer>().flipY = false;
+		GetComponent<Animator>().SetFloat("SpeedMod", this.Speed / this.DistanceMax);
+		GetComponent<Animator>().SetTrigger("Update");
+		GetComponent<SpriteRenderer>().enabled = true;
+		GetComponent<SpriteRenderer>().flipY = false;
 		if (this.NoTrail)
 		{
-			base.transform.FindChild("Trail").gameObject.SetActive(false);
+			transform.FindChild("Trail").gameObject.SetActive(false);
 		}
 		else
 		{
-			base.transform.FindChild("Trail").GetComponent<TrailRenderer>().startWidth = 0.19f * this.TrailSizeMult;
-			base.transform.FindChild("Trail").GetComponent<TrailRenderer>().endWidth = base.transform.FindChild("Trail").GetComponent<TrailRenderer>().startWidth / 3f;
-			base.transform.FindChild("Trail").gameObject.SetActive(true);
-			base.transform.FindChild("Trail").GetComponent<TrailRenderer>().Clear();
+			transform.FindChild("Trail").GetComponent<TrailRenderer>().startWidth = 0.19f * this.TrailSizeMult;
+			transform.FindChild("Trail").GetComponent<TrailRenderer>().endWidth = transform.FindChild("Trail").GetComponent<TrailRenderer>().startWidth / 3f;
+			transform.FindChild("Trail").gameObject.SetActive(true);
+			transform.FindChild("Trail").GetComponent<TrailRenderer>().Clear();
 		}
 		// Cleared last so FixedUpdate and Update do not move a half-configured shot.
 		this.isArchived = false;
@@ -368,8 +368,8 @@ public class Bullet : IBulletComponent
 	{
 		if (!NetworkServer.active && !GameData.SINGLETON.lockstepMode)
 		{
-			base.GetComponent<NetworkTransform2D>().predictionMode = false;
-			base.GetComponent<NetworkTransform2D>().interpolationMode = false;
+			GetComponent<NetworkTransform2D>().predictionMode = false;
+			GetComponent<NetworkTransform2D>().interpolationMode = false;
 		}
 		this.started = true;
 	}
@@ -397,7 +397,7 @@ public class Bullet : IBulletComponent
 		{
 			if (NetworkServer.active || !GameData.SINGLETON.lockstepMode)
 			{
-				if (Vector3.Distance(this.startPosition, base.transform.position) > this.DistanceMax)
+				if (Vector3.Distance(this.startPosition, transform.position) > this.DistanceMax)
 				{
 					this.Dead();
 					return;
@@ -412,8 +412,8 @@ public class Bullet : IBulletComponent
 			this.UpdateBushCollision();
 			if (this.IsSpriteRotating)
 			{
-				base.transform.rotation = Tools.GetQuaternion2DFromDirection(this.Direction, 360f);
-				base.GetComponent<SpriteRenderer>().flipY = (this.Direction.x > 0f);
+				transform.rotation = Tools.GetQuaternion2DFromDirection(this.Direction, 360f);
+				GetComponent<SpriteRenderer>().flipY = (this.Direction.x > 0f);
 			}
 		}
 	}
@@ -425,7 +425,7 @@ public class Bullet : IBulletComponent
 			bool hitTarget = false;
 			// Ignores a repeat contact within 0.1 s and 0.9 units of the last one, so one bounce
 			// is not counted twice.
-			if (this.previousContact == null || !(this.previousContact.obj != null) || coll == null || !(coll.gameObject != null) || !(this.previousContact.time + 0.1f > Time.timeSinceLevelLoad) || !(Vector2.Distance(this.previousContact.position, base.transform.position.ToVector2()) < 0.9f))
+			if (this.previousContact == null || !(this.previousContact.obj != null) || coll == null || !(coll.gameObject != null) || !(this.previousContact.time + 0.1f > Time.timeSinceLevelLoad) || !(Vector2.Distance(this.previousContact.position, transform.position.ToVector2()) < 0.9f))
 			{
 				Gladiator gladiator = coll.gameObject.GetComponent<Gladiator>();
 				Destructible destructible = coll.gameObject.GetComponent<Destructible>();
@@ -436,7 +436,7 @@ public class Bullet : IBulletComponent
 					// is skipped to avoid hitting twice.
 					if (NetworkServer.active && this.ExplosionLevel <= 0f)
 					{
-						GameCoreFunction.Damage(coll.gameObject, this.DamagePower, this.Author.GetComponent<PlayerData>(), base.gameObject, this.canBurn, false);
+						GameCoreFunction.Damage(coll.gameObject, this.DamagePower, this.Author.GetComponent<PlayerData>(), gameObject, this.canBurn, false);
 					}
 				}
 				// Hitting a fighter or breakable always ends the shot; walls consume one bounce
@@ -447,18 +447,18 @@ public class Bullet : IBulletComponent
 				}
 				else
 				{
-					Object.Instantiate(this.destroyEffect, base.transform.position, Quaternion.identity);
+					Object.Instantiate(this.destroyEffect, transform.position, Quaternion.identity);
 					this.BouncinessLevel--;
 					if (this.hitOnWall != null)
 					{
-						SoundsData.INSTANCE.PlayClip(this.hitOnWall, base.transform.position.ToVector2(), 0.25f, Random.Range(0.95f, 1.05f));
+						SoundsData.INSTANCE.PlayClip(this.hitOnWall, transform.position.ToVector2(), 0.25f, Random.Range(0.95f, 1.05f));
 					}
 				}
 				this.previousContact = new BulletContact
 				{
 					obj = coll.gameObject,
 					time = Time.timeSinceLevelLoad,
-					position = base.transform.position.ToVector2()
+					position = transform.position.ToVector2()
 				};
 			}
 		}
@@ -472,9 +472,9 @@ public class Bullet : IBulletComponent
 			if (NetworkServer.active && this.ExplosionLevel > 0f)
 			{
 				Explosion explosion = GameCoreFunction.BuildExplosion(this.ExplosionLevel, this.explosionLayerMask, this.explosionCollisionLayerMask);
-				explosion.Apply(base.transform.position.ToVector2(), delegate(GameObject go)
+				explosion.Apply(transform.position.ToVector2(), delegate(GameObject go)
 				{
-					GameCoreFunction.Damage(go, this.DamagePower, this.Author.GetComponent<PlayerData>(), base.gameObject, this.canBurn, true);
+					GameCoreFunction.Damage(go, this.DamagePower, this.Author.GetComponent<PlayerData>(), gameObject, this.canBurn, true);
 				}, delegate(GameObject go, Vector2 push)
 				{
 					if (!(go.GetComponent<Gladiator>() == null))
@@ -485,7 +485,7 @@ public class Bullet : IBulletComponent
 				{
 					if (!(go.GetComponent<Gladiator>() == null))
 					{
-						Vector2 origin = base.transform.position.ToVector2();
+						Vector2 origin = transform.position.ToVector2();
 						// Shake fades linearly with distance; at half of RadiusTotal the ratio is
 						// 0.5 and shake length 1.
 						float ratio = 1f - Vector2.Distance(origin, go.transform.position.ToVector2()) / explosion.RadiusTotal;
@@ -503,7 +503,7 @@ public class Bullet : IBulletComponent
 			}
 			if (this.ExplosionLevel <= 0f)
 			{
-				SoundsData.INSTANCE.PlayClip(this.hitOnWall, base.transform.position.ToVector2(), 0.25f, Random.Range(0.95f, 1.05f));
+				SoundsData.INSTANCE.PlayClip(this.hitOnWall, transform.position.ToVector2(), 0.25f, Random.Range(0.95f, 1.05f));
 			}
 			this.Dead();
 		}
@@ -512,16 +512,16 @@ public class Bullet : IBulletComponent
 	public void Dead()
 	{
 		// The shot joins the pool before its state is cleared; it is only reused after Reset.
-		Bullet.bufferedBullets.Add(base.gameObject);
+		Bullet.bufferedBullets.Add(gameObject);
 		Vector2 direction = this.Direction;
 		this.Direction = Vector2.zero;
-		base.GetComponent<BulletNetwork>().Network_currentDirection = Vector2.zero;
+		GetComponent<BulletNetwork>().Network_currentDirection = Vector2.zero;
 		this.isArchived = true;
-		base.transform.FindChild("Trail").GetComponent<TrailRenderer>().Clear();
-		base.transform.FindChild("Trail").gameObject.SetActive(false);
-		base.GetComponent<SpriteRenderer>().enabled = false;
-		Vector3 lastPosition = base.transform.position.Duplicate();
-		base.transform.position = new Vector3(-10000f, -10000f, 10000f);
+		transform.FindChild("Trail").GetComponent<TrailRenderer>().Clear();
+		transform.FindChild("Trail").gameObject.SetActive(false);
+		GetComponent<SpriteRenderer>().enabled = false;
+		Vector3 lastPosition = transform.position.Duplicate();
+		transform.position = new Vector3(-10000f, -10000f, 10000f);
 		// Visual effects are skipped once the match is over.
 		if (!(GameState.INSTANCE.State == GameStateEnum.FINISH))
 		{
@@ -565,7 +565,7 @@ public class Bullet : IBulletComponent
 							// Burning shots still hit gladiators hidden in bushes; others pass
 							// through those the author cannot see.
 							bool ignore = gbd.gladiator.IsBushInvisible((!(authorObject != null)) ? null : authorObject.GetComponent<Gladiator>()) && !this.canBurn;
-							Physics2D.IgnoreCollision(base.GetComponent<Collider2D>(), gbd.gladiator.GetComponent<Collider2D>(), ignore);
+							Physics2D.IgnoreCollision(GetComponent<Collider2D>(), gbd.gladiator.GetComponent<Collider2D>(), ignore);
 						}
 					}
 				}
@@ -576,7 +576,7 @@ public class Bullet : IBulletComponent
 	public void UpdateXSize(float xSize)
 	{
 		// Multiplies the current width, so repeated calls compound.
-		base.transform.localScale = new Vector3(base.transform.localScale.x * xSize, base.transform.localScale.y, base.transform.localScale.z);
+		transform.localScale = new Vector3(transform.localScale.x * xSize, transform.localScale.y, transform.localScale.z);
 	}
 
 	internal class BulletContact

@@ -51,7 +51,7 @@ public class ExplodeInTime : NetworkBehaviour
 	{
 		if (this.isMine)
 		{
-			base.GetComponent<SpriteRenderer>().sprite = this.mine;
+			GetComponent<SpriteRenderer>().sprite = this.mine;
 		}
 		if (NetworkServer.active)
 		{
@@ -61,9 +61,9 @@ public class ExplodeInTime : NetworkBehaviour
 			if (this.timer.IsDone())
 			{
 				Explosion explosion = GameCoreFunction.BuildExplosion(this.explosionLevel, this.targetLayerMask, this.collisionLayerMask);
-				explosion.Apply(base.transform.position.ToVector2(), delegate(GameObject go)
+				explosion.Apply(transform.position.ToVector2(), delegate(GameObject go)
 				{
-					GameCoreFunction.Damage(go, this.damage, this.Author, base.gameObject, false, true);
+					GameCoreFunction.Damage(go, this.damage, this.Author, gameObject, false, true);
 				}, delegate(GameObject go, Vector2 push)
 				{
 					if (!(go.GetComponent<Gladiator>() == null))
@@ -74,7 +74,7 @@ public class ExplodeInTime : NetworkBehaviour
 				{
 					if (!(go.GetComponent<Gladiator>() == null))
 					{
-						Vector2 origin = base.transform.position.ToVector2();
+						Vector2 origin = transform.position.ToVector2();
 						float ratio = 1f - Vector2.Distance(origin, go.transform.position.ToVector2()) / explosion.RadiusTotal;
 						if (ratio > 0f)
 						{
@@ -89,7 +89,7 @@ public class ExplodeInTime : NetworkBehaviour
 				});
 				// Destroying the object replicates removal to clients; OnDestroy then plays the
 				// visuals on every peer.
-				UnityEngine.Object.Destroy(base.gameObject);
+				UnityEngine.Object.Destroy(gameObject);
 			}
 		}
 		// Every 0.125 s the sprite toggles between a flat white text shader and the normal
@@ -97,7 +97,7 @@ public class ExplodeInTime : NetworkBehaviour
 		if (this.timerTilt.IsDone())
 		{
 			this.timerTilt.ResetSynchro();
-			SpriteRenderer spriteRenderer = base.GetComponent<SpriteRenderer>();
+			SpriteRenderer spriteRenderer = GetComponent<SpriteRenderer>();
 			if (spriteRenderer.material.shader.Equals(this.shaderGUItext))
 			{
 				spriteRenderer.material.shader = this.shaderGUIclassic;
@@ -116,7 +116,7 @@ public class ExplodeInTime : NetworkBehaviour
 		if (GameState.INSTANCE != null && GameState.INSTANCE.State != GameStateEnum.FINISH)
 		{
 			Explosion explosion = GameCoreFunction.BuildExplosion(this.explosionLevel, this.targetLayerMask, this.collisionLayerMask);
-			explosion.InstantiateGraphicsAndSounds(base.transform.position + Vector3.back * 0.1f);
+			explosion.InstantiateGraphicsAndSounds(transform.position + Vector3.back * 0.1f);
 		}
 	}
 
