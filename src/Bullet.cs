@@ -218,7 +218,7 @@ public class Bullet : IBulletComponent
 			{
 				if (NetworkServer.active)
 				{
-					this.GetComponent<BulletNetwork>().Network_playerIdAuthor = ((!(value != null)) ? (-1) : value.GetComponent<Gladiator>().IdPlayer);
+					this.GetComponent<BulletNetwork>().Network_playerIdAuthor = ((value == null) ? (-1) : value.GetComponent<Gladiator>().IdPlayer);
 				}
 			}
 		}
@@ -296,13 +296,13 @@ public class Bullet : IBulletComponent
 		// that player again.
 		if (this.appliedPhysicsIdAuthor >= 0)
 		{
-			GameObject previousAuthorObject = Enumerable.FirstOrDefault(Enumerable.Where(GameObject.FindGameObjectsWithTag("Gladiator"), (GameObject g) => g.GetComponent<Gladiator>() != null && g.GetComponent<Gladiator>().IdPlayer == this.appliedPhysicsIdAuthor));
+			GameObject previousAuthorObject = GameObject.FindGameObjectsWithTag("Gladiator").Where((GameObject g) => g.GetComponent<Gladiator>() != null && g.GetComponent<Gladiator>().IdPlayer == this.appliedPhysicsIdAuthor).FirstOrDefault();
 			if (previousAuthorObject != null)
 			{
 				Physics2D.IgnoreCollision(GetComponent<Collider2D>(), previousAuthorObject.GetComponent<Collider2D>(), false);
 			}
 		}
-		GameObject authorObject = Enumerable.FirstOrDefault(Enumerable.Where(GameObject.FindGameObjectsWithTag("Gladiator"), (GameObject g) => g.GetComponent<Gladiator>() != null && g.GetComponent<Gladiator>().IdPlayer == this.PlayerIdAuthor));
+		GameObject authorObject = GameObject.FindGameObjectsWithTag("Gladiator").Where((GameObject g) => g.GetComponent<Gladiator>() != null && g.GetComponent<Gladiator>().IdPlayer == this.PlayerIdAuthor).FirstOrDefault();
 		if (authorObject != null)
 		{
 			Physics2D.IgnoreCollision(GetComponent<Collider2D>(), authorObject.GetComponent<Collider2D>(), true);
@@ -318,7 +318,7 @@ public class Bullet : IBulletComponent
 		{
 			Gladiator localGladiator = PlayerData.LOCAL_PLAYERDATA.CurrentGladiator.GetComponent<Gladiator>();
 			Vector3 shootOutPosition = localGladiator.GetShootOutPosition(this.GetComponent<BulletNetwork>()._currentDirection, transform.localScale.x);
-			transform.position = Extension.Duplicate(shootOutPosition, transform.position.z);
+			transform.position = shootOutPosition.Duplicate(transform.position.z);
 		}
 		if (this.WeaponType > -1)
 		{
@@ -328,8 +328,8 @@ public class Bullet : IBulletComponent
 			{
 				volume = 0.75f;
 			}
-			GameObject shooterObject = Enumerable.FirstOrDefault(Enumerable.Where(GameObject.FindGameObjectsWithTag("Gladiator"), (GameObject g) => g.GetComponent<Gladiator>() != null && g.GetComponent<Gladiator>().IdPlayer == this.PlayerIdAuthor));
-			volume *= ((!(shooterObject != null) || !(shooterObject.GetComponent<Gladiator>() != null) || !shooterObject.GetComponent<Gladiator>().isGhost) ? 1f : 0.5f);
+			GameObject shooterObject = GameObject.FindGameObjectsWithTag("Gladiator").Where((GameObject g) => g.GetComponent<Gladiator>() != null && g.GetComponent<Gladiator>().IdPlayer == this.PlayerIdAuthor).FirstOrDefault();
+			volume *= ((shooterObject == null || shooterObject.GetComponent<Gladiator>() == null || !shooterObject.GetComponent<Gladiator>().isGhost) ? 1f : 0.5f);
 			bool isEquipable = this.WeaponType <= WeaponEnum_Extension.MaxWeaponEquipedId();
 			// Pitch rises only above pitchBurnLimit and only for the local shooter; e.g. NextBurn
 			// 0.875 with limit 0.75 and effect 0.1 gives (0.125/0.25)*0.1 = 0.05.
@@ -425,7 +425,7 @@ public class Bullet : IBulletComponent
 			bool hitTarget = false;
 			// Ignores a repeat contact within 0.1 s and 0.9 units of the last one, so one bounce
 			// is not counted twice.
-			if (this.previousContact == null || !(this.previousContact.obj != null) || coll == null || !(coll.gameObject != null) || !(this.previousContact.time + 0.1f > Time.timeSinceLevelLoad) || !(Vector2.Distance(this.previousContact.position, transform.position.ToVector2()) < 0.9f))
+			if (this.previousContact == null || this.previousContact.obj == null || coll == null || coll.gameObject == null || !(this.previousContact.time + 0.1f > Time.timeSinceLevelLoad) || !(Vector2.Distance(this.previousContact.position, transform.position.ToVector2()) < 0.9f))
 			{
 				Gladiator gladiator = coll.gameObject.GetComponent<Gladiator>();
 				Destructible destructible = coll.gameObject.GetComponent<Destructible>();
@@ -477,13 +477,13 @@ public class Bullet : IBulletComponent
 					GameCoreFunction.Damage(go, this.DamagePower, this.Author.GetComponent<PlayerData>(), gameObject, this.canBurn, true);
 				}, delegate(GameObject go, Vector2 push)
 				{
-					if (!(go.GetComponent<Gladiator>() == null))
+					if (go.GetComponent<Gladiator>() != null)
 					{
 						go.GetComponent<Gladiator>().PushPlayer(push);
 					}
 				}, delegate(GameObject go)
 				{
-					if (!(go.GetComponent<Gladiator>() == null))
+					if (go.GetComponent<Gladiator>() != null)
 					{
 						Vector2 origin = transform.position.ToVector2();
 						// Shake fades linearly with distance; at half of RadiusTotal the ratio is
@@ -543,14 +543,14 @@ public class Bullet : IBulletComponent
 
 	private void OnDestroy()
 	{
-		if (!(GameState.INSTANCE == null) && GameState.INSTANCE.State != GameStateEnum.FINISH)
+		if (GameState.INSTANCE != null && GameState.INSTANCE.State != GameStateEnum.FINISH)
 		{
 		}
 	}
 
 	public void UpdateBushCollision()
 	{
-		GameObject authorObject = Enumerable.FirstOrDefault(Enumerable.Where(GameObject.FindGameObjectsWithTag("Gladiator"), (GameObject g) => g.GetComponent<Gladiator>() != null && g.GetComponent<Gladiator>().IdPlayer == this.PlayerIdAuthor));
+		GameObject authorObject = GameObject.FindGameObjectsWithTag("Gladiator").Where((GameObject g) => g.GetComponent<Gladiator>() != null && g.GetComponent<Gladiator>().IdPlayer == this.PlayerIdAuthor).FirstOrDefault();
 		if (Bush.hiddenGladiators != null)
 		{
 			foreach (int bushId in Bush.hiddenGladiators.Keys)
@@ -560,11 +560,11 @@ public class Bullet : IBulletComponent
 					while (enumerator.MoveNext())
 					{
 						GladiatorBushData gbd = enumerator.Current;
-						if (!(gbd.gladiator == null) && gbd.gladiator.IdPlayer != this.PlayerIdAuthor)
+						if (gbd.gladiator != null && gbd.gladiator.IdPlayer != this.PlayerIdAuthor)
 						{
 							// Burning shots still hit gladiators hidden in bushes; others pass
 							// through those the author cannot see.
-							bool ignore = gbd.gladiator.IsBushInvisible((!(authorObject != null)) ? null : authorObject.GetComponent<Gladiator>()) && !this.canBurn;
+							bool ignore = gbd.gladiator.IsBushInvisible((authorObject == null) ? null : authorObject.GetComponent<Gladiator>()) && !this.canBurn;
 							Physics2D.IgnoreCollision(GetComponent<Collider2D>(), gbd.gladiator.GetComponent<Collider2D>(), ignore);
 						}
 					}

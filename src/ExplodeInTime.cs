@@ -66,13 +66,13 @@ public class ExplodeInTime : NetworkBehaviour
 					GameCoreFunction.Damage(go, this.damage, this.Author, gameObject, false, true);
 				}, delegate(GameObject go, Vector2 push)
 				{
-					if (!(go.GetComponent<Gladiator>() == null))
+					if (go.GetComponent<Gladiator>() != null)
 					{
 						go.GetComponent<Gladiator>().PushPlayer(push);
 					}
 				}, delegate(GameObject go)
 				{
-					if (!(go.GetComponent<Gladiator>() == null))
+					if (go.GetComponent<Gladiator>() != null)
 					{
 						Vector2 origin = transform.position.ToVector2();
 						float ratio = 1f - Vector2.Distance(origin, go.transform.position.ToVector2()) / explosion.RadiusTotal;
