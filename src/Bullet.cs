@@ -555,18 +555,14 @@ public class Bullet : IBulletComponent
 		{
 			foreach (int bushId in Bush.hiddenGladiators.Keys)
 			{
-				using (List<GladiatorBushData>.Enumerator enumerator = Bush.hiddenGladiators[bushId].GetEnumerator())
+				foreach (GladiatorBushData gbd in Bush.hiddenGladiators[bushId])
 				{
-					while (enumerator.MoveNext())
+					if (gbd.gladiator != null && gbd.gladiator.IdPlayer != this.PlayerIdAuthor)
 					{
-						GladiatorBushData gbd = enumerator.Current;
-						if (gbd.gladiator != null && gbd.gladiator.IdPlayer != this.PlayerIdAuthor)
-						{
-							// Burning shots still hit gladiators hidden in bushes; others pass
-							// through those the author cannot see.
-							bool ignore = gbd.gladiator.IsBushInvisible((authorObject == null) ? null : authorObject.GetComponent<Gladiator>()) && !this.canBurn;
-							Physics2D.IgnoreCollision(GetComponent<Collider2D>(), gbd.gladiator.GetComponent<Collider2D>(), ignore);
-						}
+						// Burning shots still hit gladiators hidden in bushes; others pass
+						// through those the author cannot see.
+						bool ignore = gbd.gladiator.IsBushInvisible((authorObject == null) ? null : authorObject.GetComponent<Gladiator>()) && !this.canBurn;
+						Physics2D.IgnoreCollision(GetComponent<Collider2D>(), gbd.gladiator.GetComponent<Collider2D>(), ignore);
 					}
 				}
 			}
